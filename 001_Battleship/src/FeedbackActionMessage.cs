@@ -1,0 +1,15 @@
+using UnityEngine;
+
+
+
+
+namespace Battleship
+{
+    public class FeedbackActionMessage
+    {
+        public FeedbackActionMessage()
+        {
+
+        }
+    }
+}

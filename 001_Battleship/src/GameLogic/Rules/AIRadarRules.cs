@@ -1,0 +1,27 @@
+using Battleship.Data;
+using Battleship.GameLogic.Player;
+
+namespace Battleship.GameLogic.Rules
+{
+	class AIRadarRules : IStateTransitionRule
+	{
+		public bool Check(Game game, GamePlayer player, params object[] args)
+		{
+			if (player.logicType != GamePlayer.ELogicType.AI)
+				return true;
+			AIPlayerLogic AILogic = (AIPlayerLogic)player.Logic;
+			
+			// Rated AIs skip radar while they still have known enemy cells to follow; an Unrated
+			// AI may always use it.
+			if (AILogic.aiDiff != AIPlayerLogic.EAIDifficulty.Unrated && AILogic.reasoning.enemyCells.Count > 0)
+			{
+				return false;
+			}
+			return true;
+		}
+		public EStateTransitionErrorCode GetErrorCode()
+		{
+			return EStateTransitionErrorCode.AIRadarRules;
+		}
+	}
+}

@@ -1,0 +1,13 @@
+namespace Battleship.UI
+{
+    /// <summary>
+    /// Marker subclass; the deals container tells tabs apart by this runtime type.
+    /// </summary>
+    public class PackShopEntry : BestDealsShopEntry
+    {
+        public PackShopEntry()
+        {
+
+        } 
+    }
+}
