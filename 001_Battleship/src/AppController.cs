@@ -6,7 +6,6 @@ namespace Battleship
     using Battleship.Crates;
     using Battleship.Data;
     using Battleship.Facebook;
-    using Battleship.Games;
     using Battleship.Missions;
     using Battleship.Rate;
     using Battleship.UI.MenuSystem;

@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Battleship.Data;
 using Battleship.View;
+using Battleship.Feedback;
 
 namespace Battleship
 {

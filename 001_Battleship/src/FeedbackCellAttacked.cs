@@ -7,7 +7,6 @@ using Battleship.View;
 using Battleship.View.Grid;
 using Battleship.UI.VFX;
 using FENLEREN;
-using FENLERENLogger;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -164,7 +163,7 @@ namespace Battleship
 			// the default variation of Commanders mode.
 			if ( m_NewCellState == Cell.State.HIT && m_Game.GetLocalPlayer().playerId != m_AttackingPlayerId )
 			{
-				if ( game.GameModifiers.Variation == EGameVariation.Default )
+				if ( game.GameModifiers.Variation == EVariation.VsAI )
 				{
 					if ( game.GameModifiers.GameMode == EGameMode.Commanders )
 					{

@@ -1,13 +1,13 @@
 using Battleship.Audio;
 using Battleship.Data;
 using Battleship.View;
+using Battleship.View.Grid;
 using Battleship.Data.Action;
 using Battleship.Feedback;
 using UnityEngine;
 using Battleship.UI.MenuSystem;
 using Battleship.GameSparks;
 using FENLEREN;
-using FENLERENLogger;
 
 namespace Battleship
 {

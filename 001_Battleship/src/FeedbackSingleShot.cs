@@ -56,7 +56,7 @@ namespace Battleship
             // variation.
             if (m_Game.GetLocalPlayer().playerId == m_Action.playerId)
             {
-                if(game.GameModifiers.Variation == GameModifierVariations.Standard)
+                if(game.GameModifiers.Variation == EVariation.VsAI)
                 {
                     if (state == Cell.State.HIT)
                     {

@@ -68,7 +68,7 @@ namespace Battleship
 			// Lessons are only added for the local player's own turn, and not on turn 0.
 			if (game.currentPlayerTurn == game.GetLocalPlayer().playerId)
 			{
-				if (game.GameModifiers.Variation == EVariation.Classic &&
+				if (game.GameModifiers.Variation == EVariation.VsAI &&
 				    m_Game.currentTurn > 0)
 				{
 					if (m_Game.GameModifiers.GameMode == EGameMode.Commanders)

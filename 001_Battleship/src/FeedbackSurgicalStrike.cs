@@ -2,7 +2,6 @@ using UnityEngine;
 using Battleship.Audio;
 using Battleship.Data;
 using Battleship.Data.Action;
-using Battleship.Data.Ship;
 using Battleship.UI;
 using Battleship.View;
 using FENLEREN;

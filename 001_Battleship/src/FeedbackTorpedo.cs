@@ -202,7 +202,7 @@ namespace Battleship
 				
 				// A hit counts only if the cell was open, shielded or broken-shielded before; a
 				// cell already hit doesn't count.
-				bool wasValid = previousState == Cell.State.EMPTY || previousState == Cell.State.SHIELD || previousState == Cell.State.BROKEN_SHIELD;
+				bool wasValid = previousState == Cell.State.UNATTACKED || previousState == Cell.State.SHIELD || previousState == Cell.State.BROKEN_SHIELD;
 				bool isNowHit = cell.state == Cell.State.HIT;
 				
 				return (wasValid && isNowHit);

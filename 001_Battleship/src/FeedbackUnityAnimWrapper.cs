@@ -53,7 +53,7 @@ namespace Battleship
 
 			// Animations on the prefab asset are switched off so instances don't play until
 			// OnStart turns them on.
-			foreach (Animation anim in prefab.GetComponentsInChildren<Animation>())
+			foreach (UnityEngine.Animation anim in prefab.GetComponentsInChildren<UnityEngine.Animation>())
 			{
 				anim.playAutomatically = false;
 				anim.enabled = false;

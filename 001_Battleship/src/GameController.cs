@@ -183,9 +183,9 @@ namespace Battleship
             // Only online matches and matchmaking react to a lost connection; AI games keep
             // running.
             bool isMatchmaking = FENLEREN.Singleton<GameSparksService>.Instance.gsChallengesHandler.IsMatchmaking();
-            if ( ( m_Game != null && m_Game.GameModifiers.Variation != EVariation.AI ) || isMatchmaking )
+            if ( ( m_Game != null && m_Game.GameModifiers.Variation != EVariation.VsAI ) || isMatchmaking )
             {
-                if ( m_Game != null && m_Game.GameModifiers.Variation != EVariation.AI )
+                if ( m_Game != null && m_Game.GameModifiers.Variation != EVariation.VsAI )
                 {
                     GameplayMenu.ShowDCPopup();
                 }
@@ -229,7 +229,7 @@ namespace Battleship
                 RateController.Instance.CheckGamesWon();
             }
             // Clear game messages
-            if ( m_Game.GameModifiers.Variation != EVariation.AI )
+            if ( m_Game.GameModifiers.Variation != EVariation.VsAI )
             {
                 GameSparksService.Instance.ClearMessages();
             }
@@ -324,7 +324,7 @@ namespace Battleship
                 .AddParameter( "Mode", game.GameModifiers.GameMode.ToString() )
                 .AddParameter( "Arena", game.GetLocalPlayer().ArenaDescId )
                 .AddParameter( "Commander", game.GetLocalPlayer().commanderId )
-                .AddParameter( "Difficulty", game.GameModifiers.Variation == EVariation.AI ? game.GameModifiers.AIDiff : -1 ) );
+                .AddParameter( "Difficulty", game.GameModifiers.Variation == EVariation.VsAI ? game.GameModifiers.AIDiff : -1 ) );
 
             M.Log( "GameController", "EnterGame args" );            
             m_Game = game;

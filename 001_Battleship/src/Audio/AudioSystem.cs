@@ -284,7 +284,7 @@ namespace Battleship.Audio
             CoroutineExecutor.Instance.StartCoroutine(this._FadeToVolumeRoutine(m_Music, targetValue, duration));
         }
 
-        public void FadeToMusicClip(EAudioFile targetFile, float fadeOutDuration, float fadeOutTargetVolume, float fadeInDuration, float fadeInTargetVolume)
+        public void FadeToMusicClip(EAudioFile targetFile, float fadeOutDuration, float fadeOutTargetVolume = 0f, float fadeInDuration = 1f, float fadeInTargetVolume = 1f)
         {
             CoroutineExecutor.Instance.StartCoroutine(this._FadeBetweenClips(m_Music, targetFile, fadeOutDuration, fadeOutTargetVolume, fadeInDuration, fadeInTargetVolume));
         }

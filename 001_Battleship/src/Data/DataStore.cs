@@ -121,13 +121,14 @@ namespace Battleship.Data
 
 			Stream newStream = _DecryptionStream(existingStream, path + ".json");
 
+			// ReadExactly: on .NET a CryptoStream read may return fewer bytes than asked.
 			// The decrypted payload starts with a four-byte length in BitConverter byte order,
 			// followed by that many bytes of UTF-8 JSON.
 			byte[] compressedJsonLength = new byte[4];
-			newStream.Read(compressedJsonLength, 0, compressedJsonLength.Length);
+			newStream.ReadExactly(compressedJsonLength, 0, compressedJsonLength.Length);
 			int bufferJsonLength = BitConverter.ToInt32(compressedJsonLength, 0);
 			byte[] jsonDecoded = new byte[bufferJsonLength];
-			newStream.Read(jsonDecoded, 0, jsonDecoded.Length);
+			newStream.ReadExactly(jsonDecoded, 0, jsonDecoded.Length);
 
 			newStream.Close();
 
@@ -158,7 +159,7 @@ namespace Battleship.Data
 			int index = GameController.s_Random.Next(ListPossibleCommanders().Length);
 
 			string	commanderName = ListPossibleCommanders()[index];
-			if (gameMode == EGameMode.CLASSIC)
+			if (gameMode == EGameMode.Classic)
 			{
 				commanderName += "_CLA";
 			}
@@ -244,10 +245,10 @@ namespace Battleship.Data
 			Stream newStream = _DecryptionStream(existingStream, path + ".json");
 
 			byte[] compressedJsonLength = new byte[4];
-			newStream.Read(compressedJsonLength, 0, compressedJsonLength.Length);
+			newStream.ReadExactly(compressedJsonLength, 0, compressedJsonLength.Length);
 			int bufferJsonLength = BitConverter.ToInt32(compressedJsonLength, 0);
 			byte[] jsonDecoded = new byte[bufferJsonLength];
-			newStream.Read(jsonDecoded, 0, jsonDecoded.Length);
+			newStream.ReadExactly(jsonDecoded, 0, jsonDecoded.Length);
 
 			newStream.Close();
 

@@ -2,8 +2,6 @@ using UnityEngine;
 using Battleship.Data.Action;
 using Battleship.Data.Descriptor;
 using Battleship.UI;
-using Battleship.UI.Controls;
-using Battleship.State;
 using FENLEREN.Debugging;
 
 

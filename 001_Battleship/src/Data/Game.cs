@@ -33,7 +33,7 @@ namespace Battleship.Data
 	    
 		private GameLogic.GameLogic m_GameLogic;
 		
-		public Game(EPlayerType opponentType, GameModifiers modifiers, string arenaIdx, string commanderId, string opponentCommanderId, OpponentInfo opponentInfo=null)
+		public Game(GamePlayer.ELogicType opponentType, GameModifiers modifiers, string arenaIdx, string commanderId, string opponentCommanderId, OpponentInfo opponentInfo=null)
 		{
             m_GameLogic = new GameLogic.GameLogic(this);
             arenaId = arenaIdx;
@@ -69,14 +69,14 @@ namespace Battleship.Data
 			humanPlayer.SetHumanPlayerLogic();
 			switch(opponentType)
 			{
-                case EPlayerType.AI: opponentPlayer.SetAIPlayerLogic(); break;
-                case EPlayerType.Remote: opponentPlayer.SetRemotePlayerLogic(); break;
+                case GamePlayer.ELogicType.AI: opponentPlayer.SetAIPlayerLogic(); break;
+                case GamePlayer.ELogicType.Remote: opponentPlayer.SetRemotePlayerLogic(); break;
                 default: M.LogErrorF("HardcodedGameDataProvider", "Unrecognised opponent type: {0}", opponentType); break;
             }
 
 			Resolve();
 
-            if (opponentType == EPlayerType.AI)
+            if (opponentType == GamePlayer.ELogicType.AI)
             {
                 if(opponentInfo != null && opponentInfo.IsFakeMPMatch == true)
                 {

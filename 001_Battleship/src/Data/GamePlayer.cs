@@ -74,7 +74,7 @@ namespace Battleship.Data
 		[NonSerialized]
 		private PlayerLogic m_PlayerLogic;
         [NonSerialized]
-        private PlayerView m_PlayerView;
+        private UIPlayerView m_PlayerView;
         [NonSerialized]
         private IGridView m_UIGridView;
         [NonSerialized]
@@ -151,7 +151,7 @@ namespace Battleship.Data
 
         //-------------------------------------
         [JsonIgnore]
-        public View.PlayerView View
+        public UIPlayerView View
         {
             get { return m_PlayerView; }
         }
@@ -280,7 +280,7 @@ namespace Battleship.Data
             m_PlayerBanners = playerBanners;
         }
 
-        public void SetView(PlayerView view)
+        public void SetView(UIPlayerView view)
         {
             m_PlayerView = view;
         }
@@ -373,7 +373,7 @@ namespace Battleship.Data
 
             int shipIdx = GameController.s_Random.Next(m_Fleet.Length);
             int compartIdx = GameController.s_Random.Next(m_Fleet[shipIdx].compartmentList.Length);
-            while (m_Fleet[shipIdx].compartmentList[compartIdx].state != ShipCompartment.EState.Intact)
+            while (m_Fleet[shipIdx].compartmentList[compartIdx].state != ShipCompartment.State.INTACT)
             {
                 shipIdx = GameController.s_Random.Next(m_Fleet.Length);
                 compartIdx = GameController.s_Random.Next(m_Fleet[shipIdx].compartmentList.Length);

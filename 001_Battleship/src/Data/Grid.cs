@@ -139,7 +139,7 @@ namespace Battleship.Data
             for(int i=0;i<m_CellList.Length;i++)
             {
                 Cell.State s = m_CellList[i].state;
-                if(s == Cell.State.MINE || s == Cell.State.PROBE || s == Cell.State.SHIELD || s == Cell.State.NONE)
+                if(s == Cell.State.MINE || s == Cell.State.PROBE || s == Cell.State.SHIELD || s == Cell.State.UNATTACKED)
                 {
                     num++;
                 }

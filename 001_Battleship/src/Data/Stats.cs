@@ -414,7 +414,7 @@ namespace Battleship.Data
 			}
 		}
 
-		public event Action OnSettingsChanged;
+		public event System.Action OnSettingsChanged;
 
 		public void IncrementStars(int s)
 		{

@@ -19,10 +19,10 @@ namespace Battleship.FTUE
         }
 
         /// <summary>
-        /// Registers on Start but unregisters on OnDisable, so a re-enabled object is not
-        /// registered again until something else adds it.
+        /// Registers on each OnEnable and unregisters on OnDisable, so a lesson whose menu was
+        /// hidden and shown again can still be triggered.
         /// </summary>
-        private void Start()
+        private void OnEnable()
         {
             FTUEController.Instance.SetAvailable( this );
 

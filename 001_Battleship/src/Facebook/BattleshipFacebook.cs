@@ -137,7 +137,7 @@ namespace Battleship.Facebook
             }
         }
 
-        public void LoadFBFriends(Action<string, string, Sprite> addFriendCB, Action noFriendsCB)
+        public void LoadFBFriends(Action<string, string, Sprite> addFriendCB = null, Action noFriendsCB = null)
         {
             m_AddFriendCallback = addFriendCB;
             m_NoFriendsCallback = noFriendsCB;
@@ -350,7 +350,7 @@ namespace Battleship.Facebook
         /// The callbacks are stored in shared fields, so a second Login before the first completes
         /// replaces them.
         /// </summary>
-        public void Login(Action onSuccess, Action onFailure)
+        public void Login(Action onSuccess = null, Action onFailure = null)
         {
             M.Log("Facebook", "Login");
 

@@ -100,7 +100,7 @@ namespace Battleship.GameLogic
             bool exit = true;
             if (FeedbackController.Instance.IsFinished())
             {
-                m_Game.UpdateViews();
+                m_Game.UpdateViews(false);
 
                 if (m_Replay)
                 {
@@ -134,7 +134,7 @@ namespace Battleship.GameLogic
             GamePlayer localPlayer = m_Game.GetLocalPlayer();
             string localPlayerId = localPlayer.playerId;
 
-            if (m_Game.GameModifiers.Variation != GameModes.Variation.OFFLINE //not for offline
+            if (m_Game.GameModifiers.Variation != EVariation.VsAI //not for offline
                 && _ShouldUpdateGS())
             {
                 // Sets the next poll time one second ahead, so status is requested at most about
@@ -165,7 +165,7 @@ namespace Battleship.GameLogic
                 GSData localdata = d.GetGSData(m_Game.GetLocalPlayer().playerId);
                 if (localdata.GetString("status") == "online" && m_Game != null)
                 {
-                    if (m_Game.GameModifiers.Variation != GameModes.Variation.OFFLINE)//not for offline
+                    if (m_Game.GameModifiers.Variation != EVariation.VsAI)//not for offline
                         GameplayMenu.HideDCPopup();
                 }
 

@@ -389,7 +389,7 @@ namespace Battleship.GameSparks
                 .Send((response) =>
                 {
                     M.Log(LOG_TAG, "_SendMatchMakingRequest " + response.JSONString);
-                    m_Challenges.RequestResponse(response, _MatchmakingCallback);
+                    m_Challenges.RequestResponse(response, _MatchmakingCallback, null);
                 });
         }
 

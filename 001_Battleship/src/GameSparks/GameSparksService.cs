@@ -6,7 +6,6 @@ namespace Battleship.GameSparks
 	using global::GameSparks.Api.Messages;
 	using FENLEREN;
 	using FENLEREN.Debugging;
-	using FENLEREN.Tasks;
 	using UnityEngine;
 	using UnityEngine.Networking;
 

@@ -271,9 +271,9 @@ namespace Battleship.Missions
                 Ship s = cell.ship;
                 if (s != null)
                 {
-                    if (eState == GamePlayer.EState.ShootAI)
+                    if (eState == GamePlayer.EState.SingleShot)
                     {
-                        // Only plain shots (ShootAI) count toward the streak, and ability hits do
+                        // Only plain shots (SingleShot) count toward the streak, and ability hits do
                         // not.
                         m_SingleShotsThisTurn++;
                         if (m_SingleShotsThisTurn > highestHitsInTurn) { highestHitsInTurn = m_SingleShotsThisTurn; }
@@ -308,7 +308,7 @@ namespace Battleship.Missions
                         m_LastTurnDestroy = turn;
                     }
 
-                    if (eState != GamePlayer.EState.ShootAI)
+                    if (eState != GamePlayer.EState.SingleShot)
                     {
                         //hit by ability
                         if (!shipsHitByAbility.ContainsKey(eState))

@@ -9,6 +9,7 @@ using System.Text;
 using Battleship.GameLogic.Player;
 using Battleship.Missions;
 using FENLEREN.Debugging;
+using Battleship.UI;
 
 namespace Battleship.Prototyping
 {

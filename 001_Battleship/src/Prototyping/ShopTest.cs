@@ -1,5 +1,4 @@
 using FENLEREN;
-using FENLEREN.GameLogic;
 using FENLEREN.Purchasing;
 using System.Collections.Generic;
 using UnityEngine;
@@ -49,7 +48,7 @@ namespace Battleship.Prototyping
             for(int i = 0; i < m_ShopButtons.Count; ++i)
             {
                 //Consumable
-                if(m_Products[i].product_type == ProductType.CONSUMABLE)
+                if(m_Products[i].product_type == UnityEngine.Purchasing.ProductType.Consumable)
                 {
                     // Consumables stay clickable and show how many are held. Other products are
                     // disabled once owned.

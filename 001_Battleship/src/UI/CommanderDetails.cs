@@ -55,7 +55,7 @@ namespace Battleship.UI {
         /// a "_CLA" suffix, and the ability icon and label are hidden. Everything after the fleet
         /// load is skipped when commanderId is null.
         /// </summary>
-        public void ShowDetails(string commanderId, EGameMode gameMode, bool isLocalPlayer, bool locked = false) {
+        public void ShowDetails(string commanderId, EGameMode gameMode, bool isLocalPlayer = false, bool locked = false) {
             m_CurrentCommander = commanderId;
             m_GameMode = gameMode;
             m_CurrentFleetLocked = locked;

@@ -1,5 +1,4 @@
 using FENLEREN;
-using FENLEREN.Facebook;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

@@ -126,7 +126,7 @@ namespace Battleship.UI
             transform.localScale = Vector3.one * scale;
         }
 
-        public void Init(User user, bool adjustScale)
+        public void Init(User user, bool adjustScale = true)
         {
             int stars = user.stars;
             // The rank is derived from the user's star total rather than stored on the user.

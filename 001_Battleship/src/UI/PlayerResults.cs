@@ -71,7 +71,7 @@ namespace Battleship.UI
             {
                 CalculateStats(m_IsWinner);
 
-                bool isStoryCampaign = m_Game.GameModifiers.Variation == EVariation.VS_AI
+                bool isStoryCampaign = m_Game.GameModifiers.Variation == EVariation.VsAI
                                        || m_Game.OpponentInfo.IsFakeMPMatch;
                 // The value -1 marks "no AI difficulty" when the match is neither against the AI
                 // nor a fake multiplayer match. It is still cast to the difficulty enum when
@@ -262,7 +262,7 @@ namespace Battleship.UI
             if (userStats != null)
             {
                 userStats.Increment(localPlayer.commanderId, UserStats.EUserStat.GamesPlayed);
-                if (m_Game.GameModifiers.Variation == EVariation.VS_AI)
+                if (m_Game.GameModifiers.Variation == EVariation.VsAI)
                 {
                     userStats.Increment(localPlayer.commanderId, UserStats.EUserStat.LocalGamesPlayed);
                 }
@@ -285,10 +285,10 @@ namespace Battleship.UI
                     // the Turns score uses.
                     userStats.SetIfLower(localPlayer.commanderId, UserStats.EUserStat.FastestGame, m_Game.currentTurn / 2);
 
-                    if (m_Game.GameModifiers.Variation == EVariation.VS_AI)
+                    if (m_Game.GameModifiers.Variation == EVariation.VsAI)
                     {
                         userStats.Increment(localPlayer.commanderId, UserStats.EUserStat.LocalGamesWon);
-                        if (m_Game.GameModifiers.AIDiff == (int) AIPlayerLogic.EAIDifficulty.HARD)
+                        if (m_Game.GameModifiers.AIDiff == (int) AIPlayerLogic.EAIDifficulty.Hard)
                         {
                             BattleshipAchievements.Instance.IncrementProgress(
                                 BattleshipAchievements.EAchievementStats.STAT_GAMES_WON_HARD);

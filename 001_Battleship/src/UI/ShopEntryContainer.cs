@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Battleship.Data.API.Model;
 using FENLEREN.Purchasing;
 using UnityEngine;
 
@@ -46,7 +45,7 @@ namespace Battleship.UI
         /// Every entry gets SetSelected, so exactly one stays selected when entry is in the list
         /// and none when it is not. The callback fires only when updateDetails is true.
         /// </summary>
-        public virtual void SelectEntry(T entry, bool updateDetails)
+        public virtual void SelectEntry(T entry, bool updateDetails = false)
         {
             foreach (var e in m_Entries)
             {
@@ -66,7 +65,7 @@ namespace Battleship.UI
         /// An index outside 0..Count-1 deselects every entry and leaves the current selection
         /// unchanged.
         /// </summary>
-        public virtual void SelectEntry(int index, bool updateDetails)
+        public virtual void SelectEntry(int index, bool updateDetails = true)
         {
             for (int i = 0; i < m_Entries.Count; i++)
             {

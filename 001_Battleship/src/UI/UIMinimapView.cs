@@ -12,7 +12,7 @@ using Battleship.View;
 namespace Battleship.UI
 {
     /// <summary>
-    /// Minimap button. During the local player's Defense turn it shows that player's own board for
+    /// Minimap button. During the local player's turn, in SingleShot, it shows that player's own board for
     /// 3 seconds, then returns to the opponent's board. The shield catches taps to return early.
     /// </summary>
     public class UIMinimapView : MonoBehaviour
@@ -72,7 +72,7 @@ namespace Battleship.UI
                 M.Log ("UIMinimapView", "_ShowOwnGrid");
 
                 Game game = GameController.Instance.GetGame ();
-                if ((game.GetCurrentPlayer () == game.GetLocalPlayer ()) && (game.GetCurrentPlayer ().state == GamePlayer.EState.Defense)) {
+                if ((game.GetCurrentPlayer () == game.GetLocalPlayer ()) && (game.GetCurrentPlayer ().state == GamePlayer.EState.SingleShot)) {
                     M.Log ("UIMinimapView", "show player grid");
                     this.StartCoroutine ("ShowMapCoroutine");
                 } else {
@@ -109,7 +109,7 @@ namespace Battleship.UI
             GamePlayer lp = g.GetLocalPlayer();
             // This only bails out when both conditions fail, so the opponent's board is restored
             // whenever either one holds.
-            if ((lp != g.GetCurrentPlayer()) && (lp.state != GamePlayer.EState.Defense))
+            if ((lp != g.GetCurrentPlayer()) && (lp.state != GamePlayer.EState.SingleShot))
             {
                 return;
             }

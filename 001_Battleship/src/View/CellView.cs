@@ -141,8 +141,8 @@ namespace Battleship.View
                     // to check if required update is needed
                     if (sc.ship.fleetIndex < view.playerShipView.Length)
                     {
-                        PlayerShipView psView = view.playerShipView[sc.ship.fleetIndex];
-                        PlayerShipCompartmentView pscView = psView[sc.id];
+                        UIPlayerShipView psView = view.playerShipView[sc.ship.fleetIndex];
+                        UIPlayerShipCompartmentView pscView = psView[sc.id];
 
                         if (!pscView.IsUpdated(data))
                         {
@@ -185,8 +185,8 @@ namespace Battleship.View
                     // to check if required update is needed
                     if (sc.ship.fleetIndex < view.playerShipView.Length)
                     {
-                        PlayerShipView psView = view.playerShipView[sc.ship.fleetIndex];
-                        PlayerShipCompartmentView pscView = psView[sc.id];
+                        UIPlayerShipView psView = view.playerShipView[sc.ship.fleetIndex];
+                        UIPlayerShipCompartmentView pscView = psView[sc.id];
 
                         pscView.UpdateColour(data);
                     }

@@ -1,5 +1,4 @@
 using Battleship.Data;
-using Battleship.Service;
 using Battleship.UI;
 using Battleship.UI.Elements;
 using TMPro;
@@ -53,7 +52,7 @@ namespace Battleship.View
             m_Player = player;
             m_PlayerName = Utils.StandardizeFBDisplayName(m_Player.playerdisplayName);
             m_PlayerEnergy = m_Player.Energy;
-            m_PlayerLife = m_Player.GetNumIntactCompartments();
+            m_PlayerLife = m_Player.GetNumIntactCompartments(true);
 
             if(m_EnergyBg != null) {
                 m_EnergyBg.gameObject.SetActive(hideEnergy == false);
@@ -84,7 +83,7 @@ namespace Battleship.View
         public void Refresh(bool instant)
         {
             m_PlayerEnergy = m_Player.Energy;
-            m_PlayerLife = m_Player.GetNumIntactCompartments();
+            m_PlayerLife = m_Player.GetNumIntactCompartments(true);
             _UpdateView();
         }
 
@@ -94,7 +93,7 @@ namespace Battleship.View
         /// </summary>
         public bool IsReady()
         {
-            return (m_Player.GetNumIntactCompartments()== m_PlayerLife) && (m_PlayerEnergy == m_Player.Energy);
+            return (m_Player.GetNumIntactCompartments(true)== m_PlayerLife) && (m_PlayerEnergy == m_Player.Energy);
         }
 
         /// <summary>

@@ -6,8 +6,8 @@ using Battleship.Style;
 
 namespace Battleship.View {
 	public class PlayerShipCompartmentView : MonoBehaviour, IView {
-		PlayerShipView m_ShipView;
-		public PlayerShipView shipView {
+		UIPlayerShipView m_ShipView;
+		public UIPlayerShipView shipView {
 			get {
 				return m_ShipView;
 			}
@@ -20,7 +20,7 @@ namespace Battleship.View {
 			}
 		}
 		Collider m_Collider;
-		public void Init(PlayerShipView shipView, int compartmentIndex) {
+		public void Init(UIPlayerShipView shipView, int compartmentIndex) {
 			m_ShipView = shipView;
 			m_CompartmentIndex = compartmentIndex;
 

@@ -21,7 +21,7 @@ namespace Battleship.View {
 		float m_CellSize = 0.95f;
 		float m_CellSpacing = 0.05f;
 
-		PlayerShipView[] m_PlayerFleet = new PlayerShipView[0];
+		UIPlayerShipView[] m_PlayerFleet = new UIPlayerShipView[0];
 
 		GamePlayer m_Player;
 		int m_Id;
@@ -34,7 +34,7 @@ namespace Battleship.View {
 			}
 		}
 
-		public PlayerShipView[] playerShipView {
+		public UIPlayerShipView[] playerShipView {
 			get {
 				return m_PlayerFleet;
 			}
@@ -106,7 +106,7 @@ namespace Battleship.View {
 
 			// ClearPlayerFleet destroys the old views but leaves the array alone. It is replaced
 			// here.
-			m_PlayerFleet = new PlayerShipView[m_Player.fleet.Length];
+			m_PlayerFleet = new UIPlayerShipView[m_Player.fleet.Length];
 			{
 				for (int i = 0; i < m_Player.fleet.Length; i++) {
 					var playerShipViewGO = new GameObject ("Ship");
@@ -115,8 +115,8 @@ namespace Battleship.View {
 					playerShipViewGO.transform.localPosition = new Vector3 ();
 					playerShipViewGO.transform.localScale = new Vector3 (1, 1, 1);
 
-					var playerShipView = playerShipViewGO.AddComponent<PlayerShipView> ();
-					playerShipView.Init (this, m_Player.fleet [i]);
+					var playerShipView = playerShipViewGO.AddComponent<UIPlayerShipView> ();
+					playerShipView.Init ((UIGridView)(IGridView)this, m_Player.fleet [i]);
 					playerShipView.EnableInput (false);
 					m_PlayerFleet [i] = playerShipView;
 				}

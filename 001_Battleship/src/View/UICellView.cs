@@ -40,7 +40,7 @@ namespace Battleship.View
 			if(data.state == Cell.State.HIT || data.state==Cell.State.MISS || 
 				data.state == Cell.State.EXPLODED_MINE || data.state==Cell.State.BROKEN_SHIELD || data.state==Cell.State.HIT_DECOY){
 				if(!m_Ready && !m_Animating){
-					if(data.state!=Cell.State.EMPTY && data.state!=Cell.State.MINE && data.state!=Cell.State.SHIELD) {
+					if(data.state!=Cell.State.UNATTACKED && data.state!=Cell.State.MINE && data.state!=Cell.State.SHIELD) {
 						m_Animating = true;
 						_UpdateCellColour();
 						m_Animating = false;

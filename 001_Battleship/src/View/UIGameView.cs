@@ -227,7 +227,7 @@ namespace Battleship.View
                 m_OffenseGrid.ForceDefensive();
 
                 GamePlayer opponent = m_Game.GetOpponentForPlayer(m_Game.GetLocalPlayer().playerId);
-                Grid opponentGrid = opponent.grid;
+                Data.Grid opponentGrid = opponent.grid;
 
                 for (int i = 0, fleetLength = opponent.fleet.Length; i < fleetLength; i++)
                 {

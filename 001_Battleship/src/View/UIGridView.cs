@@ -28,7 +28,7 @@ namespace Battleship.View
         private float m_GridOutlineThickness = 5;
         private float m_GridOutlineSpacing = 10;
         private bool m_Defence;
-        private Grid m_GridData;
+        private Data.Grid m_GridData;
         private GamePlayer m_Player;
         public Battleship.Data.Bounds m_GridBounds;
         public Transform m_CellPrefab;

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using Battleship.Data;
-using Battleship.FX;
 
 namespace Battleship.View
 {

@@ -13,8 +13,6 @@ using Battleship.GameLogic.Player;
 using Battleship.GameLogic.Rules;
 using Battleship.Style;
 using Battleship.UI;
-using Battleship.UI.Window;
-using Battleship.UI.Environment;
 using Battleship.FTUE;
 
 namespace Battleship.View
@@ -327,7 +325,7 @@ namespace Battleship.View
             GamePlayer opponent = game.GetOpponentForPlayer(game.GetLocalPlayer().playerId);
 
             ActionEndGame endGameAction = new ActionEndGame(opponent.playerId, game.GetLocalPlayer().playerId);
-            game.ExecuteAction(endGameAction, runStateChangeActions: true, refreshView: true);
+            game.ExecuteAction(endGameAction, true, true);
         }
 
         public void ShowEndGame(Game game)

@@ -5,6 +5,7 @@ using FENLEREN.Debugging;
 using FENLEREN.Utils;
 using UnityEngine;
 using UnityEngine.Assertions;
+using UnityEngine.Purchasing;
 
 namespace FENLEREN.Purchasing
 {
@@ -244,7 +245,7 @@ namespace FENLEREN.Purchasing
 		/// Consumables count as owned while the cached balance is above zero; verifyReceipt is
 		/// ignored for them.
 		/// </summary>
-		public bool IsOwned(ProductMetadata metadata, bool verifyReceipt)
+		public bool IsOwned(ProductMetadata metadata, bool verifyReceipt = false)
 		{
 			if (metadata.GetProductType() == ProductType.Consumable)
 			{

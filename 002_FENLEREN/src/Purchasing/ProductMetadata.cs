@@ -1,5 +1,5 @@
 using UnityEngine;
-using FENLEREN.Social;
+using UnityEngine.Purchasing;
 using FENLEREN.Utils;
 using FENLEREN.Analytics;
 

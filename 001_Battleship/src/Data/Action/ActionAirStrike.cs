@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Battleship.GameLogic.Rules;
 using FENLEREN.Analytics;
-using FENLEREN.Statistics;
 using UnityEngine;
 
 namespace Battleship.Data.Action
@@ -128,7 +127,7 @@ namespace Battleship.Data.Action
             // The same rules are evaluated here again, so a rejected action only logs and changes
             // no state.
             EActionErrorCode code = base.CanDo(game);
-            if (code == EActionErrorCode.NONE)
+            if (code == EActionErrorCode.NoError)
             {
                 // Energies are captured before payment so the feedback can show the values before
                 // and after.

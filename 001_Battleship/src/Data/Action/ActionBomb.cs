@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Battleship.GameLogic.Rules;
 using FENLEREN.Analytics;
-using FENLEREN.Statistics;
 using UnityEngine;
 
 namespace Battleship.Data.Action
@@ -81,7 +80,7 @@ namespace Battleship.Data.Action
             List<Cell.State> previousCellStates = new List<Cell.State>();
             Grid grid = game.GetOpponentForPlayer(playerId).grid;
 
-            if (code == EActionErrorCode.NONE)
+            if (code == EActionErrorCode.NoError)
             {
                 GamePlayer player = game.GetPlayerById(playerId);
                 GamePlayer opponent = game.GetOpponentForPlayer(playerId);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Battleship.GameLogic.Rules;
 using UnityEngine;
-using FENLEREN.Statistics;
 
 namespace Battleship.Data.Action
 {
@@ -80,7 +79,7 @@ namespace Battleship.Data.Action
         public override void Do(Game game, bool triggerChainedActions)
         {
             EActionErrorCode code = base.CanDo(game);
-			if(code == EActionErrorCode.NONE)
+			if(code == EActionErrorCode.NoError)
 			{
                 GamePlayer player = game.GetPlayerById(playerId);
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Battleship.GameLogic.Rules;
-using FENLEREN.Statistics;
 using UnityEngine;
 using FENLEREN.Analytics;
 
@@ -64,7 +63,7 @@ namespace Battleship.Data.Action
         public override void Do(Game game, bool triggerChainedActions)
         {
             EActionErrorCode code = base.CanDo(game);
-            if(code == EActionErrorCode.NONE)
+            if(code == EActionErrorCode.NoError)
 			{
                 // Do a GUI feedback element for the action;
                 FeedbackController.Instance.Append(new FeedbackDestroyShip(game, this));

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Battleship.Data.Logic;
 using Battleship.GameLogic.Rules;
-using Battleship.Stats;
 
 namespace Battleship.Data.Action
 {
@@ -81,7 +80,7 @@ namespace Battleship.Data.Action
             List<Cell.State> oldPreviousCellStates = new List<Cell.State>();
             EActionErrorCode res = CanDo(game);
 
-            if (res == EActionErrorCode.None)
+            if (res == EActionErrorCode.NoError)
             {
                 GamePlayer player = game.GetPlayerById(playerId);
                 GamePlayer opponent = game.GetOpponentForPlayer(playerId);

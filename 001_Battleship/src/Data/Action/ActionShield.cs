@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Battleship.GameLogic.Rules;
-using Battleship.Stats;
 
 namespace Battleship.Data.Action
 {
@@ -83,7 +82,7 @@ namespace Battleship.Data.Action
         {
             EActionErrorCode res = CanDo(game);
 
-            if (res == EActionErrorCode.None)
+            if (res == EActionErrorCode.NoError)
             {
                 // Spend energy
                 GamePlayer player = game.GetPlayerById(playerId);

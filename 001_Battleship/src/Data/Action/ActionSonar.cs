@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Battleship.Data.Logic;
 using Battleship.GameLogic.Rules;
-using Battleship.Stats;
 
 namespace Battleship.Data.Action
 {
@@ -69,7 +68,7 @@ namespace Battleship.Data.Action
         {
             EActionErrorCode res = CanDo(game);
 
-            if (res == EActionErrorCode.None)
+            if (res == EActionErrorCode.NoError)
             {
                 // Spend energy
                 GamePlayer player = game.GetPlayerById(playerId);

@@ -58,7 +58,7 @@ namespace Battleship.Data.Action
         {
             EActionErrorCode res = CanDo(game);
 
-            if (res == EActionErrorCode.None)
+            if (res == EActionErrorCode.NoError)
             {
                 GamePlayer player = game.GetPlayerById(playerId);
                 // Unlike the ability actions, the amount is fixed when the action is created, so

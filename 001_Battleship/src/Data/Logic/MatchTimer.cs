@@ -3,8 +3,6 @@ using UnityEngine;
 using Battleship.UI.MenuSystem;
 using FENLEREN;
 using FENLEREN.Debugging;
-using FENLEREN.Network;
-using FENLEREN.Invocation;
 using Battleship.Audio;
 
 namespace Battleship.Data.Logic
@@ -51,7 +49,7 @@ namespace Battleship.Data.Logic
             
             switch (m_GameVariation)
             {
-                case EVariation.eMultiplayer:
+                case EVariation.Matchmaking:
                     m_UpdateMethod = _UpdateTimerMP;
                     break;
                 default:
@@ -136,7 +134,7 @@ namespace Battleship.Data.Logic
         void _IssuePlayerWarning()
         {
             M.Log("MatchTimer", "_IssuePlayerWarning");
-            AudioSystem.Instance.PlayAudioFile(EAudioFile.SoundCountdown5, musicMute:true);
+            AudioSystem.Instance.PlayAudioFile(EAudioFile.SoundCountdown5);
             MenuManager.Instance.ToggleTimeWarning(true);
         }
 
@@ -145,7 +143,7 @@ namespace Battleship.Data.Logic
             return false;
         }
 
-        public void SyncGSTime(GameSparks.Api.Messages.GSMessage message)
+        public void SyncGSTime(global::GameSparks.Api.Messages.GSMessage message)
         {
             M.Log("MatchTimer", message.JSONString);
         }

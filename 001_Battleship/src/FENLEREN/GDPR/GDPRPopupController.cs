@@ -7,6 +7,9 @@ using FENLEREN.Debugging;
 
 namespace FENLEREN.GDPR
 {
+	// Inside FENLEREN, a bare Utils would name the namespace FENLEREN.Utils.
+	using Utils = Battleship.Utils;
+
 	/// <summary>
 	/// Singleton that owns the consent popups, keeps the stack of open ones and stores the outcome
 	/// in PlayerPrefs or in GDPRController.

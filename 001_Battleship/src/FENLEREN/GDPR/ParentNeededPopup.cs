@@ -5,6 +5,9 @@ using Battleship;
 
 namespace FENLEREN.GDPR
 {
+	// Inside FENLEREN, a bare Utils would name the namespace FENLEREN.Utils.
+	using Utils = Battleship.Utils;
+
 	/// <summary>
 	/// Asks a parent a question with one right and one wrong option and reports success or failure
 	/// after the tries run out.

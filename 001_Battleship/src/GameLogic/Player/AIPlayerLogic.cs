@@ -5,7 +5,6 @@ using Battleship.GameLogic.Player.AI;
 using Battleship.GameLogic.Player.States;
 using FENLEREN;
 using FENLEREN.Debugging;
-using FENLEREN.Fsm;
 using FENLEREN.Utils;
 using System.Collections;
 using System.Collections.Generic;
@@ -116,8 +115,8 @@ namespace Battleship.GameLogic.Player {
         public List<GamePlayer.EState> GetAvailableSpecialActions() {            
             List<GamePlayer.EState> availableActions = new List<GamePlayer.EState>();
             for(int i=0;i< m_Actions.Length;i++) {
-                // Plain shots and fleet deployment are not special actions.
-                if (m_Actions[i] == GamePlayer.EState.SingleShot || m_Actions[i] == GamePlayer.EState.DeployFleet) {
+                // Plain shots, fleet deployment and abilities with no AI state are not special actions.
+                if (m_Actions[i] == GamePlayer.EState.SingleShot || m_Actions[i] == GamePlayer.EState.DeployFleet || m_States[i] == null) {
                     continue;
                 }
                 // IsStateAvailable returns 0 when the action can be used.

@@ -7,7 +7,6 @@ using Battleship.Data.Action;
 using Battleship.FTUE;
 
 using Battleship.GameLogic.Rules;
-using Battleship.GameLogic.SonarControl;
 using Battleship.GameLogic.Player.States;
 
 namespace Battleship.GameLogic.Player
@@ -80,6 +79,7 @@ namespace Battleship.GameLogic.Player
 			m_States[ (int)GamePlayer.EState.Decoy ] = new HDecoyState( m_Game, m_Player );
 			m_States[ (int)GamePlayer.EState.Bombardment ] = new HBombardmentState( m_Game, m_Player );
 			m_States[ (int)GamePlayer.EState.Archers ] = new HArchersState( m_Game, m_Player );
+			m_States[ (int)GamePlayer.EState.MoveShip ] = new HMoveShipState( m_Game, m_Player );
 		}
 
 		public override bool ShowOwnGrid() 

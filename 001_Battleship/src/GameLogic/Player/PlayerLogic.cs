@@ -19,7 +19,7 @@ namespace Battleship.GameLogic.Player
 
 		protected bool m_TurnPlayed = false;
 		
-		protected States.PlayerState[] m_States = { null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null };
+		protected States.PlayerState[] m_States = { null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null };
 		protected Dictionary<GamePlayer.EState, List<IStateTransitionRule>> m_StateTransitionRules = new Dictionary<GamePlayer.EState, List<IStateTransitionRule>>();
 		
 		public PlayerLogic() 
@@ -47,10 +47,10 @@ namespace Battleship.GameLogic.Player
 			// Note.  End Turn is from SingleShot.
 			m_StateTransitionRules[GamePlayer.EState.SingleShot] = rulesSingleShot;
 
-			// For all the states apart from singleshot and deployfleet.
-			for( int i=0; i<(int)GamePlayer.EState.Size; i++ )
+			// For all the states apart from singleshot and deployfleet; MoveShip comes after NumStates.
+			for( int i=0; i<=(int)GamePlayer.EState.MoveShip; i++ )
 			{
-				if(i == (int) GamePlayer.EState.SingleShot)
+				if(i == (int) GamePlayer.EState.SingleShot || i == (int) GamePlayer.EState.NumStates)
 					continue;
 				
 				m_StateTransitionRules[(GamePlayer.EState)i] = new List<IStateTransitionRule>();
@@ -111,7 +111,7 @@ namespace Battleship.GameLogic.Player
 		
 		public EStateTransitionErrorCode IsStateAvailable( GamePlayer.EState state )
 		{
-			if( state >= GamePlayer.EState.Size )
+			if( !m_StateTransitionRules.ContainsKey( state ) )
 			{
 				return EStateTransitionErrorCode.Disabled;
 			}
@@ -138,7 +138,7 @@ namespace Battleship.GameLogic.Player
 			// not been shot yet.
 			else if( m_Game.IsFirstPlayer( m_Player.playerId ) )
 			{
-				if( m_Game.GameModifiers.Variation == EFTUEVariations.NewToBattleship )
+				if( m_Game.GameModifiers.Variation == EVariation.VsAI )
 				{
 					FeedbackController.Instance.Append( new FeedbackFTUELesson( EFTUEIds.VictoryCondition ) );
 					FeedbackController.Instance.Append( new FeedbackFTUELesson( EFTUEIds.SingleShot ) );

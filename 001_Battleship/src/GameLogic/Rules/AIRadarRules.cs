@@ -11,9 +11,9 @@ namespace Battleship.GameLogic.Rules
 				return true;
 			AIPlayerLogic AILogic = (AIPlayerLogic)player.Logic;
 			
-			// Rated AIs skip radar while they still have known enemy cells to follow; an Unrated
-			// AI may always use it.
-			if (AILogic.aiDiff != AIPlayerLogic.EAIDifficulty.Unrated && AILogic.reasoning.enemyCells.Count > 0)
+			// Normal and Hard AIs skip radar while they still have known enemy cells to follow; an
+			// Easy AI may always use it.
+			if (AILogic.aiDiff != AIPlayerLogic.EAIDifficulty.Easy && AILogic.reasoning.enemyCells.Count > 0)
 			{
 				return false;
 			}

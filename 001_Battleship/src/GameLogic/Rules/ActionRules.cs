@@ -440,7 +440,7 @@ namespace Battleship.GameLogic.Rules
             Ship ship = (Ship)args[0];
             if ((ship == null))
                 return false;
-            return GridLogic.CanDetachShip(game.GetPlayerById(action.playerId).grid, ship) == GridLogic.EDetachErrors.None;
+            return GridLogic.CanDetachShip(game.GetPlayerById(action.playerId).grid, ship) == (int)GridLogic.ErrorCode.NONE;
         }
         public EActionErrorCode GetCode()
         {
@@ -501,11 +501,11 @@ namespace Battleship.GameLogic.Rules
             Coord.Rotation origRotation = ship.rotation;
             ship.location = location;
             ship.rotation = rotation;
-            GridLogic.EAttachErrors result = GridLogic.CanAttachShip(game.GetPlayerById(action.playerId).grid, ship);
+            int result = GridLogic.CanAttachShip(game.GetPlayerById(action.playerId).grid, ship);
             ship.location = origLocation;
             ship.rotation = origRotation;
             
-            return result == GridLogic.EAttachErrors.None;
+            return result == (int)GridLogic.ErrorCode.NONE;
         }
         public EActionErrorCode GetCode()
         {

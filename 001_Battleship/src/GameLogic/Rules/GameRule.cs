@@ -19,12 +19,12 @@ namespace Battleship.GameLogic.Rules
 			this.args = args;
 		}
 		/// <summary>
-		/// Returns None on success, otherwise the rule's own error code.
+		/// Returns NoError on success, otherwise the rule's own error code.
 		/// </summary>
 		public EActionErrorCode Check(Action action, Game game) 
 		{
 			if (rule.Check(action, game, args))
-				return EActionErrorCode.None;
+				return EActionErrorCode.NoError;
 			return rule.GetCode();
 		}
 	}

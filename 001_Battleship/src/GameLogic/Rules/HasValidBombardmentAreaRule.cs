@@ -18,7 +18,7 @@ namespace Battleship.GameLogic.Rules
             Ability bombardmentAbility = player.FindAbility(m_AbilityId);
             Coord[] bombPattern = Utils.CreatePatternFromAbility(bombardmentAbility);
             Grid opponentGrid = game.GetOpponentForPlayer(player.playerId).grid;
-            List<Cell> validLocation = GameLogic.Player.States.ABombardmentState.HasValidBombardmentLocation(game, player, bombPattern, opponentGrid.cellList);
+            List<Cell> validLocation = Player.States.ABombardmentState.HasValidBombardmentLocation(game, player, bombPattern, opponentGrid.cellList);
             return validLocation.Count > 0;
 		}
 		public EStateTransitionErrorCode GetErrorCode()

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
 
-using Battleship.Ship;
 using Battleship.Style;
 using Battleship.Data;
 using Battleship.Data.Descriptor;

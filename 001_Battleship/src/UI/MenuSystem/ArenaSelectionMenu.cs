@@ -2,12 +2,10 @@ using System.Collections.Generic;
 using Battleship.Data;
 using FENLEREN.Analytics;
 using FENLEREN.Debugging;
-using FENLEREN.Loading;
 using FENLEREN.Purchasing;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using FENLEREN.Identification;
 
 namespace Battleship.UI.MenuSystem
 {

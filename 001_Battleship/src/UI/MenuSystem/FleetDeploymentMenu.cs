@@ -1,5 +1,4 @@
 using UnityEngine;
-using Battleship.Interface;
 using UnityEngine.UI;
 using TMPro;
 using System;
@@ -12,12 +11,9 @@ using Battleship.Data;
 using Battleship.Data.Descriptor;
 using Battleship.Data.Logic;
 using FENLEREN;
-using FENLEREN.Localization;
 using Battleship.GameSparks;
 using FENLEREN.Analytics;
-using Battleship.Data.DataModifier;
 using Battleship.Audio;
-using Battleship.Tutorial;
 
 namespace Battleship.UI.MenuSystem {
     public class FleetDeploymentMenu : Menu<FleetDeploymentMenu> {
@@ -125,7 +121,7 @@ namespace Battleship.UI.MenuSystem {
 
             if (m_Game != null) {
                 m_Player = m_Game.GetLocalPlayer();
-                if (m_Game.GameModifiers.Variation != EGameVariationMode.Local) {
+                if (m_Game.GameModifiers.Variation != EVariation.VsAI) {
                     GameSparksService.Instance.SetGamePlayer(m_Player);
                 }
 
@@ -137,7 +133,7 @@ namespace Battleship.UI.MenuSystem {
                 m_OpponentCommanderAvatar.sprite = ResourceManager.LoadCommanderTexture($"{opponent.commanderId}_AVATAR");
 
                 var fbMatchCase = m_Game.OpponentInfo != null && m_Game.OpponentInfo.IsFakeMPMatch;
-                var isMP = m_Game.GameModifiers.Variation != EGameVariationMode.Local || fbMatchCase;
+                var isMP = m_Game.GameModifiers.Variation != EVariation.VsAI || fbMatchCase;
                 var translatedOppName = Utils.GetTranslation("General/Commander/" + opponent.commanderId.ToUpper());
                 // A fake multiplayer match shows the opponent's display name as in online play.
                 // Otherwise the translated commander name is used.
@@ -430,7 +426,7 @@ namespace Battleship.UI.MenuSystem {
                 .AddParameter("Rearrange", m_NumRearranges)
                 .AddParameter("Rotate", m_NumRotations));
 
-            if (m_MenuArgs.SelectedVariation == EGameVariationMode.Local) {
+            if (m_MenuArgs.SelectedVariation == EVariation.VsAI) {
                 _GotoGameplay();
             } else {
                 // In online play, gameplay starts only from the challenge-start callback, after
@@ -457,7 +453,7 @@ namespace Battleship.UI.MenuSystem {
                 }
             }
 
-            if (m_MenuArgs.SelectedVariation != EGameVariationMode.Local) {
+            if (m_MenuArgs.SelectedVariation != EVariation.VsAI) {
                 GameSparksService.Instance.gsChallengesHandler.CancelDeployReady(_OnReadyClickedCallback);
             } else {
                 // In local play the fleet set in _SetReady is detached here. Online, the server

@@ -43,9 +43,9 @@ namespace Battleship.UI.MenuSystem
         {
             m_MenuArgs.SelectedGameMode = EGameMode.Classic;
 
-            // With no variation chosen, the mode goes straight to arena picking and needs no
+            // In solo play (VsAI) the mode goes straight to arena picking and needs no
             // connection check.
-            if (m_MenuArgs.SelectedVariation == EVariation.None)
+            if (m_MenuArgs.SelectedVariation == EVariation.VsAI)
             {
                 ArenaSelectionMenu.Show(m_MenuArgs);
             }
@@ -84,7 +84,7 @@ namespace Battleship.UI.MenuSystem
         {
             m_MenuArgs.SelectedGameMode = EGameMode.Commanders;
 
-            if (m_MenuArgs.SelectedVariation == EVariation.None)
+            if (m_MenuArgs.SelectedVariation == EVariation.VsAI)
             {
                 ArenaSelectionMenu.Show(m_MenuArgs);
             }
@@ -176,7 +176,7 @@ namespace Battleship.UI.MenuSystem
 
             // Empty id and avatar plus the true flag set this opponent apart from a matchmade one.
             m_MenuArgs.OpponentInfo = new OpponentInfo(string.Empty, oppName, oppStars, true, new AvatarData(string.Empty, string.Empty));
-            m_MenuArgs.SelectedVariation = EVariation.Solo;
+            m_MenuArgs.SelectedVariation = EVariation.VsAI;
 
             m_MenuArgs.TurnTime = timer;
 

@@ -843,14 +843,14 @@ namespace Battleship.UI.MenuSystem
                     AIDiff = aiDiff
                 };
 
-                EPlayerType pType;
+                GamePlayer.ELogicType pType;
                 if(gameMods.Variation == EVariation.VsAI)
                 {
-                    pType = EPlayerType.AI;
+                    pType = GamePlayer.ELogicType.AI;
                 }
                 else
                 {
-                    pType = EPlayerType.Remote;
+                    pType = GamePlayer.ELogicType.Remote;
                 }
 
 

@@ -1,4 +1,3 @@
-using FENLEREN.Singleton;
 using UnityEngine;
 using Battleship.GameSparks;
 
@@ -103,7 +102,7 @@ namespace Battleship.UI.MenuSystem
             // not block this callback.
             m_UserCanceled = false;
 
-            m_JoinFriendGamePopup = Popup<JoinFriendGamePopup>.Show(new PopupArgs(), MenuAnimator.EAnimation.NoOverride) as JoinFriendGamePopup;
+            m_JoinFriendGamePopup = Popup<JoinFriendGamePopup>.Show(new PopupArgs(string.Empty, string.Empty), MenuAnimator.EAnimation.NoOverride) as JoinFriendGamePopup;
             m_JoinFriendGamePopup.OnCancel += _OnUserJoinCancel;
             m_JoinFriendGamePopup.JoinFriendGame();
 

@@ -1,4 +1,3 @@
-using FENLEREN.Singleton;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -347,7 +346,7 @@ namespace Battleship.UI.MenuSystem
 
         public void OnSoloPlayClicked()
         {
-            m_MenuArgs.SelectedVariation = Data.EVariation.Solo;
+            m_MenuArgs.SelectedVariation = Data.EVariation.VsAI;
 
             GameController.Instance.ClearBackgroundShips();
 

@@ -25,7 +25,7 @@ namespace Battleship.UI.MenuSystem
 		/// Commanders is the mode when none is chosen.
 		/// </summary>
 		public Data.EGameMode SelectedGameMode = Data.EGameMode.Commanders;
-		public Data.EVariation SelectedVariation = Data.EVariation.Solo;
+		public Data.EVariation SelectedVariation = Data.EVariation.VsAI;
 		public string SelectedArenaId = null;
 		public string SelectedCommanderId = null;
 		public string SelectedOpponentCommanderId = null;

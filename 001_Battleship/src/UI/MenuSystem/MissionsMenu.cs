@@ -1,4 +1,3 @@
-using FENLEREN.Singleton;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

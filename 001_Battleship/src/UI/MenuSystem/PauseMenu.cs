@@ -1,5 +1,4 @@
 using FENLEREN.Analytics;
-using FENLEREN.Singleton;
 using UnityEngine;
 using UnityEngine.UI;
 using Battleship.Data;

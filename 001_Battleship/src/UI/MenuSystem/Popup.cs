@@ -61,7 +61,7 @@ namespace Battleship.UI.MenuSystem
             Open(args, a, true);
             var popup = Instance as Popup<T>;
             // Instance is cast after Open; the cast gives null if the instance is not a Popup<T>.
-            popup.gameObject.AnimatePopup(0.35f);
+            Utils.AnimatePopup(popup.gameObject, 0.35f);
             return popup;
         }
 

@@ -59,7 +59,7 @@ namespace Battleship.UI.MenuSystem
 
 		public static new void Show() 
 		{
-            Open(animationOverride: MenuAnimator.EAnimation.NoOverride, animationDisabled: false);
+            Open(overrideAnimation: MenuAnimator.EAnimation.NoOverride, startDisabled: false);
 
 			AnalyticsSystem.Instance.LogEvent(new AnalyticsEvent("ProfileEnter"));
 			// Subscribes on every Show; Hide removes one subscription, so each Show needs a

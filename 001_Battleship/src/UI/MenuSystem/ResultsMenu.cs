@@ -1,5 +1,4 @@
 using Battleship.Data;
-using Battleship.Decisions;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
@@ -54,7 +53,7 @@ namespace Battleship.UI.MenuSystem
 
 		public static new void Show(ResultsArgs args) 
 		{
-            Open(args: args, animationOverride: MenuAnimator.EAnimation.NoOverride, animationDisabled: false);
+            Open(args: args, overrideAnimation: MenuAnimator.EAnimation.NoOverride, startDisabled: false);
 		}
 
 		public void PlaySoundEffect()

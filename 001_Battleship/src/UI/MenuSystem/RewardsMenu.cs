@@ -9,7 +9,6 @@ using GameSparks.Core;
 using Battleship.Missions;
 using Battleship.Feedback;
 using Battleship.Ranks;
-using Battleship.Utility;
 using Battleship.Audio;
 using Battleship.Data;
 using Battleship.GameSparks;
@@ -601,7 +600,7 @@ namespace Battleship.UI.MenuSystem
 
 			bool isFakeMPMatch = m_Game.OpponentInfo != null && m_Game.OpponentInfo.IsFakeMPMatch;
 			//only allow rematch for AI and friend games
-			bool showButton = m_Game.GameModifiers.Variation == EVariation.PvAI && !isFakeMPMatch;
+			bool showButton = m_Game.GameModifiers.Variation == EVariation.VsAI && !isFakeMPMatch;
 			m_RematchButton.gameObject.SetActive(showButton || m_Game.GameModifiers.Variation == EVariation.InviteFriend);
 			m_MainMenuButton.gameObject.SetActive(true);
 
@@ -719,7 +718,7 @@ namespace Battleship.UI.MenuSystem
 		public void OnRematchClicked()
 		{
 
-			if (m_Game.GameModifiers.Variation == EVariation.PvAI)
+			if (m_Game.GameModifiers.Variation == EVariation.VsAI)
 			{
 				_Cleanup();
 				_GotoHeadToHeadMenu();

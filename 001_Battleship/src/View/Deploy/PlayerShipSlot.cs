@@ -129,7 +129,7 @@ namespace Battleship.View.Deploy {
 					m_GridLimits.y = compartment.id.y;
 				}
 			}
-			Coord m = m_GridLimits / 2.0f;
+			Coord m = new Coord ((int)(m_GridLimits.x / 2.0f), (int)(m_GridLimits.y / 2.0f));
 			for (int i = 0; i < m_Ship.compartments.Length; i++) {
 				compartment = m_Ship.compartments [i];
 				Transform t = GameObject.Instantiate (m_CompartmentPrefab, m_Model);

@@ -261,7 +261,7 @@ namespace Battleship.GameLogic.Player.AI
             M.Log("AI.AIReasoning", "DeliberateAction");
 
             // The map is rebuilt before every decision so both personas read the current grid.
-            m_Map.BuildProbabilityMap();
+            m_Map.BuildProbabilityMap(null);
 
             if (enemyCells.Count == 0)
             {

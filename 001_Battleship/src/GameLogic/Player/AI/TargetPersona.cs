@@ -56,7 +56,7 @@ namespace Battleship.GameLogic.Player.AI {
             float rand = UnityEngine.Random.Range(0f, 1f);
             // The forced miss only applies when the aimed neighbour holds a ship, so a shot that
             // would miss anyway is left as it is.
-            if (m_Reasoning.game.GameModifiers.GameMode == GameModifiers.EGameMode.RULED && targetingTarget != null && targetingTarget.ship != null &&
+            if (m_Reasoning.game.GameModifiers.GameMode == EGameMode.Commanders && targetingTarget != null && targetingTarget.ship != null &&
                 rand < forceMissPercentage) {
                 // forcing user to miss
                 // this occasionally changes an aimed shot with a random adjacent cell.
@@ -74,7 +74,7 @@ namespace Battleship.GameLogic.Player.AI {
 
 
         public GamePlayer.EState ChooseTargetAction() {
-            GamePlayer.EState act = m_AbilityPersona.ChoosePersonaAction();
+            GamePlayer.EState act = m_AbilityPersona.ChoosePersonaAction(false);
             return act;
         }
 

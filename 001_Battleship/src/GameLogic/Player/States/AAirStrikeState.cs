@@ -131,9 +131,9 @@ namespace Battleship.GameLogic.Player.States
 
 			switch (difficulty)
 			{
-				case AIPlayerLogic.EAIDifficulty.EASY:
+				case AIPlayerLogic.EAIDifficulty.Easy:
 					return _ChooseEasyModeCell();
-				case AIPlayerLogic.EAIDifficulty.HARD:
+				case AIPlayerLogic.EAIDifficulty.Hard:
 				default:
 					// Any difficulty other than EASY uses the hard choice.
 					return _ChooseHardModeCell();
@@ -244,8 +244,8 @@ namespace Battleship.GameLogic.Player.States
 
 			// The state only ends when the game is still playing after the strike; otherwise
 			// m_Exit stays false.
-			EGameState state = m_Game.ExecuteAction(airstrike, true, false);
-			if (state == EGameState.PLAYING)
+			EActionErrorCode state = m_Game.ExecuteAction(airstrike, true, false);
+			if (state == EActionErrorCode.NoError)
 			{
 				Exit();
 			}

@@ -114,8 +114,8 @@ namespace Battleship.GameLogic.Player.States
 			// Always unrotated, because the AI only tests unrotated patterns.
 			archers.GetRandomCellsFromLocation(m_Game, m_CurrentLocation, Coord.Rotation.R0);
 
-			EGameState state = m_Game.ExecuteAction(archers, true, false);
-			if (state == EGameState.PLAYING)
+			EActionErrorCode state = m_Game.ExecuteAction(archers, true, false);
+			if (state == EActionErrorCode.NoError)
 			{
 			}
 
@@ -334,7 +334,7 @@ namespace Battleship.GameLogic.Player.States
 
 		private bool _HasValidSonarCloseBy(Data.Cell c)
 		{
-			List<Data.Cell> neighbours = GridLogic.CellNeighbours(c, true);
+			List<Data.Cell> neighbours = new List<Data.Cell>(GridLogic.CellNeighbours(c, true));
 			foreach (Data.Cell neigh in neighbours)
 			{
 				if (_HasActiveSonar(neigh))
@@ -348,7 +348,7 @@ namespace Battleship.GameLogic.Player.States
 
 		private bool _HasKnownShipCloseBy(Data.Cell c)
 		{
-			List<Data.Cell> neighbours = GridLogic.CellNeighbours(c, true);
+			List<Data.Cell> neighbours = new List<Data.Cell>(GridLogic.CellNeighbours(c, true));
 			foreach (Data.Cell neigh in neighbours)
 			{
 				if (neigh.IsAttackable(false, true) && GridLogic.HasKnownButUnsunkShip(neigh))

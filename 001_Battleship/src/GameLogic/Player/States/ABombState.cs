@@ -81,8 +81,8 @@ namespace Battleship.GameLogic.Player.States
 			// here.
 			ActionBomb bomb = new ActionBomb(m_Player.playerId, m_Ability, m_CurrentLocation);
 
-			EGameState state = m_Game.ExecuteAction(bomb, true, false);
-			if (state == EGameState.PLAYING)
+			EActionErrorCode state = m_Game.ExecuteAction(bomb, true, false);
+			if (state == EActionErrorCode.NoError)
 			{
 			}
 
@@ -237,7 +237,7 @@ namespace Battleship.GameLogic.Player.States
 		}
 		private bool _HasValidSonarCloseBy(Data.Cell c)
 		{
-			List<Data.Cell> neighbours = GridLogic.CellNeighbours(c, true);
+			List<Data.Cell> neighbours = new List<Data.Cell>(GridLogic.CellNeighbours(c, true));
 			foreach (Data.Cell neigh in neighbours)
 			{
 				if (_HasActiveSonar(neigh))
@@ -251,7 +251,7 @@ namespace Battleship.GameLogic.Player.States
 
 		private bool _HasKnownShipCloseBy(Data.Cell c)
 		{
-			List<Data.Cell> neighbours = GridLogic.CellNeighbours(c, true);
+			List<Data.Cell> neighbours = new List<Data.Cell>(GridLogic.CellNeighbours(c, true));
 			foreach (Data.Cell neigh in neighbours)
 			{
 				if (neigh.IsAttackable(false, true) && GridLogic.HasKnownButUnsunkShip(neigh))

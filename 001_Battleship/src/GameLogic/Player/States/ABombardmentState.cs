@@ -111,8 +111,8 @@ namespace Battleship.GameLogic.Player.States
 			// Cells are picked unrotated from the chosen location.
 			bombardment.GetRandomCellsFromLocation(m_Game, m_CurrentLocation, Coord.Rotation.R0);
 
-			EGameState state = m_Game.ExecuteAction(bombardment, true, false);
-			if (state == EGameState.PLAYING)
+			EActionErrorCode state = m_Game.ExecuteAction(bombardment, true, false);
+			if (state == EActionErrorCode.NoError)
 			{
 			}
 
@@ -269,7 +269,7 @@ namespace Battleship.GameLogic.Player.States
 		}
 		private bool _HasValidSonarCloseBy(Data.Cell c)
 		{
-			List<Data.Cell> neighbours = GridLogic.CellNeighbours(c, true);
+			List<Data.Cell> neighbours = new List<Data.Cell>(GridLogic.CellNeighbours(c, true));
 			foreach (Data.Cell neigh in neighbours)
 			{
 				if (_HasActiveSonar(neigh))
@@ -283,7 +283,7 @@ namespace Battleship.GameLogic.Player.States
 
 		private bool _HasKnownShipCloseBy(Data.Cell c)
 		{
-			List<Data.Cell> neighbours = GridLogic.CellNeighbours(c, true);
+			List<Data.Cell> neighbours = new List<Data.Cell>(GridLogic.CellNeighbours(c, true));
 			foreach (Data.Cell neigh in neighbours)
 			{
 				if (neigh.IsAttackable(false, true) && GridLogic.HasKnownButUnsunkShip(neigh))

@@ -60,10 +60,10 @@ namespace Battleship.GameLogic.Player.States {
       }
       Data.Ability abilityUsed = m_Player.FindAbility(Data.Action.ActionCorvus.TYPE_ID);
       Data.Action.ActionCorvus action = new Data.Action.ActionCorvus(m_Player.playerId, abilityUsed, coords);
-      Data.Action.Action.Results res = m_Game.ExecuteAction(action);
+      Data.Action.EActionErrorCode res = m_Game.ExecuteAction(action);
       // The state only exits when the action succeeds. On any other result it retries on the next
       // Update.
-      if(res == Data.Action.Action.Results.OK) {
+      if(res == Data.Action.EActionErrorCode.NoError) {
         Exit();
       }
     }

@@ -28,10 +28,10 @@ namespace Battleship.GameLogic.Player.States {
     public override void Accept() {
       Data.Ability abilityUsed = m_Player.FindAbility(Data.Action.ActionJammer.TYPE_ID);
       Data.Action.ActionJammer action = new Data.Action.ActionJammer(m_Player.playerId, abilityUsed);
-      Data.Action.Action.Results res = m_Game.ExecuteAction(action);
+      Data.Action.EActionErrorCode res = m_Game.ExecuteAction(action);
       // If the action fails, nothing retries it. Update keeps returning false until Cancel or Exit
       // is called.
-      if(res == Data.Action.Action.Results.OK) {
+      if(res == Data.Action.EActionErrorCode.NoError) {
         Exit();
       }
     }

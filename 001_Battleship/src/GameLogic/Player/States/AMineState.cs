@@ -98,8 +98,8 @@ namespace Battleship.GameLogic.Player.States {
         M.Log("AI.AMineState", "Executing mine");
         Data.Ability abilityUsed = m_Player.FindAbility(Data.Action.ActionMine.TYPE_ID);
         Data.Action.ActionMine action = new Data.Action.ActionMine(m_Player.playerId, abilityUsed, m_SelectedCell.id);
-        Data.Action.Action.Results res = m_Game.ExecuteAction(action);
-        if (res == Data.Action.Action.Results.OK)
+        Data.Action.EActionErrorCode res = m_Game.ExecuteAction(action);
+        if (res == Data.Action.EActionErrorCode.NoError)
         {
           M.Log("AI.AMineState", "exiting mine state");
           Exit();

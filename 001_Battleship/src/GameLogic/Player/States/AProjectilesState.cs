@@ -36,8 +36,8 @@ namespace Battleship.GameLogic.Player.States {
       Data.Action.ActionProjectiles action = new Data.Action.ActionProjectiles(m_Player.playerId, abilityUsed);
       // Targets must be generated before execution, since the action is built without coordinates.
       action.GenerateProjectiles(m_Game);
-      Data.Action.Action.Results res = m_Game.ExecuteAction(action);
-      if(res == Data.Action.Action.Results.OK) {
+      Data.Action.EActionErrorCode res = m_Game.ExecuteAction(action);
+      if(res == Data.Action.EActionErrorCode.NoError) {
         Exit();
       }
     }

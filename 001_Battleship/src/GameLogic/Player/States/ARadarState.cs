@@ -19,10 +19,10 @@ namespace Battleship.GameLogic.Player.States {
       m_Exit = false;
 
       GamePlayer oppPlayer = m_Game.GetOpponentForPlayer(m_Player.playerId);
-      AIPlayerLogic ai = (AIPlayerLogic)oppPlayer.Logic;
-      // On non-easy difficulty, the state exits at once if the opponent's AI reasoning already
+      AIPlayerLogic ai = (AIPlayerLogic)m_Player.Logic;
+      // On non-easy difficulty, the state exits at once if the AI's own reasoning already
       // tracks enemy cells.
-      if (ai.aiDiff != AIPlayerLogic.Difficulty.EASY) {
+      if (ai.aiDiff != AIPlayerLogic.EAIDifficulty.Easy) {
         if (ai.reasoning.enemyCells.Count > 0) {
           Exit();
         }
@@ -70,8 +70,8 @@ namespace Battleship.GameLogic.Player.States {
     public override void Accept() {
       Data.Ability abilityUsed = m_Player.FindAbility(Data.Action.ActionRadar.TYPE_ID);
       Data.Action.ActionRadar action = new Data.Action.ActionRadar(m_Player.playerId, abilityUsed, m_SelectedCell.id);
-      Data.Action.Action.Results res = m_Game.ExecuteAction(action);
-      if(res == Data.Action.Action.Results.OK) {
+      Data.Action.EActionErrorCode res = m_Game.ExecuteAction(action);
+      if(res == Data.Action.EActionErrorCode.NoError) {
         Exit();
       }
     }

@@ -59,9 +59,9 @@ namespace Battleship.GameLogic.Player.States {
 
       Data.Action.ActionSalvo action = new Data.Action.ActionSalvo(m_Player.playerId, m_Ability, coords);
 
-      Data.Action.Action.Results res = m_Game.ExecuteAction(action);
+      Data.Action.EActionErrorCode res = m_Game.ExecuteAction(action);
       // The state exits only on success. Otherwise the next Update redraws every target.
-      if(res == Data.Action.Action.Results.OK) {
+      if(res == Data.Action.EActionErrorCode.NoError) {
         Exit();
       }
     }

@@ -43,7 +43,7 @@ namespace Battleship.GameLogic.Player.States {
     // --------------------------------------------------
     bool _IsValidCell(Cell cell) {
       return cell.ship != null &&
-        cell.GetShipCompartment().state == ShipCompartment.State.NORMAL &&
+        cell.GetShipCompartment().state == ShipCompartment.State.INTACT &&
         cell.state != Cell.State.SHIELD &&
         cell.state != Cell.State.BROKEN_SHIELD;
     }
@@ -125,8 +125,8 @@ namespace Battleship.GameLogic.Player.States {
 
       Data.Action.ActionShield action = new Data.Action.ActionShield(m_Player.playerId, m_Ability, coords);
 
-      Data.Action.Action.Results res = m_Game.ExecuteAction(action);
-      if(res == Data.Action.Action.Results.OK) {
+      Data.Action.EActionErrorCode res = m_Game.ExecuteAction(action);
+      if(res == Data.Action.EActionErrorCode.NoError) {
         Exit();
       }
     }

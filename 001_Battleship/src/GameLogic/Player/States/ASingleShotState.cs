@@ -47,8 +47,8 @@ namespace Battleship.GameLogic.Player.States {
       Coord targetCoord = targetCell.id;
       M.Log("AI.SingleShotState", "got target to fire at: " + targetCoord);
       ActionSingleShot action = new ActionSingleShot(m_Player.playerId, targetCoord);
-      Action.Results r = m_Game.ExecuteAction(action);
-      if(r == Action.Results.OK) {
+      EActionErrorCode r = m_Game.ExecuteAction(action);
+      if(r == EActionErrorCode.NoError) {
         M.Log("AI.SingleShotState", "AI firing at " + action.ToString());
         m_HasFired = true;
       }

@@ -152,8 +152,8 @@ namespace Battleship.GameLogic.Player.States {
           Coord tgtCoord = cell.id;
           Ability ability = m_Player.FindAbility(ActionSonar.TYPE_ID);
           ActionSonar action = new ActionSonar(m_Player.playerId, ability, tgtCoord);
-          Action.Results r = m_Game.ExecuteAction(action);
-          if (r == Action.Results.OK)
+          EActionErrorCode r = m_Game.ExecuteAction(action);
+          if (r == EActionErrorCode.NoError)
           {
             return true;
           }

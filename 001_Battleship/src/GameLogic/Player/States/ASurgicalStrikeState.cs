@@ -83,10 +83,10 @@ namespace Battleship.GameLogic.Player.States
 
 			Ability ability = m_Player.FindAbility(ActionSurgicalStrike.TYPE_ID);
 			ActionSurgicalStrike action = new ActionSurgicalStrike(m_Player.playerId, ability, m_SelectedCell.id);
-			ExecuteActionResult result = m_Game.ExecuteAction(action);
+			EActionErrorCode result = m_Game.ExecuteAction(action);
 			// On any other result the state stays open, and Update picks a cell and tries again on
 			// the next frame.
-			if (result == ExecuteActionResult.OK)
+			if (result == EActionErrorCode.NoError)
 			{
 				Exit();
 			}

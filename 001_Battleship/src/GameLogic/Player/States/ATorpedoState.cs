@@ -158,9 +158,9 @@ namespace Battleship.GameLogic.Player.States
 			FENLEREN.Debugging.M.Log("AI.TorpedoState", "selected dir: " + m_SelectedDirection);
 		
 			ActionTorpedo action = new ActionTorpedo(m_Player.playerId, ability, m_SelectedCell.id, m_SelectedDirection);
-			ExecuteActionResult result = m_Game.ExecuteAction(action);
+			EActionErrorCode result = m_Game.ExecuteAction(action);
 
-			if (result == ExecuteActionResult.OK)
+			if (result == EActionErrorCode.NoError)
 			{
 				Exit();
 			}

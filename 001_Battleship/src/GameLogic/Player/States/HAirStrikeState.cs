@@ -200,11 +200,11 @@ namespace Battleship.GameLogic.Player.States
         {
             Ability ability = m_Player.FindAbility( ActionAirStrike.TYPE_ID );
             ActionAirStrike action = new ActionAirStrike(m_Player.playerId, ability, m_CurrentCoord, m_Horizontal);
-            ExecuteActionResult result = m_Game.ExecuteAction(action);
+            EActionErrorCode result = m_Game.ExecuteAction(action);
 
             // Analytics and Exit happen only on OK. Otherwise the preview stays up for another
             // try.
-            if (result == ExecuteActionResult.OK)
+            if (result == EActionErrorCode.NoError)
             {
                 Singleton<AnalyticsSystem>.Instance.LogEvent(
                     new AnalyticsEvent( "AbilityUsed" )

@@ -100,7 +100,7 @@ namespace Battleship.GameLogic.Player.States
         public override void Accept()
         {
             ActionBomb action = new ActionBomb(m_Player.playerId, m_Ability, m_CurrentLocation);
-            if(m_Game.ExecuteAction(action, true, false) == AttackResult.SUCCESS) {
+            if(m_Game.ExecuteAction(action, true, false) == EActionErrorCode.NoError) {
                 AnalyticsSystem.Instance.LogEvent(new AnalyticsEvent("AbilityUsed").AddParameter("Type", "Bomb").AddParameter("Commander", m_Player.commanderId));
                 Exit();
             }

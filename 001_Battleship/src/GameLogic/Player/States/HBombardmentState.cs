@@ -159,9 +159,9 @@ namespace Battleship.GameLogic.Player.States
             ActionBombardment action = new ActionBombardment(m_Player.playerId, m_Ability);
             action.GetRandomCellsFromLocation(m_Game, m_CurrentLocation, m_Rotation);
 
-            ExecuteActionResult result = m_Game.ExecuteAction(action);
+            EActionErrorCode result = m_Game.ExecuteAction(action);
 
-            if (result == ExecuteActionResult.OK)
+            if (result == EActionErrorCode.NoError)
             {
                 Singleton<AnalyticsSystem>.Instance.LogEvent
                 (

@@ -37,7 +37,7 @@ namespace Battleship.GameLogic.Player.States
             m_Exit = false;
 
             Grid grid = m_Game.GetOpponentForPlayer(m_Player.playerId).grid;
-            m_GridView = m_Game.GetOpponentForPlayer(m_Player.playerId).View.GridView;
+            m_GridView = m_Game.GetOpponentForPlayer(m_Player.playerId).UIGridView;
 
             // The number of picks is the ability's accuracy, capped by the opponent's hit
             // compartments; with accuracy 3 and 2 hits, two picks are needed.
@@ -115,7 +115,7 @@ namespace Battleship.GameLogic.Player.States
             
             Ability ability = m_Player.FindAbility(ActionCorvus.TYPE_ID);
             ActionCorvus action = new ActionCorvus(m_Player.playerId, ability, pickedCells);
-            if(m_Game.ExecuteAction(action, true, false) == AttackResult.SUCCESS) {
+            if(m_Game.ExecuteAction(action, true, false) == EActionErrorCode.NoError) {
                 AnalyticsSystem.Instance.LogEvent(new AnalyticsEvent("AbilityUsed").AddParameter("Type", "Corvus").AddParameter("Commander", m_Player.commanderId));
                 Exit();
             }

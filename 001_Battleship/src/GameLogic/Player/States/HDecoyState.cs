@@ -34,7 +34,7 @@ namespace Battleship.GameLogic.Player.States
 
             m_Ability = m_Player.FindAbility(ActionDecoy.TYPE_ID);
             m_Exit = false;
-            m_GridView = m_Player.View.GridView;
+            m_GridView = m_Player.UIGridView;
 
             // The decoy count is the ability's accuracy, capped by the number of unattacked cells
             // on the player's grid.
@@ -105,7 +105,7 @@ namespace Battleship.GameLogic.Player.States
             }
             
             ActionDecoy action = new ActionDecoy(m_Player.playerId, m_Ability, pickedCells);
-            if(m_Game.ExecuteAction(action, true, false) == AttackResult.SUCCESS) {
+            if(m_Game.ExecuteAction(action, true, false) == EActionErrorCode.NoError) {
                 AnalyticsSystem.Instance.LogEvent(new AnalyticsEvent("AbilityUsed").AddParameter("Type", "Decoy").AddParameter("Commander", m_Player.commanderId));
                 Exit();
             }

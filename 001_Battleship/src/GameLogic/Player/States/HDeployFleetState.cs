@@ -24,8 +24,8 @@ namespace Battleship.GameLogic.Player.States
 
         private Vector3 m_MousePosition = default(Vector2);
 
-        private List<PlayerShipView> m_Ships = new List<PlayerShipView>();
-        private PlayerShipView m_SelectedShip;
+        private List<UIPlayerShipView> m_Ships = new List<UIPlayerShipView>();
+        private UIPlayerShipView m_SelectedShip;
 
         private PlayerDeployView m_Slots;
 
@@ -35,9 +35,9 @@ namespace Battleship.GameLogic.Player.States
         {
             base.Enter();
 
-            // This cast assumes the player's grid view is a TestGridView, which supplies the
+            // This cast assumes the player's grid view is a UIGridView, which supplies the
             // transform and the slot prefab.
-            TestGridView playerGridview = (TestGridView)m_Player.View.GridView;
+            UIGridView playerGridview = (UIGridView)m_Player.UIGridView;
 
             FleetDesc fleetDesc = DataStore.LoadFleetDesc(m_Player.fleetDescId);
             ShipDesc[] shipDescs = fleetDesc.allShips;
@@ -48,7 +48,7 @@ namespace Battleship.GameLogic.Player.States
             m_Slots.Init(m_Player, m_Game.GameModifiers.DynamicAbilityCosts);
 
             for(int i = 0; i < shipDescs.Length; ++i) {
-                PlayerShipView ship = PlayerShipView.Create(playerGridview.transform);
+                UIPlayerShipView ship = UIPlayerShipView.Create(playerGridview.m_ShipLayer);
                 // Ship view i is bound to slot i's descriptor, so m_Ships and m_Slots share
                 // indices throughout.
                 ship.Init(playerGridview, m_Slots[i].shipDesc, i);
@@ -108,7 +108,7 @@ namespace Battleship.GameLogic.Player.States
             if(plane.Raycast(ray, out enter)) {
                 Vector3 point = ray.GetPoint(enter);   
                 Debug.DrawLine(mainCam.transform.position, point);
-                TestGridView playerGridView = (TestGridView)m_Player.View.GridView;
+                UIGridView playerGridView = (UIGridView)m_Player.UIGridView;
                 point = playerGridView.transform.InverseTransformPoint(point);
                 return point;
             }
@@ -277,7 +277,7 @@ namespace Battleship.GameLogic.Player.States
 
             for(int i = 0; i < ships.Length; ++i) {
                 int index = ships[i].fleetIndex;
-                PlayerShipView ship = m_Ships[index];
+                UIPlayerShipView ship = m_Ships[index];
                 ship.SetLocation(ships[i].location);
                 ship.SetRotation(ships[i].rotation);
                 ship.EnableRender(true);
@@ -298,7 +298,7 @@ namespace Battleship.GameLogic.Player.States
 
             for(int i = 0; i < ships.Length; ++i) {
                 int index = ships[i].fleetIndex;
-                PlayerShipView ship = m_Ships[index];
+                UIPlayerShipView ship = m_Ships[index];
                 ship.SetLocation(deployed[i].location);
                 ship.SetRotation(deployed[i].rotation);
                 ship.EnableRender(true);

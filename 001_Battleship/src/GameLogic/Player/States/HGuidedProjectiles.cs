@@ -170,8 +170,8 @@ namespace Battleship.GameLogic.Player.States
 			ActionGuidedProjectiles action = 
 				new ActionGuidedProjectiles(m_Player.playerId, m_Ability, _GetAttackCoordsFromPattern());
 
-			GameLogicResult result = m_Game.ExecuteAction(action);
-			if (result == GameLogicResult.OK)
+			EActionErrorCode result = m_Game.ExecuteAction(action);
+			if (result == EActionErrorCode.NoError)
 			{
 				AnalyticsSystem.Instance.LogEvent(new AnalyticsEvent("AbilityUsed")
 					.AddParameter("Type", "GuidedProjectiles")

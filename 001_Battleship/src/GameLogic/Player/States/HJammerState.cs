@@ -42,8 +42,8 @@ namespace Battleship.GameLogic.Player.States
 			Ability ability = m_Player.FindAbility (Battleship.Data.Action.ActionJammer.TYPE_ID);
 			ActionJammer action = new ActionJammer (m_Player.playerId, ability);
 
-			GameLogicResult result = m_Game.ExecuteAction (action);
-			if (result == GameLogicResult.OK) {
+			EActionErrorCode result = m_Game.ExecuteAction (action);
+			if (result == EActionErrorCode.NoError) {
 				AnalyticsSystem.Instance.LogEvent (new AnalyticsEvent ("AbilityUsed")
 					.AddParameter ("Type", "Jammer")
 					.AddParameter ("Commander", m_Player.commanderId));

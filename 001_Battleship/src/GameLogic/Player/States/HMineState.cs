@@ -62,7 +62,7 @@ namespace Battleship.GameLogic.Player.States
 		private bool _IsValidCell(Cell cell)
 		{
 			// Only untouched cells without a ship may take a mine.
-			return cell.state == Cell.State.EMPTY && cell.ship == null;
+			return cell.state == Cell.State.UNATTACKED && cell.ship == null;
 		}
 
 		public override bool Update()
@@ -114,8 +114,8 @@ namespace Battleship.GameLogic.Player.States
 			Ability ability = m_Player.FindAbility(ActionMine.TYPE_ID);
 			ActionMine action = new ActionMine(m_Player.playerId, ability, m_SelectedCell.id);
 
-			GameLogicResult result = m_Game.ExecuteAction(action);
-			if (result == GameLogicResult.OK)
+			EActionErrorCode result = m_Game.ExecuteAction(action);
+			if (result == EActionErrorCode.NoError)
 			{
 				AnalyticsSystem.Instance.LogEvent(new AnalyticsEvent("AbilityUsed")
 					.AddParameter("Type", "Mine")

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Battleship.View;
+using Battleship.View.Grid;
 using UnityEngine;
 
 using FENLEREN.Analytics;
@@ -19,8 +20,8 @@ namespace Battleship.GameLogic.Player.States
 		float m_DragTime = 0;
 		Coord m_DragCoord;
 
-		PlayerShipView m_MovedShip;
-		PlayerShipView m_SelectedShip;
+		UIPlayerShipView m_MovedShip;
+		UIPlayerShipView m_SelectedShip;
 		Coord m_Offset = new Coord(0, 0);
 		Coord.Rotation m_ShipOriginalRotation;
 		string m_Instruction = "Start Moving A Ship";
@@ -28,7 +29,7 @@ namespace Battleship.GameLogic.Player.States
 		bool m_Exit;
 
 		bool m_Valid = true;
-		List<PlayerShipView> m_Ships = new List<PlayerShipView>();
+		List<UIPlayerShipView> m_Ships = new List<UIPlayerShipView>();
 
 		public HMoveShipState(Game game, GamePlayer player) : base (game, player)
 		{
@@ -39,17 +40,17 @@ namespace Battleship.GameLogic.Player.States
 			string tempInstruction = string.Empty;
 			switch (errorCode)
 			{
-				case (int)GridLogic.ErrorType.CollisionError:
+				case (int)GridLogic.ErrorCode.ATTACH_NON_EMPTY_CELL:
 					{
 						tempInstruction = "Ship is colliding with another ship";
 						break;
 					}
-				case (int)GridLogic.ErrorType.CellAlreadyAttacked:
+				case (int)GridLogic.ErrorCode.ATTACH_NON_UNATTACKED_CELL:
 					{
 						tempInstruction = "Ship is positioned on top of and Attacked cell";
 						break;
 					}
-				case (int)GridLogic.ErrorType.OutOfBoundsError:
+				case (int)GridLogic.ErrorCode.ATTACH_OUT_OF_BOUNDS:
 					{
 						tempInstruction = "Ship is not positioned within the Grid";
 						break;
@@ -63,12 +64,12 @@ namespace Battleship.GameLogic.Player.States
 
 			// A success code has no case in the switch, so it falls to the default message and is
 			// then replaced here according to whether a ship has been moved.
-			if (errorCode == (int)GridLogic.ErrorType.CanPlaceShip
+			if (errorCode == (int)GridLogic.ErrorCode.NONE
 				&& m_MovedShip != null)
 			{
 				return "Click accept to Move the ship";
 			}
-			else if (errorCode == (int)GridLogic.ErrorType.CanPlaceShip
+			else if (errorCode == (int)GridLogic.ErrorCode.NONE
 				&& m_MovedShip == null)
 			{
 				return "Start Moving a ship";
@@ -85,23 +86,23 @@ namespace Battleship.GameLogic.Player.States
 
 			m_Valid = true;
 			m_MovedShip = null;
-			TestGridView tView = (TestGridView)m_Player.View.GridView;
-			PlayerShipView[] shipViews = tView.playerShipView;
+			UIGridView tView = (UIGridView)m_Player.UIGridView;
+			UIPlayerShipView[] shipViews = tView.playerShipView;
 			m_Ships.Clear();
 			for (int i = 0; i < shipViews.Length; i++)
 			{
 				// Each copy is a fresh object under the grid view with an identity transform, and
 				// the original view is hidden until Exit restores it. Exit pairs the copies with
 				// the originals by index, so the list order must match playerShipView.
-				GameObject shipCopyObj = new GameObject("Ship");
-				shipCopyObj.transform.parent = tView.transform;
+				GameObject shipCopyObj = new GameObject("Ship", typeof(RectTransform));
+				shipCopyObj.transform.parent = tView.m_ShipLayer;
 				shipCopyObj.transform.rotation = new Quaternion();
 				shipCopyObj.transform.localPosition = new Vector3();
 				shipCopyObj.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
-				PlayerShipView shipCopyView = shipCopyObj.AddComponent<PlayerShipView>();
+				UIPlayerShipView shipCopyView = shipCopyObj.AddComponent<UIPlayerShipView>();
 				shipCopyView.Init(shipViews[i]);
 				shipCopyView.Detach();
-				shipCopyView.EnableInput(GridLogic.CanDetachShip(m_Player.grid, shipViews[i].ship) == (int)GridLogic.ErrorType.CanPlaceShip);
+				shipCopyView.EnableInput(GridLogic.CanDetachShip(m_Player.grid, shipViews[i].ship) == (int)GridLogic.ErrorCode.NONE);
 				shipViews[i].EnableRender(false);
 				m_Ships.Add(shipCopyView);
 			}
@@ -126,12 +127,12 @@ namespace Battleship.GameLogic.Player.States
 			m_Valid = true;
 			for (int i = 0; i < playerShips.Length; ++i)
 			{
-				if (GridLogic.CanDetachShip(m_Player.grid, m_Player.fleet[playerShips[i].fleetIndex]) == (int)GridLogic.ErrorType.CanPlaceShip)
+				if (GridLogic.CanDetachShip(m_Player.grid, m_Player.fleet[playerShips[i].fleetIndex]) == (int)GridLogic.ErrorCode.NONE)
 				{
 					int test = (int)GridLogic.ShipPositionValid(m_Player.grid, playerShips[i], playerShips);
-					m_Ships[i].SetValid(test == (int)GridLogic.ErrorType.CanPlaceShip);
+					m_Ships[i].SetValid(test == (int)GridLogic.ErrorCode.NONE);
 
-					if (test != (int)GridLogic.ErrorType.CanPlaceShip)
+					if (test != (int)GridLogic.ErrorCode.NONE)
 					{
 						m_Valid = false;
 						m_Instruction = _GetInstruction(test);
@@ -141,7 +142,7 @@ namespace Battleship.GameLogic.Player.States
 
 			if (m_Valid)
 			{
-				m_Instruction = _GetInstruction((int)GridLogic.ErrorType.CanPlaceShip);
+				m_Instruction = _GetInstruction((int)GridLogic.ErrorCode.NONE);
 			}
 		}
 
@@ -182,8 +183,8 @@ namespace Battleship.GameLogic.Player.States
 			{
 				for (int i = 0; i < m_Ships.Count; i++)
 				{
-					m_Ships[i].SetLocked(GridLogic.CanDetachShip(m_Player.grid, m_Ships[i].ship) != (int)GridLogic.ErrorType.CanPlaceShip);
-					m_Ships[i].EnableInput(GridLogic.CanDetachShip(m_Player.grid, m_Ships[i].ship) == (int)GridLogic.ErrorType.CanPlaceShip);
+					m_Ships[i].SetLocked(GridLogic.CanDetachShip(m_Player.grid, m_Ships[i].ship) != (int)GridLogic.ErrorCode.NONE);
+					m_Ships[i].EnableInput(GridLogic.CanDetachShip(m_Player.grid, m_Ships[i].ship) == (int)GridLogic.ErrorCode.NONE);
 				}
 			}
 		}
@@ -194,8 +195,8 @@ namespace Battleship.GameLogic.Player.States
 
 			if (Input.GetMouseButtonDown(0))
 			{
-				PlayerShipCompartmentView shipCompartment =
-					Utils.GetShipCompartmentByScreenPosition(GameController.Instance.MainCamera, Input.mousePosition);
+				UIPlayerShipCompartmentView shipCompartment =
+					((UIGridView)m_Player.UIGridView).GetShipCompartmentByPosition(Input.mousePosition);
 
 				if (shipCompartment != null && shipCompartment.shipView != null)
 				{
@@ -234,7 +235,7 @@ namespace Battleship.GameLogic.Player.States
 						m_Dragging = true;
 					}
 
-					Cell cell = Utils.GetCellByScreenPosition(GameController.Instance.MainCamera, Input.mousePosition);
+					Cell cell = _GetCellUnderPointer();
 					if (cell != null && cell.id != m_DragCoord)
 					{
 						m_Dragging = true;
@@ -243,7 +244,7 @@ namespace Battleship.GameLogic.Player.States
 
 				if (m_Dragging)
 				{
-					Cell cell = Utils.GetCellByScreenPosition(GameController.Instance.MainCamera, Input.mousePosition);
+					Cell cell = _GetCellUnderPointer();
 					if (cell != null)
 					{
 						Coord hit = cell.id;
@@ -306,8 +307,8 @@ namespace Battleship.GameLogic.Player.States
 				// source, and the copy's pose as the target.
 				ActionMoveShip action = new ActionMoveShip(m_Player.playerId, ability, ship.location, ship.rotation, m_MovedShip.location, m_MovedShip.rotation, ship.fleetIndex);
 
-				GameLogicResult result = m_Game.ExecuteAction(action);
-				if (result == GameLogicResult.OK)
+				EActionErrorCode result = m_Game.ExecuteAction(action);
+				if (result == EActionErrorCode.NoError)
 				{
 					AnalyticsSystem.Instance.LogEvent(new AnalyticsEvent("AbilityUsed")
 						.AddParameter("Type", "MoveShip")
@@ -325,8 +326,8 @@ namespace Battleship.GameLogic.Player.States
 		public override void Exit()
 		{
 			_Reset();
-			TestGridView tView = (TestGridView)m_Player.View.GridView;
-			PlayerShipView[] shipViews = tView.playerShipView;
+			UIGridView tView = (UIGridView)m_Player.UIGridView;
+			UIPlayerShipView[] shipViews = tView.playerShipView;
 			for (int i = 0; i < m_Ships.Count; i++)
 			{
 				GameObject.Destroy(m_Ships[i].gameObject);
@@ -334,6 +335,12 @@ namespace Battleship.GameLogic.Player.States
 			}
 			m_Ships.Clear();
 			m_Exit = true;
+		}
+
+		private Cell _GetCellUnderPointer()
+		{
+			ICellView cellView = m_Player.UIGridView.GetCellByPosition(Input.mousePosition);
+			return cellView != null ? cellView.data : null;
 		}
 
 		private void _Reset()

@@ -114,8 +114,8 @@ namespace Battleship.GameLogic.Player.States
 			}
 
 			ActionNearMissDetector action = new ActionNearMissDetector(m_Player.playerId, m_Ability, selectedCells);
-			GameLogicResult result = m_Game.ExecuteAction(action);
-			if (result == GameLogicResult.OK)
+			EActionErrorCode result = m_Game.ExecuteAction(action);
+			if (result == EActionErrorCode.NoError)
 			{
 				AnalyticsSystem.Instance.LogEvent(new AnalyticsEvent("AbilityUsed")
 					.AddParameter("Type", "NearMissDetector")

@@ -58,8 +58,8 @@ namespace Battleship.GameLogic.Player.States
 			// at accept time, not chosen by the player.
 			action.GenerateProjectiles(m_Game);
 
-			GameLogicResult result = m_Game.ExecuteAction(action);
-			if (result == GameLogicResult.OK)
+			EActionErrorCode result = m_Game.ExecuteAction(action);
+			if (result == EActionErrorCode.NoError)
 			{
 				AnalyticsSystem.Instance.LogEvent(new AnalyticsEvent("AbilityUsed")
 					.AddParameter("Type", "Projectiles")

@@ -55,8 +55,8 @@ namespace Battleship.GameLogic.Player.States
 			ShipCompartment sc = m_Game.GetOpponentForPlayer(m_Player.playerId).GetRandomIntactCompartment();
 			ActionRadar action = new ActionRadar(m_Player.playerId, ability, sc.GetGridCoord());
 
-			GameLogicResult result = m_Game.ExecuteAction(action);
-			if (result == GameLogicResult.OK)
+			EActionErrorCode result = m_Game.ExecuteAction(action);
+			if (result == EActionErrorCode.NoError)
 			{
 				AnalyticsSystem.Instance.LogEvent(new AnalyticsEvent("AbilityUsed")
 					.AddParameter("Type", "Radar")

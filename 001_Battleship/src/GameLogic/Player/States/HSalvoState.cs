@@ -116,7 +116,7 @@ namespace Battleship.GameLogic.Player.States
 			ActionSalvo action = new ActionSalvo(m_Player.playerId, m_Ability, selectedCellCoordinates);
 			// On a failed action the state stays open with the selection intact so the player can
 			// retry or cancel.
-			if (m_Game.ExecuteAction(action) == EActionResult.SUCCESSFUL)
+			if (m_Game.ExecuteAction(action) == EActionErrorCode.NoError)
 			{
 				AnalyticsEvent abilityUsedEvent = new AnalyticsEvent("AbilityUsed")
 					.AddParameter("Type", "Salvo")

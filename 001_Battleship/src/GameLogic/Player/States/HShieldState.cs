@@ -38,8 +38,8 @@ namespace Battleship.GameLogic.Player.States
 			m_NumShields = m_Ability.accuracy;
 			// With 6 accuracy and 3 intact compartments only 3 slots are made; with 0 intact the
 			// array is empty and Accept is offered at once.
-			if (m_NumShields > m_Player.GetNumIntactCompartments()) // accept how many shields we can actually construct
-				m_NumShields = m_Player.GetNumIntactCompartments();
+			if (m_NumShields > m_Player.GetNumIntactCompartments(false)) // accept how many shields we can actually construct
+				m_NumShields = m_Player.GetNumIntactCompartments(false);
 
 			m_SelectedCells = new Cell[m_NumShields];
 
@@ -123,7 +123,7 @@ namespace Battleship.GameLogic.Player.States
 				selectedCellCoordinates[i] = m_SelectedCells[i].id;
 			}
 			ActionShield action = new ActionShield(m_Player.playerId, m_Ability, selectedCellCoordinates);
-			if (m_Game.ExecuteAction(action) == EActionResult.SUCCESSFUL)
+			if (m_Game.ExecuteAction(action) == EActionErrorCode.NoError)
 			{
 				AnalyticsEvent abilityUsedEvent = new AnalyticsEvent("AbilityUsed")
 					.AddParameter("Type", "Shield")

@@ -71,8 +71,8 @@ namespace Battleship.GameLogic.Player.States
 				{
 					Coord selectedCell = closestCell.data.id;
 					ActionSingleShot action = new ActionSingleShot(m_Player.playerId, selectedCell);
-					EActionResult result = m_Game.ExecuteAction(action);
-					if (result == EActionResult.SUCCESSFUL)
+					EActionErrorCode result = m_Game.ExecuteAction(action);
+					if (result == EActionErrorCode.NoError)
 					{
 						// Rechecked after a hit or miss so the icon and prompts reflect whether
 						// another shot is allowed.

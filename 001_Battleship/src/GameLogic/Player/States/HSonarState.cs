@@ -116,7 +116,7 @@ namespace Battleship.GameLogic.Player.States
 		{
 			Ability ability = m_Player.FindAbility(ActionSonar.TYPE_ID);
 			ActionSonar action = new ActionSonar(m_Player.playerId, ability, m_SelectedCell.id);
-			if (m_Game.ExecuteAction(action) == EActionResult.SUCCESSFUL)
+			if (m_Game.ExecuteAction(action) == EActionErrorCode.NoError)
 			{
 				AnalyticsEvent abilityUsedEvent = new AnalyticsEvent("AbilityUsed")
 					.AddParameter("Type", "Sonar")

@@ -108,7 +108,7 @@ namespace Battleship.GameLogic.Player.States
 		{
 			Ability ability = m_Player.FindAbility(ActionSurgicalStrike.TYPE_ID);
 			ActionSurgicalStrike action = new ActionSurgicalStrike(m_Player.playerId, ability, m_SelectedCell.id);
-			if (m_Game.ExecuteAction(action) == EActionResult.SUCCESSFUL)
+			if (m_Game.ExecuteAction(action) == EActionErrorCode.NoError)
 			{
 				AnalyticsEvent abilityUsedEvent = new AnalyticsEvent("AbilityUsed")
 					.AddParameter("Type", "SurgicalStrike")

@@ -232,7 +232,7 @@ namespace Battleship.GameLogic.Player.States
 			// selecting a cell always sets direction 0.
 			Coord selectedDirection = m_SelectedCellDirections[ m_SelectedDirection ];
 			ActionTorpedo action = new ActionTorpedo(m_Player.playerId, ability, m_SelectedCell.id, selectedDirection);
-			if (m_Game.ExecuteAction(action) == EActionResult.SUCCESSFUL)
+			if (m_Game.ExecuteAction(action) == EActionErrorCode.NoError)
 			{
 				AnalyticsEvent abilityUsedEvent = new AnalyticsEvent("AbilityUsed")
 					.AddParameter("Type", "Torpedo")

@@ -1,0 +1,8 @@
+namespace Battleship.Data
+{
+    public interface IView
+    {
+        bool IsReady();
+        void Refresh(bool instant);
+    }
+}

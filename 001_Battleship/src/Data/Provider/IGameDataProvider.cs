@@ -1,0 +1,7 @@
+namespace Battleship.Data.Provider
+{
+    public interface IGameDataProvider
+    {
+        Game Get();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Battleship.Missions
+{
+    public interface IMissionRule
+    {
+        bool Check(MissionStats stats, MissionPropertiesWrapper args);
+    }
+}

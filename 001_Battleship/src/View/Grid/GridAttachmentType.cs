@@ -1,0 +1,29 @@
+namespace Battleship.View.Grid
+{
+    public enum GridAttachmentType
+    {
+        CUSTOM_TYPE,
+        HIGHLIGHT_TYPE,
+        ATTACHED_CELL_HIT,
+        ATTACHED_CELL_MISS,
+        ATTACHED_MINE,
+        ATTACHED_SONAR,
+        ATTACHED_SHIELD,
+        ATTACHED_DECOY,
+        PREVIEW_SINGLE_SHOT,
+        PREVIEW_MINE,
+        PREVIEW_SONAR,
+        PREVIEW_BOMB,
+        PREVIEW_AIRSTRIKE,
+        PREVIEW_TORPEDO,
+        PREVIEW_PROJECTILES,
+        PREVIEW_SALVO,
+        PREVIEW_SURGICAL_STRIKE,
+        PREVIEW_RADAR,
+        PREVIEW_SHIELD,
+        PREVIEW_CORVUS,
+        PREVIEW_GUIDED_PROJECTILES,
+        PREVIEW_NEAR_MISS_DETECTOR,
+        PREVIEW_DECOY
+    }
+}

@@ -1,0 +1,171 @@
+// The player's input as typed lines (README lists them). The host and the tests read commands through this.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Battleship.UI.MenuSystem;
+using Battleship.View;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public class Commands
+    {
+        TextWriter m_Out;
+
+        public Commands(TextWriter output)
+        {
+            m_Out = output;
+        }
+
+        /// Runs one typed line; false once the player quits.
+        public bool Run(string line)
+        {
+            string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0 || words[0].StartsWith("#"))
+                return true;
+            try
+            {
+                switch (words[0])
+                {
+                    case "quit": return false;
+                    case "wait": EngineHost.RunSeconds(_Float(words[1])); break;
+                    case "press": Press(words[1], words.Skip(2).ToArray()); break;
+                    case "tap": Tap(words[1]); break;
+                    case "type": Type(string.Join(" ", words.Skip(1))); break;
+                    case "cell": Cell(words[1], int.Parse(words[2]), int.Parse(words[3])); break;
+                    case "drag": Drag(words[1], int.Parse(words[2]), int.Parse(words[3]), int.Parse(words[4]), int.Parse(words[5])); break;
+                    case "key": Key((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); break;
+                    case "net": EngineHost.InternetReachable = words[1] == "on"; break;
+                    case "screen": m_Out.Write(Screen()); break;
+                    default: m_Out.WriteLine("? unknown command: " + words[0]); break;
+                }
+            }
+            catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException)
+            {
+                m_Out.WriteLine("? " + line + ": " + e.Message);
+            }
+            return true;
+        }
+
+        /// The tap on a button that the scene wired to a public handler of the active menu or popup.
+        public void Press(string handler, params string[] args)
+        {
+            foreach (var behaviour in _Active<MonoBehaviour>().Reverse())
+            {
+                MethodInfo method = behaviour.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+                    .FirstOrDefault(m => m.Name == handler && m.GetParameters().Count(p => !p.IsOptional) <= args.Length
+                        && m.GetParameters().Length >= args.Length);
+                if (method == null)
+                    continue;
+                ParameterInfo[] parameters = method.GetParameters();
+                object[] values = parameters.Select((p, i) => i < args.Length ? _Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
+                method.Invoke(behaviour, values);
+                EngineHost.Frame();
+                return;
+            }
+            m_Out.WriteLine("? no active " + handler);
+        }
+
+        /// A click on the active button or toggle of that object name.
+        public void Tap(string name)
+        {
+            Selectable target = _Active<Selectable>().LastOrDefault(s => s.gameObject.name == name && s.interactable);
+            if (target is Button button)
+                button.onClick.Invoke();
+            else if (target != null)
+                target.OnPointerUp(new PointerEventData(null));
+            else
+                m_Out.WriteLine("? no active button " + name);
+            EngineHost.Frame();
+        }
+
+        /// Text typed on the open on-screen keyboard, which then closes.
+        public void Type(string text)
+        {
+            EngineHost.TypeOnKeyboard(text);
+            EngineHost.Frame();
+        }
+
+        /// A tap on a cell of the named grid view, through the mouse, so the game's own hit test finds it.
+        public void Cell(string grid, int row, int col)
+        {
+            Vector3 at = _CellPosition(grid, row, col);
+            EngineHost.SetMousePosition(at);
+            _Click(at, at);
+        }
+
+        /// A press on one cell, moved to another and released there.
+        public void Drag(string grid, int fromRow, int fromCol, int toRow, int toCol)
+        {
+            _Click(_CellPosition(grid, fromRow, fromCol), _CellPosition(grid, toRow, toCol));
+        }
+
+        /// A key pressed and released (Escape is Android's back key).
+        public void Key(KeyCode key)
+        {
+            EngineHost.SetKey(key, true);
+            EngineHost.Frame();
+            EngineHost.SetKey(key, false);
+            EngineHost.Frame();
+        }
+
+        /// The open menus, the visible texts and the active buttons.
+        public string Screen()
+        {
+            var text = new StringWriter();
+            text.WriteLine("menus: " + string.Join(", ", _Active<MonoBehaviour>().Where(m => m is Menu || m is FENLEREN.GDPR.Popup).Select(m => m.GetType().Name)));
+            foreach (var label in _Active<TMPro.TMP_Text>().Where(t => !string.IsNullOrEmpty(t.text)))
+                text.WriteLine("  " + label.gameObject.name + ": " + label.text);
+            foreach (var label in _Active<Text>().Where(t => !string.IsNullOrEmpty(t.text)))
+                text.WriteLine("  " + label.gameObject.name + ": " + label.text);
+            text.WriteLine("buttons: " + string.Join(", ", _Active<Selectable>().Where(s => s.interactable).Select(s => s.gameObject.name).Distinct()));
+            return text.ToString();
+        }
+
+        void _Click(Vector3 from, Vector3 to)
+        {
+            EngineHost.SetMousePosition(from);
+            EngineHost.SetMouseButton(0, true);
+            EngineHost.Frame();
+            for (int i = 1; i <= 10; i++)
+            {
+                EngineHost.SetMousePosition(Vector3.Lerp(from, to, i / 10f));
+                EngineHost.Frame();
+            }
+            EngineHost.SetMouseButton(0, false);
+            EngineHost.Frame();
+        }
+
+        Vector3 _CellPosition(string grid, int row, int col)
+        {
+            UIGridView view = _Active<UIGridView>().LastOrDefault(g => g.gameObject.name == grid);
+            if (view == null)
+                throw new ArgumentException("no active grid " + grid);
+            RectTransform cell = view.GetCellView(row, col).rectTransform;
+            return cell.TransformPoint(cell.rect.center);
+        }
+
+        static IEnumerable<T> _Active<T>() where T : Component
+        {
+            return EngineHost.AllObjects().Where(o => o.activeInHierarchy)
+                .SelectMany(o => o.GetComponents<T>()).Where(c => !(c is Behaviour b) || b.enabled);
+        }
+
+        static object _Convert(string value, Type type)
+        {
+            if (type.IsEnum)
+                return Enum.Parse(type, value, true);
+            return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+        }
+
+        static float _Float(string value)
+        {
+            return float.Parse(value, CultureInfo.InvariantCulture);
+        }
+    }
+}

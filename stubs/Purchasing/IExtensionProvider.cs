@@ -1,0 +1,7 @@
+// Stands in for Unity IAP's UnityEngine.Purchasing.IExtensionProvider (store extensions; none here).
+namespace UnityEngine.Purchasing
+{
+    public interface IExtensionProvider
+    {
+    }
+}

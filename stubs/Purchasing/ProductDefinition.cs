@@ -1,0 +1,16 @@
+// Stands in for Unity IAP's UnityEngine.Purchasing.ProductDefinition: a product's id and type.
+namespace UnityEngine.Purchasing
+{
+    public class ProductDefinition
+    {
+        public ProductDefinition(string id, ProductType type)
+        {
+            this.id = id;
+            this.type = type;
+        }
+
+        public string id { get; private set; }
+
+        public ProductType type { get; private set; }
+    }
+}

@@ -1,0 +1,9 @@
+// Stands in for UnityEngine.LineAlignment.
+namespace UnityEngine
+{
+    public enum LineAlignment
+    {
+        View,
+        Local
+    }
+}

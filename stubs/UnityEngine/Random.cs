@@ -1,0 +1,16 @@
+// Stands in for Unity's UnityEngine.Random: a seeded generator, so a run is the same each time.
+namespace UnityEngine
+{
+    public static class Random
+    {
+        private static System.Random s_Random = new System.Random(0);
+
+        public static void InitState(int seed) { s_Random = new System.Random(seed); }
+
+        public static float value { get { return (float)s_Random.NextDouble(); } }
+
+        public static int Range(int min, int max) { return max <= min ? min : s_Random.Next(min, max); }
+
+        public static float Range(float min, float max) { return min + (float)s_Random.NextDouble() * (max - min); }
+    }
+}

@@ -1,0 +1,14 @@
+// Stands in for UnityEngine.RectOffset: the four edge offsets of a layout group's padding.
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public class RectOffset
+    {
+        public int left;
+        public int right;
+        public int top;
+        public int bottom;
+    }
+}

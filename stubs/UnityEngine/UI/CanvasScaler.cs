@@ -1,0 +1,23 @@
+// Stands in for UnityEngine.UI.CanvasScaler: keeps its reference resolution and width/height match.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class CanvasScaler : UIBehaviour
+    {
+        [SerializeField] private Vector2 m_ReferenceResolution = new Vector2(800f, 600f);
+        [SerializeField] private float m_MatchWidthOrHeight;
+
+        public Vector2 referenceResolution
+        {
+            get { return m_ReferenceResolution; }
+            set { m_ReferenceResolution = value; }
+        }
+
+        public float matchWidthOrHeight
+        {
+            get { return m_MatchWidthOrHeight; }
+            set { m_MatchWidthOrHeight = value; }
+        }
+    }
+}

@@ -1,0 +1,14 @@
+// Stands in for Unity's UnityEngine.WaitWhile.
+using System;
+
+namespace UnityEngine
+{
+    public sealed class WaitWhile : CustomYieldInstruction
+    {
+        private readonly Func<bool> m_Predicate;
+
+        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
+
+        public override bool keepWaiting { get { return m_Predicate(); } }
+    }
+}

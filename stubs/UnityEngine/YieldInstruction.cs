@@ -1,0 +1,7 @@
+// Stands in for Unity's UnityEngine.YieldInstruction.
+namespace UnityEngine
+{
+    public class YieldInstruction
+    {
+    }
+}
