@@ -2,9 +2,11 @@
 // cannot give (by class and field). The host and the tests start the game through Start.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Battleship;
 using Battleship.GameSparks;
+using Battleship.UI;
 using Battleship.UI.MenuSystem;
 using Battleship.UI.VFX;
 using FENLEREN.Core;
@@ -12,6 +14,7 @@ using FENLEREN.GDPR;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using TMPro;
 
 namespace Host
 {
@@ -28,6 +31,13 @@ namespace Host
             }),
             (typeof(Keypad), c => _Set(c, "m_KeysContainer", _Children(_Child<GridLayoutGroup>(c, "KeysContainer"), typeof(Button),
                 "Key1", "Key2", "Key3", "Key4", "Key5", "Key6", "Key7", "Key8", "Key9", "KeyNone", "Key0", "KeyDelete"))),
+            (typeof(ParentNeededPopup), c =>
+            {
+                var options = _Child<RectTransform>(c, "OptionButtonsContainer");
+                _Set(c, "m_OptionButtonsContainer", options);
+                _Set(c, "m_CorrectOptionLabel", _Child<TextMeshProUGUI>(_Child<Button>(options, "Answer1"), "Label"));
+                _Set(c, "m_IncorrectOptionLabel", _Child<TextMeshProUGUI>(_Child<Button>(options, "Answer2"), "Label"));
+            }),
             (typeof(GDPRPopupController), c => _Set(c, "ParentalConsentPopup", Resources.Load<ParentalConsentPopup>("ParentalConsentPopup"))),
             (typeof(MenuManager), c =>
             {
@@ -35,6 +45,7 @@ namespace Host
                 _Set(c, "RateAppPopup", Resources.Load<RateAppPopup>("RateAppPopup"));
                 _Set(c, "FeedbackPopup", Resources.Load<FeedbackPopup>("FeedbackPopup"));
             }),
+            (typeof(PlayerBadge), c => _Set(c, "m_Stars", new[] { 1, 2, 3, 4, 5 }.Select(i => _Child<Image>(c, "Star" + i)).ToArray())),
             (typeof(GDPRController), c => _Set(c, "m_Credentials", _Array(_Field(c.GetType(), "m_Credentials").FieldType, 2, (e, i) => _Set(e, "name", i == 0 ? "device" : "gdpr")))),
             (typeof(MenuManager), c => _Set(c, "m_TransitionDuration", 0.25f)),
             (typeof(ConnectionManager), c => _Set(c, "m_CheckInterval", 5f)),

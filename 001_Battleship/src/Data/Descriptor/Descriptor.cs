@@ -223,7 +223,7 @@ namespace Battleship.Data.Descriptor
 				ShipDesc ship = allFleet[j];
 				// Only the first ability is checked. A ship whose first ability matches beyond the
 				// quota of num is dropped from both lists.
-				if (ship.abilities[0].id == abilitySkewed)
+				if (ship.abilities.Length > 0 && ship.abilities[0].id == abilitySkewed)
 				{   
 					if (selectedShips.Count < num)
 					{
