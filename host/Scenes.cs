@@ -55,6 +55,191 @@ namespace Host
                 _Set(e, "id", id);
                 _Set(e, "prefab", Resources.Load<GameObject>("Pool/" + id));
             }))),
+            (typeof(SettingsMenu), c =>
+            {
+                foreach (string name in new[] { "MusicVolumeSlider", "SfxVolumeSlider" })
+                {
+                    Slider slider = _Child<Slider>(c, name);
+                    slider.onValueChanged.AddPersistentListener(c, "OnVolumeChanged");
+                    _Set(c, "m_" + name, slider);
+                }
+            }),
+            (typeof(ProfileMenu), c =>
+            {
+                var header = _Child<RectTransform>(c, "HeaderStatsContainer");
+                for (int i = 0; i < 4; i++)
+                    _Children(_Child<RectTransform>(header, "HeaderStat" + i), typeof(TextMeshProUGUI), "Label", "Value");
+                _Set(c, "m_HeaderStatsContainer", header);
+            }),
+            (typeof(OverallTableEntry), c => _Children(c, typeof(TextMeshProUGUI), "Classic", "Stat", "Commanders")),
+            (typeof(PlayerStatsTableEntry), c =>
+            {
+                _Set(c, "m_EntryIcon", _Child<Image>(c, "Icon"));
+                _Children(c, typeof(TextMeshProUGUI), "Stat", "Value");
+            }),
+            (typeof(ShopMenu), c =>
+            {
+                // Tabs (a button with its label, and the panel that holds the tab's list and details).
+                var tabs = _Child<ShopTabControl>(c, "ShopTabControl");
+                var panels = new Dictionary<string, GameObject>();
+                _Set(tabs, "entries", new[] { "Deals", "Commanders", "Arenas" }.Select(name =>
+                {
+                    var entry = new ShopTabControlEntry();
+                    _Set(entry, "m_TabButton", _Child<TextMeshProUGUI>(_Child<Button>(tabs, name + "Tab"), "Label").transform.parent.GetComponent<Button>());
+                    _Set(entry, "m_PanelTransform", panels[name] = _Child<Transform>(c, name + "Panel").gameObject);
+                    _Set(entry, "m_TabType", Enum.Parse<ShopTabControlEntry.Type>(name));
+                    return entry;
+                }).ToList());
+                _Set(c, "m_ShopTabControl", tabs);
+                var deals = new BestDealsShopPanel();
+                _Set(deals, "m_BestDealsShopEntryContainer", _Child<BestDealsShopEntryContainer>(panels["Deals"].transform, "BestDealsShopEntryContainer"));
+                _Set(deals, "m_BestDealsShopEntryDetails", _Child<BestDealsShopEntryDetails>(panels["Deals"].transform, "BestDealsShopEntryDetails"));
+                _Set(c, "m_BestDealsShopPanel", deals);
+                _Set(c, "m_FeaturedDealEntry", _Child<BestDealsShopEntry>(panels["Deals"].transform, "FeaturedDealEntry"));
+                var commanders = new CommanderShopPanel();
+                _Set(commanders, "m_CommanderShopEntryContainer", _Child<CommanderShopEntryContainer>(panels["Commanders"].transform, "CommanderShopEntryContainer"));
+                _Set(commanders, "m_CommanderShopEntryDetails", _Child<CommanderShopEntryDetails>(panels["Commanders"].transform, "CommanderShopEntryDetails"));
+                _Set(c, "m_CommanderShopPanel", commanders);
+                var arenas = new ArenaShopPanel();
+                _Set(arenas, "m_ArenaShopEntryContainer", _Child<ArenaShopEntryContainer>(panels["Arenas"].transform, "ArenaShopEntryContainer"));
+                _Set(arenas, "m_ArenaShopEntryDetails", _Child<ArenaShopEntryDetails>(panels["Arenas"].transform, "ArenaShopEntryDetails"));
+                _Set(c, "m_ArenaShopPanel", arenas);
+            }),
+            (typeof(BestDealsShopEntryContainer), c =>
+            {
+                // The Packs and Bundles sub-tabs show their own scroll view.
+                var tabs = _Child<DealsTabControl>(c, "DealsTabControl");
+                _Set(tabs, "entries", new[] { "Packs", "Bundles" }.Select(name =>
+                {
+                    var entry = new DealsTabControlEntry();
+                    var view = _Child<ScrollRect>(c, name.TrimEnd('s') + "ScrollView");
+                    _Set(c, "m_" + name.TrimEnd('s') + "ScrollView", view);
+                    _Set(entry, "m_TabButton", _Child<TextMeshProUGUI>(_Child<Button>(tabs, name + "Tab"), "Label").transform.parent.GetComponent<Button>());
+                    _Set(entry, "m_PanelTransform", view.gameObject);
+                    _Set(entry, "m_TabType", Enum.Parse<DealsTabControlEntry.Type>(name));
+                    return entry;
+                }).ToList());
+                _Set(c, "m_DealsTabControl", tabs);
+            }),
+            (typeof(BestDealsShopEntryDetails), c =>
+            {
+                // Bundle details: two grid previews; pack details: two commander-arena pairs and three grid previews.
+                Func<string, Battleship.UI.Elements.GridPreview> grid = name => _Child<Image>(c, name).gameObject.AddComponent<Battleship.UI.Elements.GridPreview>();
+                var bundle = new BundleDetails();
+                _Set(bundle, "m_GridPreviews", new[] { grid("BundleGrid0"), grid("BundleGrid1") });
+                _Set(c, "m_BundleDetails", bundle);
+                var pack = new PackDetails();
+                // Each kind's discount badge sits in the container that kind shows.
+                foreach (var (details, name) in new object[] { bundle, pack, new FeaturedDetails() }.Select(d => (d, d.GetType().Name)))
+                {
+                    var container = _Child<Transform>(c, name.Replace("Details", "Container"));
+                    _Set(details, "m_Container", container);
+                    _Set(details, "m_DiscountLabel", _Child<TextMeshProUGUI>(_Child<Transform>(container, "Badge"), "DiscountLabel"));
+                    _Set(c, "m_" + name, details);
+                }
+                _Set(pack, "m_GridPreviews", new[] { grid("PackGrid0"), grid("PackGrid1"), grid("PackGrid2") });
+                _Set(pack, "m_BundleInfo", Enumerable.Range(0, 2).Select(i =>
+                {
+                    var info = new BundleInfo();
+                    _Set(info, "m_CommanderAvatar", _Child<Image>(c, "PackCommander" + i));
+                    _Set(info, "m_ArenaBg", _Child<Image>(c, "PackArena" + i));
+                    return info;
+                }).ToArray());
+            }),
+            // The price label is child 0 of a purchase button.
+            (typeof(BestDealsShopEntryDetails), c => _Set(c, "m_PurchaseButton", _Child<TextMeshProUGUI>(_Child<Button>(c, "PurchaseButton"), "PriceLabel").transform.parent.GetComponent<Button>())),
+            (typeof(CommanderShopEntryDetails), c => _Set(c, "m_PurchaseButton", _Child<TextMeshProUGUI>(_Child<Button>(c, "PurchaseButton"), "PriceLabel").transform.parent.GetComponent<Button>())),
+            (typeof(ArenaShopEntryDetails), c => _Set(c, "m_PurchaseButton", _Child<TextMeshProUGUI>(_Child<Button>(c, "PurchaseButton"), "PriceLabel").transform.parent.GetComponent<Button>())),
+            (typeof(Battleship.UI.Elements.FleetPreview), c => _Set(c, "m_ShipStyle", ScriptableObject.CreateInstance<Battleship.Style.ShipStyle>())),
+            // A badge deep in a panel (the lobby's player panels) lies below the blank-filling depth.
+            (typeof(PlayerBadge), c =>
+            {
+                _Set(c, "m_RankLabel", _Child<TextMeshProUGUI>(c, "RankLabel"));
+                _Set(c, "m_Badge", _Child<Image>(c, "Badge"));
+                _Set(c, "m_Avatar", _Child<Image>(c, "Avatar"));
+            }),
+            (typeof(EnjoyingAppPopup), c =>
+            {
+                _Set(c, "DisableMenusUnderneath", false);
+                foreach (string name in new[] { "YesButton", "NoButton" })
+                {
+                    Button button = _Child<Button>(c, name);
+                    _Child<TextMeshProUGUI>(button, "Label");
+                    _Set(c, "m_" + name, button);
+                }
+            }),
+            (typeof(RateAppPopup), c =>
+            {
+                _Set(c, "DisableMenusUnderneath", false);
+                Button rate = _Child<Button>(c, "RateButton");
+                _Child<TextMeshProUGUI>(rate, "Label");
+                _Set(c, "m_RateButton", rate);
+            }),
+            (typeof(FeedbackPopup), c =>
+            {
+                _Set(c, "DisableMenusUnderneath", false);
+                var container = _Child<RectTransform>(c, "FeedbackButtonContainer");
+                foreach (int i in new[] { 1, 2, 3, 4, 5, 6 })
+                    _Child<TextMeshProUGUI>(_Child<Button>(container, "Feedback" + i), "Label");
+                _Set(c, "m_FeedbackButtonContainer", container);
+            }),
+            // The rewards screen's sound effects (its mission bars pace their fill by a clip's length).
+            (typeof(Battleship.Audio.AudioSystem), c => _Set(c, "m_SoundEffects", new[] { "SoundMissionBarIncreasing",
+                "SoundMissionBarCompleted", "SoundCollectingMedals", "SoundMissionReplacement", "SoundRankBadgeAppearing",
+                "SoundRankUpCelebration", "SoundRankBadgeSwitching", "SoundRankNumberChanging", "SoundRankStarAddedToBadge" }
+                .Select(n => new Battleship.Audio.SAudioFile { Name = Enum.Parse<Battleship.Audio.EAudioFile>(n), Clip = Resources.Load<AudioClip>("Audio/" + n), Volume = 1f }).ToArray())),
+            (typeof(MainMenu), c => _Set(_Child<Battleship.FTUE.FTUELesson>(c, "CommandersModeLesson"), "m_FTUEId", Battleship.FTUE.EFTUEIds.CommandersMode)),
+            // J2: the lobby's difficulty toggles (Easy, Normal, Hard) in a ToggleGroup, Normal on.
+            (typeof(HeadToHeadMenu), c =>
+            {
+                var difficulty = _Children(_Child<RectTransform>(c, "DifficultyController"), typeof(Battleship.UI.Toggle), "Easy", "Normal", "Hard");
+                _Set(difficulty.Find("Normal").GetComponent<Battleship.UI.Toggle>(), "m_IsOn", true);
+                difficulty.gameObject.AddComponent<Battleship.UI.ToggleGroup>();
+                _Set(c, "m_DifficultyController", difficulty.transform);
+            }),
+            // J2: a grid view's styles, and a screen-wide rect with a 900 px placeholder (more than 35 px a cell).
+            (typeof(Battleship.View.UIGridView), c =>
+            {
+                _Set(c, "m_GridStyle", ScriptableObject.CreateInstance<Battleship.Style.GridStyle>());
+                _Set(c, "m_PlayerGridColours", ScriptableObject.CreateInstance<Battleship.Style.PlayerGridColours>());
+                _Set(c, "m_OpponentGridColours", ScriptableObject.CreateInstance<Battleship.Style.PlayerGridColours>());
+                ((RectTransform)c.transform).sizeDelta = new Vector2(1080, 1920);
+                _Placeholder(c, "CurrentGridPlaceholder", 900, 0);
+            }),
+            // J2: each battle grid with its placeholders: 0 attacking, 1 defending, 2 the opponent's fleet revealed.
+            (typeof(GameplayMenu), c =>
+            {
+                foreach (string grid in new[] { "OffenseGrid", "DefenseGrid" })
+                {
+                    var view = _Child<RectTransform>(c, grid);
+                    bool offense = grid == "OffenseGrid";
+                    _Placeholder(view, "Attacking", offense ? 900 : 400, offense ? 300 : -650);
+                    _Placeholder(view, "Defending", offense ? 400 : 900, offense ? -650 : 300);
+                    _Placeholder(view, "Revealed", 900, 300);
+                    view.gameObject.AddComponent<Battleship.View.UIGridView>();
+                    _Set(c, "m_" + grid + "Transform", view.transform);
+                }
+                // Views made here, not by blank filling, so that their own parts are filled in.
+                _Set(c, "m_PlayerViewTransform", _Child<Battleship.View.UIPlayerView>(c, "PlayerView").transform);
+                _Set(c, "m_OpponentViewTransform", _Child<Battleship.View.UIOpponentView>(c, "OpponentView").transform);
+                _Set(c, "m_TurnViewTransform", _Child<Battleship.View.UITurnView>(c, "TurnView").transform);
+                _Set(c, "m_InterfaceTransform", _Child<Battleship.View.UIPlayerInterface>(c, "Interface").transform);
+                _Set(c, "m_FeedbackTransform", _Child<Battleship.View.UIPlayerFeedback>(c, "Feedback").transform);
+            }),
+            (typeof(Battleship.View.UICellView), c =>
+            {
+                _Set(c, "m_CellImage", _Child<Image>(c, "CellImage"));
+                _Set(c, "m_Text", _Child<TextMeshProUGUI>(c, "Text"));
+            }),
+            (typeof(Battleship.View.Deploy.UIPlayerShipSlot), c => _Set(c, "m_CompartmentPrefab", Resources.Load<Image>("Compartment").transform)),
+            // J2: what the deployment hides once the player is ready: the rearrange button, and the ship layer (set by Setup).
+            (typeof(FleetDeploymentMenu), c =>
+            {
+                var rearrange = _Child<Button>(c, "RearrangeButton");
+                _Set(c, "m_RearrangeButton", rearrange);
+                _Set(c, "m_PlayerReadyDisabledComponents", new[] { rearrange.transform, null });
+            }),
+            // (new scene values go above this line)
         };
 
         static GameSparksService s_GameSparksService;
@@ -113,6 +298,17 @@ namespace Host
             foreach (string name in names)
                 _Child(owner, name, component);
             return owner;
+        }
+
+        /// A centred square child of owner, size px wide, y px above the centre.
+        static RectTransform _Placeholder(Component owner, string name, float size, float y)
+        {
+            var placeholder = _Child<RectTransform>(owner, name);
+            placeholder.sizeDelta = new Vector2(size, size);
+            placeholder.anchoredPosition = new Vector2(0, y);
+            if (owner is Battleship.View.UIGridView)
+                _Set(owner, "m_" + name, placeholder);
+            return placeholder;
         }
 
         static T _Child<T>(Component owner, string name) where T : Component

@@ -70,6 +70,7 @@ namespace Battleship
             // Runs after Facebook init because one of the analytics handlers it registers is the
             // Facebook one.
             _InitAnalytics();
+            GDPRController.Instance.UpdateUserConsentEvent += _OnUserConsentChanged;
 
             // Initialize Gamesparks (sign in, etc)
             m_GSService.Init();
@@ -125,6 +126,15 @@ namespace Battleship
             {
                 AnalyticsSystem.Instance.Disable();
             }
+        }
+
+        /// <summary>
+        /// A consent given or withdrawn in the settings' review switches analytics to match.
+        /// </summary>
+        private void _OnUserConsentChanged(bool consent)
+        {
+            AnalyticsSystem.Instance.Disable();
+            _InitAnalytics();
         }
 
         private void _InitFacebook()

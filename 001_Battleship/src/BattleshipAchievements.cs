@@ -34,12 +34,47 @@ public class BattleshipAchievements : FENLEREN.Singleton< BattleshipAchievements
         STAT_SHIPS_DESTROYED,
         STAT_MEDALS_COLLECTED,
     }
+    /// <summary>
+    /// The achievements each stat unlocks; the number closing an achievement's name is the progress it needs.
+    /// </summary>
+    private static readonly System.Collections.Generic.Dictionary<EAchievementStats, EAchievements[]> s_StatAchievements =
+        new System.Collections.Generic.Dictionary<EAchievementStats, EAchievements[]>
+    {
+        { EAchievementStats.STAT_GAMES_WON, new[] { EAchievements.ACH_WIN_GAMES_100 } },
+        { EAchievementStats.STAT_GAMES_WON_HARD, new[] { EAchievements.ACH_WIN_GAMES_HARD_1, EAchievements.ACH_WIN_GAMES_HARD_10 } },
+        { EAchievementStats.STAT_SHIPS_DESTROYED, new[] { EAchievements.ACH_DESTROY_SHIPS_100, EAchievements.ACH_DESTROY_SHIPS_500, EAchievements.ACH_DESTROY_SHIPS_1000 } },
+        { EAchievementStats.STAT_MEDALS_COLLECTED, new[] { EAchievements.ACH_COLLECT_MEDALS_12, EAchievements.ACH_COLLECT_MEDALS_38, EAchievements.ACH_COLLECT_MEDALS_128 } },
+    };
+
+    private System.Collections.Generic.Dictionary<EAchievementStats, int> m_Progress = new System.Collections.Generic.Dictionary<EAchievementStats, int>();
+
     public void IncrementProgress( EAchievementStats stat, int incrementValue = 1)
     {
+        int progress;
+        m_Progress.TryGetValue( stat, out progress );
+        progress += incrementValue;
+        m_Progress[stat] = progress;
+        M.LogF( "Achievements", "{0} progress {1}", stat, progress );
+
+        foreach ( EAchievements achievement in s_StatAchievements[stat] )
+        {
+            string name = achievement.ToString();
+            if ( progress >= int.Parse( name.Substring( name.LastIndexOf( '_' ) + 1 ) ) )
+            {
+                SetAchieved( achievement );
+            }
+        }
     }
 
     public void SetAchieved(EAchievements achievement)
     {
+        AchievementMetadata achievementObj = AchievementSystem.Instance.GetAchievementById( achievement.ToString() );
+        if ( achievementObj != null && !achievementObj.achieved )
+        {
+            achievementObj.achieved = true;
+            M.Log( "Achievements", "achieved " + achievement.ToString() );
+            _CheckAllAchieved();
+        }
     }
 
     /// <summary>

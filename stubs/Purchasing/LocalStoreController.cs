@@ -42,6 +42,7 @@ namespace UnityEngine.Purchasing
             if (product != null)
             {
                 product.receipt = "{\"Store\":\"TestStore\",\"TransactionID\":\"test_" + productId + "\",\"Payload\":\"\"}";
+                UnityPurchasing.s_IssuedReceipts[product.receipt] = productId;
             }
         }
 

@@ -48,6 +48,9 @@ namespace UnityEngine
 
         public static bool InternetReachable { get; set; } = true;
 
+        // Where Ping goes, whatever address the code names: this machine unless a run points it elsewhere.
+        public static string PingAddress { get; set; } = "127.0.0.1";
+
         // Set by Application.Quit; the host ends its loop when it sees it.
         public static bool QuitRequested { get; set; }
 
@@ -110,8 +113,6 @@ namespace UnityEngine
                 k.status = TouchScreenKeyboard.Status.Done;
             }
             TouchScreenKeyboard.s_Open = null;
-            Debug.unityLogger.logEnabled = true;
-            Screen.SetResolution(1080, 1920, true);
         }
 
         // ---- objects ----
@@ -158,6 +159,7 @@ namespace UnityEngine
             PlayerPrefs.s_Prefs = null;
             BeforeAwake = null;
             InternetReachable = true;
+            PingAddress = "127.0.0.1";
             QuitRequested = false;
         }
 

@@ -21,7 +21,8 @@ namespace UnityEngine
             Coroutine co = new Coroutine(this, routine);
             EngineHost.s_Coroutines.Add(co);
             co._Step();
-            return co;
+            // A routine that ends in its first step leaves no coroutine behind (AIPlayerLogic relies on it).
+            return co.m_Done ? null : co;
         }
 
         public Coroutine StartCoroutine(string methodName)

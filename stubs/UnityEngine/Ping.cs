@@ -1,34 +1,32 @@
-// Stands in for Unity's UnityEngine.Ping: a real ICMP echo through System.Net.NetworkInformation; isDone once answered.
+// Stands in for Unity's UnityEngine.Ping: a real ICMP echo through System.Net.NetworkInformation, sent to the
+// address the host's setting EngineHost.PingAddress names (this machine) in place of the one the code names;
+// answered at once, so the game's own timeout, counted in frames, never outruns a reply.
 using System.Net.NetworkInformation;
-using System.Threading.Tasks;
 
 namespace UnityEngine
 {
     public sealed class Ping
     {
-        private volatile bool m_Done;
-        private volatile int m_Time = -1;
+        private bool m_Done;
+        private int m_Time = -1;
 
         public Ping(string address)
         {
-            Task.Run(async () =>
+            try
             {
-                try
+                using (System.Net.NetworkInformation.Ping p = new System.Net.NetworkInformation.Ping())
                 {
-                    using (System.Net.NetworkInformation.Ping p = new System.Net.NetworkInformation.Ping())
+                    PingReply reply = p.Send(EngineHost.PingAddress ?? address, 1000);
+                    if (reply.Status == IPStatus.Success)
                     {
-                        PingReply reply = await p.SendPingAsync(address, 5000);
-                        if (reply.Status == IPStatus.Success)
-                        {
-                            m_Time = (int)reply.RoundtripTime;
-                            m_Done = true;
-                        }
+                        m_Time = (int)reply.RoundtripTime;
+                        m_Done = true;
                     }
                 }
-                catch (System.Exception)
-                {
-                }
-            });
+            }
+            catch (System.Exception)
+            {
+            }
         }
 
         public bool isDone { get { return m_Done; } }

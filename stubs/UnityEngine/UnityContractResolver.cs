@@ -72,6 +72,12 @@ namespace UnityEngine
         {
             JsonObjectContract c = base.CreateObjectContract(objectType);
             c.MemberSerialization = MemberSerialization.Fields;
+            // Unity builds a class with no parameterless constructor without calling any constructor.
+            if (c.DefaultCreator == null && !objectType.IsAbstract)
+            {
+                c.DefaultCreator = () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(objectType);
+                c.DefaultCreatorNonPublic = false;
+            }
             return c;
         }
 

@@ -73,9 +73,10 @@ namespace Battleship.Audio
 
         private void _Refresh()
         {
-            // Settings only mute or unmute; volume levels are left unchanged.
             m_Music.mute = !AppController.Instance.User.gameSettings.music;
             m_SFX.mute = !AppController.Instance.User.gameSettings.sfx;
+            m_Music.volume = AppController.Instance.User.gameSettings.musicVolume;
+            m_SFX.volume = AppController.Instance.User.gameSettings.sfxVolume;
         }
 
         public void OnSettingsChanged()

@@ -9,7 +9,10 @@ namespace Battleship.FTUE
 	/// </summary>
 	public class FTUEController : FENLEREN.Singleton<FTUEController>
 	{
-        private void Start()
+        /// <summary>
+        /// Reads the seen lessons in Awake, before MenuManager opens MainMenu, whose Setup triggers a lesson.
+        /// </summary>
+        private void Awake()
 		{
             FENLEREN.Debugging.M.Log("FTUE", "FTUE Controller started " + EFTUEIds.ChainShot.ToString());
             m_LessonsShown = PlayerPrefs.GetInt( FTUE_KEY, 0 );

@@ -97,11 +97,11 @@ namespace Battleship.Ranks
                 }
             }
 
-            // This only goes above 0 when the loop never broke, meaning the stars exceed the sum
+            // This is only 0 or more when the loop never broke, meaning the stars reach the sum
             // of all listed ranks. With a sum of 30 and 55 stars, the result is count + 25/10 =
-            // count + 2. Landing exactly on the sum leaves currRank at 0.
+            // count + 2.
             int starsDiff = stars - totalStars;
-            if(starsDiff > 0)
+            if(starsDiff >= 0)
             {
                 //Can rank up after
                 //10 star minimum required

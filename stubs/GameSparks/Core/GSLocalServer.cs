@@ -23,7 +23,6 @@ namespace GameSparks.Core
         private static string s_DisplayName;
         private static string s_HostedCode;
         private static bool s_Searching;
-        private static bool s_BotLobby;
         private static System.Random s_Random = new System.Random(0);
 
         internal static void _Reset()
@@ -32,7 +31,6 @@ namespace GameSparks.Core
             s_DisplayName = null;
             s_HostedCode = null;
             s_Searching = false;
-            s_BotLobby = false;
         }
 
         internal static GSData Handle(GSData request)
@@ -122,14 +120,14 @@ namespace GameSparks.Core
             switch (action)
             {
                 case "find_opp":
-                    // The first call starts a search; the next finds nobody and offers a bot.
+                    // The first call starts a search; the next finds nobody (result 1), and the answer gives
+                    // what the game's own fake online match reads: an opponent's name, an arena, a turn time.
                     if (!s_Searching)
                     {
                         s_Searching = true;
                         break;
                     }
                     s_Searching = false;
-                    s_BotLobby = true;
                     List<string> arenas = json._GetStringList("arenas");
                     answer["result"] = 1;
                     answer["fakeOpp"] = "Guest" + s_Random.Next(1000, 10000);
@@ -149,8 +147,7 @@ namespace GameSparks.Core
                     answer["error"] = "UNKNOWN_CODE";
                     break;
                 case "lobby_ready":
-                    // Only a bot lobby has an opponent who is ready at once.
-                    answer["result"] = s_BotLobby ? 1 : 0;
+                    // No opponent is ever in the lobby to be ready too (result 0: still waiting).
                     break;
                 case "deploy_ready":
                     // There is no opponent to deploy against.
@@ -164,7 +161,6 @@ namespace GameSparks.Core
                 case "cancel_matchmaking":
                 case "exit_lobby":
                     s_Searching = false;
-                    s_BotLobby = false;
                     answer["result"] = action == "cancel_matchmaking" ? 1 : 0;
                     break;
             }

@@ -26,6 +26,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
+            _InvokePersistent(new object[] { arg0 });
             foreach (Delegate d in _Snapshot())
             {
                 ((UnityAction<T0>)d)(arg0);

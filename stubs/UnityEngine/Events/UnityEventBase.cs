@@ -1,4 +1,5 @@
-// Stands in for Unity's UnityEngine.Events.UnityEventBase: a list of runtime listeners.
+// Stands in for Unity's UnityEngine.Events.UnityEventBase: a list of runtime listeners, and the persistent calls a
+// scene wired in the editor (serialized, so Instantiate copies them with their targets pointing into the clone).
 using System;
 using System.Collections.Generic;
 
@@ -17,5 +18,33 @@ namespace UnityEngine.Events
 
 
         internal Delegate[] _Snapshot() { return m_Listeners.ToArray(); }
+
+        [Serializable]
+        internal class PersistentCall
+        {
+            [SerializeField] internal Object m_Target;
+            [SerializeField] internal string m_MethodName;
+        }
+
+        [SerializeField] internal List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
+        /// <summary>
+        /// Stand-in only (the editor's wiring): the host's scene values wire an event to a public handler of target.
+        /// </summary>
+        public void AddPersistentListener(Object target, string methodName)
+        {
+            m_PersistentCalls.Add(new PersistentCall { m_Target = target, m_MethodName = methodName });
+        }
+
+        internal void _InvokePersistent(object[] args)
+        {
+            foreach (PersistentCall call in m_PersistentCalls.ToArray())
+            {
+                if (call.m_Target != null)
+                {
+                    call.m_Target.GetType().GetMethod(call.m_MethodName).Invoke(call.m_Target, args);
+                }
+            }
+        }
     }
 }

@@ -1,8 +1,17 @@
-// Stands in for UnityEngine.UI.Slider: keeps its value within its range.
+// Stands in for UnityEngine.UI.Slider: keeps its value within its range and raises onValueChanged when it changes.
+using System;
+using UnityEngine.Events;
+
 namespace UnityEngine.UI
 {
     public class Slider : Selectable
     {
+        [Serializable]
+        public class SliderEvent : UnityEvent<float>
+        {
+        }
+
+        [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
         [SerializeField] private float m_MinValue;
         [SerializeField] private float m_MaxValue = 1f;
         [SerializeField] private bool m_WholeNumbers;
@@ -12,6 +21,12 @@ namespace UnityEngine.UI
         {
             get { return m_MaxValue; }
             set { m_MaxValue = value; _Set(m_Value); }
+        }
+
+        public SliderEvent onValueChanged
+        {
+            get { return m_OnValueChanged; }
+            set { m_OnValueChanged = value; }
         }
 
         public bool wholeNumbers
@@ -29,7 +44,13 @@ namespace UnityEngine.UI
         private void _Set(float input)
         {
             float v = Mathf.Clamp(input, m_MinValue, m_MaxValue);
-            m_Value = m_WholeNumbers ? Mathf.Round(v) : v;
+            v = m_WholeNumbers ? Mathf.Round(v) : v;
+            if (v == m_Value)
+            {
+                return;
+            }
+            m_Value = v;
+            m_OnValueChanged.Invoke(v);
         }
     }
 }

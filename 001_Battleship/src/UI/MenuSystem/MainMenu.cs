@@ -238,10 +238,17 @@ namespace Battleship.UI.MenuSystem
             _UpdateMissionList();
             _UpdateFacebookButtonStatus();
 
+            // Opened a frame later, once this menu is on the stack: opened from here it would go under MainMenu.
             if (Rate.RateController.Instance.ShouldTriggerPopup())
-                Rate.RateController.Instance.ShowEnjoyingAppPopup();
+                StartCoroutine(_ShowEnjoyingAppPopup());
 
             GameController.Instance.SetMainMenuBackground(true);
+        }
+
+        private System.Collections.IEnumerator _ShowEnjoyingAppPopup()
+        {
+            yield return null;
+            Rate.RateController.Instance.ShowEnjoyingAppPopup();
         }
 
         // ----------------------------------------------------------------------------------------------------------------

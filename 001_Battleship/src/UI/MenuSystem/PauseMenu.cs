@@ -104,7 +104,7 @@ namespace Battleship.UI.MenuSystem
         void _SaveInfo()
         {
             if (AppController.Instance != null)
-                AppController.Instance.User.SetGameSettings(new Settings(m_MusicToggle.IsOn, m_SfxToggle.IsOn, 1f, 1f));
+                AppController.Instance.User.SetGameSettings(new Settings(m_MusicToggle.IsOn, m_SfxToggle.IsOn, AppController.Instance.User.gameSettings.musicVolume, AppController.Instance.User.gameSettings.sfxVolume));
         }
     }
 }

@@ -63,6 +63,8 @@ namespace Battleship.UI.MenuSystem
 			// Init with stored values
             m_MusicToggle.IsOn = AppController.Instance.User.gameSettings.music;
             m_SfxToggle.IsOn = AppController.Instance.User.gameSettings.sfx;
+			m_MusicVolumeSlider.value = AppController.Instance.User.gameSettings.musicVolume;
+			m_SfxVolumeSlider.value = AppController.Instance.User.gameSettings.sfxVolume;
 
 			// Listeners are added after the stored values are set, so loading them does not
 			// trigger a save.
@@ -109,9 +111,8 @@ namespace Battleship.UI.MenuSystem
 			// runs during shutdown.
 			if (AppController.Instance != null)
 			{
-				// Volumes are always saved as 1.0, whatever the sliders show.
-				float x = 1.0f;
-				float y = 1.0f;
+				float x = m_MusicVolumeSlider.value;
+				float y = m_SfxVolumeSlider.value;
 				AppController.Instance.User.SetGameSettings(new Data.Settings(m_MusicToggle.IsOn, m_SfxToggle.IsOn, x, y));
 			}
 		}

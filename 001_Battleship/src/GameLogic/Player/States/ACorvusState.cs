@@ -44,8 +44,13 @@ namespace Battleship.GameLogic.Player.States {
     }
     Cell[] _GetCorvusCells() {
       List<Cell> cells = new List<Cell>();
-      Cell curr = null;
-      if(_IsValidCell(curr) && !cells.Contains(curr)) cells.Add(curr);
+      // The opponent's valid hit cells are taken in random order, up to the number of attacks.
+      Cell[] gridCells = m_Game.GetOpponentForPlayer(m_Player.playerId).grid.cellList;
+      int[] order = Utils.RandomisedIndexArray(gridCells.Length);
+      for(int i=0; i<order.Length && cells.Count < m_NumAttacks; i++) {
+        Cell curr = gridCells[order[i]];
+        if(_IsValidCell(curr) && !cells.Contains(curr)) cells.Add(curr);
+      }
       return cells.ToArray();
     }
     /// <summary>

@@ -20,6 +20,7 @@ namespace Battleship.GameLogic.Player.States {
       M.Log("AI.AMineState", "Enter");
 
       m_Exit = false;
+      m_SelectedCell = null;
     }
 
     static bool _IsValidCell(Cell cell) {
@@ -53,7 +54,7 @@ namespace Battleship.GameLogic.Player.States {
       }
 
       // pick a random cell
-      if (m_SelectedCell == null) m_SelectedCell = validCells[UnityEngine.Random.Range(0, validCells.Count)];
+      if (m_SelectedCell == null && validCells.Count > 0) m_SelectedCell = validCells[UnityEngine.Random.Range(0, validCells.Count)];
 
       if (m_SelectedCell != null) {
         M.Log("AI.AMineState", "selectedCell " + m_SelectedCell.id);

@@ -1,0 +1,87 @@
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+namespace Battleship.Tests
+{
+    /// J5: matchmaking finds nobody, so the game's own fake online match follows; J6: playing a friend by a code.
+    [Collection("Engine")]
+    public class OnlineTests
+    {
+        static string _Label(string screen, string name)
+        {
+            Match m = Regex.Match(screen, "^  " + name + ": (.*)$", RegexOptions.Multiline);
+            return m.Success ? m.Groups[1].Value : null;
+        }
+
+        static Play _InLobby()
+        {
+            return Play.OnMainMenu().Run("press OnInviteFriendClicked", "wait 1", "press OnCreateLobbyClicked", "wait 1",
+                "press OnClassicModeSelected", "wait 1", "press OnArenaSelectedClicked", "wait 2");
+        }
+
+        [Fact]
+        public void HostedCodeIsShownAndSharedAndLeavingReturnsToMainMenu()
+        {
+            Play play = _InLobby();
+            string screen = play.Screen;
+            Assert.Equal("menus: HeadToHeadMenu", play.Menus);
+            string code = _Label(screen, "CodeLabel");
+            Assert.Matches("^[0-9]{4}$", code);
+
+            play.Run("press OnShareButtonClicked");
+            Assert.Contains("NativeShare: [text/plain] subject='' body='Join my Battleship game with the code " + code + "'", play.Output.ToString());
+
+            play.Run("press OnBackPressed", "wait 1", "tap YesButton", "wait 2");
+            Assert.Equal("menus: MainMenu", play.Menus);
+            Assert.Contains("\"action\":\"exit_lobby\"", play.Output.ToString());
+        }
+
+        [Fact]
+        public void SignInNamesThePlayerOnMainMenuAndInTheLobby()
+        {
+            Play play = Play.OnMainMenu();
+            string name = Regex.Match(play.Output.ToString(), "\"displayName\":\"([^\"]+)\"").Groups[1].Value;
+            Assert.StartsWith("Player", name);
+            Assert.Equal(name, _Label(play.Screen, "PlayerNameLabel"));
+
+            play.Run("press OnInviteFriendClicked", "wait 1", "press OnCreateLobbyClicked", "wait 1",
+                "press OnClassicModeSelected", "wait 1", "press OnArenaSelectedClicked", "wait 2");
+            Assert.Equal(name, _Label(play.Screen, "PlayerNameLabel"));
+        }
+
+        [Fact]
+        public void TypedCodeThatNobodyHostsGivesTheInvalidCodePopup()
+        {
+            Play play = Play.OnMainMenu().Run("press OnInviteFriendClicked", "wait 1", "press OnJoinLobbyClicked", "wait 1",
+                "type 4321", "wait 2");
+            Assert.Equal("menus: JoinFriendGamePopup", play.Menus);
+            Assert.Equal("Invalid code", _Label(play.Screen, "BodyLabel"));
+            Assert.Contains("JoinGameCode 4321", play.Output.ToString());
+
+            play.Run("tap ActionButton", "wait 1");
+            Assert.Equal("menus: InviteFriendMenu", play.Menus);
+        }
+
+        [Fact]
+        public void FacebookInviteIsRefusedAndTheLobbyStays()
+        {
+            Play play = _InLobby().Run("press OnInviteClicked", "wait 2");
+            Assert.Equal("menus: HeadToHeadMenu", play.Menus);
+            Assert.Equal(0, PlayerPrefs.GetInt("use_facebook", -1));
+            Assert.DoesNotContain("CreateFriendMatch", play.Output.ToString());
+        }
+
+        [Fact]
+        public void DismissingTheMatchmakingPopupCancelsMatchmaking()
+        {
+            Play play = Play.OnMainMenu().Run("press OnMatchmakingClicked", "wait 1", "press OnClassicModeSelected", "wait 1");
+            Assert.Equal("menus: MatchmakingPopup", play.Menus);
+            Assert.Equal("Finding an opponent...", _Label(play.Screen, "BodyLabel"));
+
+            play.Run("tap DismissButton", "wait 10");
+            Assert.Equal("menus: GameModesMenu", play.Menus);
+            Assert.Contains("\"action\":\"cancel_matchmaking\"", play.Output.ToString());
+        }
+    }
+}

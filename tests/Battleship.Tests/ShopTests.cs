@@ -1,0 +1,115 @@
+using Battleship;
+using Battleship.UI.MenuSystem;
+using FENLEREN.Purchasing;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Battleship.Tests
+{
+    /// J9: the shop and purchases through the billing stand-in (every purchase unpaid);
+    /// J10: commander and arena choice.
+    [Collection("Engine")]
+    public class ShopTests
+    {
+        static readonly string[] s_ToMainMenu = { "wait 6", "tap Key2", "tap Key0", "tap ConfirmButton", "wait 1",
+            "tap ConfirmButton", "wait 1", "tap ConfirmButton", "wait 8" };
+
+        static string Price(string productId)
+        {
+            return IAPController.Instance.GetLocalizedPriceString(IAPController.Instance.GetProductMetadata(productId));
+        }
+
+        static string Buttons(Play play)
+        {
+            return play.Screen.Split("buttons:")[1];
+        }
+
+        [Fact]
+        public void ShopTabsListProductsWithStorePricesAndAPurchaseComesBackUnpaid()
+        {
+            Play play = Play.OnMainMenu().Run("press OnShopClicked", "wait 1");
+            Assert.Equal("menus: ShopMenu", play.Menus);
+            Assert.StartsWith("$", Price("deal_gamepass"));
+            Assert.Contains("PriceLabel: " + Price("deal_gamepass"), play.Screen);
+            Assert.Contains("DescriptionLabel: Queens pack", play.Screen);
+
+            play.Run("tap CommandersTab");
+            Assert.Contains("CommanderNameLabel: NPL", play.Screen);
+            Assert.Contains("PriceLabel: " + Price("commander_vik"), play.Screen);
+            play.Run("press OnPuchaseButtonPressed", "wait 1");
+            Assert.Contains("Purchase 'commander_vik' failed. Reason: 'PaymentDeclined'", play.Output.ToString());
+            Assert.Contains("Failed to purchase shop entry commander_vik", play.Output.ToString());
+
+            play.Run("tap ArenasTab", "tap CommandersTab");
+            Assert.Contains("PriceLabel: " + Price("commander_vik"), play.Screen);
+            Assert.DoesNotContain("OwnedLabel", play.Screen);
+            Assert.Contains("PurchaseButton", Buttons(play));
+        }
+
+        [Fact]
+        public void PurchasesFromArenaAndCommanderSelectionFailAndRestoreReportsFailure()
+        {
+            Play play = Play.OnMainMenu().Run("press OnCommanderSelectionClicked", "wait 1", "press SetSelectedIndex 3");
+            Assert.Contains("CommanderNameLabel: VIK", play.Screen);
+            play.Run("press OnPurchaseButtonPressed", "wait 1");
+            Assert.Contains("Purchase 'commander_vik' failed. Reason: 'PaymentDeclined'", play.Output.ToString());
+            Assert.Contains("PurchaseCommanderButton", Buttons(play));
+            Assert.DoesNotContain("CommanderChangeButton", Buttons(play));
+
+            play.Run("press OnBackPressed", "wait 1", "press OnSoloPlayClicked", "wait 1", "press OnClassicModeSelected", "wait 1",
+                "press SetSelectedIndex 4");
+            Assert.Contains("ArenaNameLabel: Strait of Gibraltar", play.Screen);
+            play.Run("press OnPurchaseButtonClicked", "wait 1");
+            Assert.Contains("Purchase 'arena_straitofgibraltar' failed. Reason: 'PaymentDeclined'", play.Output.ToString());
+            Assert.DoesNotContain("SelectArenaButton", Buttons(play));
+
+            play.Run("press OnBackPressed", "wait 1", "press OnSettingsClicked", "wait 1", "press RestorePurchases", "wait 1");
+            Assert.Contains("BodyLabel: Purchases could not be restored", play.Screen);
+        }
+
+        [Fact]
+        public void EquippedFreeCommanderIsSavedAndShownOnMainMenu()
+        {
+            Play play = Play.OnMainMenu().Run("press OnCommanderSelectionClicked", "wait 1", "press SetSelectedIndex 3");
+            Assert.Contains("PurchaseCommanderButton", Buttons(play));
+            play.Run("press OnCancelChangeButtonPressed");
+            Assert.Contains("CommanderNameLabel: Engineer", play.Screen);
+
+            play.Run("press SetSelectedIndex 1", "press OnChangeButtonPressed", "press OnBackPressed", "wait 1");
+            Assert.Equal("menus: MainMenu", play.Menus);
+            Assert.Equal("IGN", AppController.Instance.User.equipedCommanderId);
+            Assert.Equal("IGN_BASE", _MainMenuCommander());
+
+            new Play(play.SaveFolder).Run("wait 8");
+            Assert.Equal("IGN_BASE", _MainMenuCommander());
+        }
+
+        [Fact]
+        public void CommanderBoughtThroughTheStoreIsOwnedInTheShopAndCanBeEquipped()
+        {
+            Play play = new Play();
+            UnityPurchasing.TestMarkPurchased("commander_vik");
+            play.Run(s_ToMainMenu).Run("press OnShopClicked", "wait 1", "tap CommandersTab");
+            Assert.Contains("CommanderName: VIK", play.Screen);
+            Assert.Contains("PriceLabel: Owned", play.Screen);
+            Assert.Contains("OwnedLabel: Owned", play.Screen);
+            Assert.DoesNotContain("PurchaseButton", Buttons(play));
+
+            play.Run("press OnBackPressed", "wait 1", "press OnCommanderSelectionClicked", "wait 1", "press SetSelectedIndex 2");
+            Assert.Contains("CommanderNameLabel: VIK", play.Screen);
+            play.Run("press OnLockCommanderClicked", "press OnBackPressed", "wait 1");
+            Assert.Equal("VIK", AppController.Instance.User.equipedCommanderId);
+
+            // Only the product bought is owned.
+            Assert.False(Utils.CheckIapOwned("commander_npl"));
+        }
+
+        static string _MainMenuCommander()
+        {
+            MainMenu menu = UnityEngine.Object.FindObjectOfType<MainMenu>();
+            return menu.GetComponentsInChildren<Image>().First(i => i.gameObject.name == "Commander").sprite.name;
+        }
+    }
+}
