@@ -57,16 +57,22 @@ namespace Host
         {
             foreach (var behaviour in _Active<MonoBehaviour>().Reverse())
             {
-                MethodInfo method = behaviour.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
-                    .FirstOrDefault(m => m.Name == handler && m.GetParameters().Count(p => !p.IsOptional) <= args.Length
-                        && m.GetParameters().Length >= args.Length);
-                if (method == null)
-                    continue;
-                ParameterInfo[] parameters = method.GetParameters();
-                object[] values = parameters.Select((p, i) => i < args.Length ? _Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
-                method.Invoke(behaviour, values);
-                EngineHost.Frame();
-                return;
+                foreach (MethodInfo method in behaviour.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).Where(m => m.Name == handler))
+                {
+                    object[] values = _Arguments(method.GetParameters(), args);
+                    if (values == null)
+                        continue;
+                    try
+                    {
+                        method.Invoke(behaviour, values);
+                    }
+                    catch (TargetInvocationException e)
+                    {
+                        Debug.LogException(e.InnerException);
+                    }
+                    EngineHost.Frame();
+                    return;
+                }
             }
             m_Out.WriteLine("? no active " + handler);
         }
@@ -154,6 +160,21 @@ namespace Host
         {
             return EngineHost.AllObjects().Where(o => o.activeInHierarchy)
                 .SelectMany(o => o.GetComponents<T>()).Where(c => !(c is Behaviour b) || b.enabled);
+        }
+
+        /// The typed words as the handler's arguments, its defaults for the rest; null where they don't fit.
+        static object[] _Arguments(ParameterInfo[] parameters, string[] args)
+        {
+            if (args.Length > parameters.Length || parameters.Skip(args.Length).Any(p => !p.IsOptional))
+                return null;
+            try
+            {
+                return parameters.Select((p, i) => i < args.Length ? _Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
+            }
+            catch (Exception e) when (e is InvalidCastException || e is FormatException || e is ArgumentException)
+            {
+                return null;
+            }
         }
 
         static object _Convert(string value, Type type)

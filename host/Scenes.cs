@@ -205,6 +205,10 @@ namespace Host
                 _Set(c, "m_OpponentGridColours", ScriptableObject.CreateInstance<Battleship.Style.PlayerGridColours>());
                 ((RectTransform)c.transform).sizeDelta = new Vector2(1080, 1920);
                 _Placeholder(c, "CurrentGridPlaceholder", 900, 0);
+                // A cell's peg: an image with its label child.
+                var peg = Resources.Load<Image>("GenericGridCellAttachment");
+                _Child<TextMeshProUGUI>(peg, "Text");
+                _Set(c, "m_GenericGridCellAttachmentPrefab", peg.transform);
             }),
             // J2: each battle grid with its placeholders: 0 attacking, 1 defending, 2 the opponent's fleet revealed.
             (typeof(GameplayMenu), c =>
@@ -225,6 +229,9 @@ namespace Host
                 _Set(c, "m_TurnViewTransform", _Child<Battleship.View.UITurnView>(c, "TurnView").transform);
                 _Set(c, "m_InterfaceTransform", _Child<Battleship.View.UIPlayerInterface>(c, "Interface").transform);
                 _Set(c, "m_FeedbackTransform", _Child<Battleship.View.UIPlayerFeedback>(c, "Feedback").transform);
+                // The match's lessons (FTUE): each a popup that the player dismisses.
+                foreach (var id in new[] { "VictoryCondition", "SingleShot", "ChainShot", "EndTurn", "Abilities", "Energy", "UniqueAbility", "EnergyBonus" })
+                    _Child<Battleship.FTUE.FTUELesson>(c, id + "Lesson").Id = Enum.Parse<Battleship.FTUE.EFTUEIds>(id);
             }),
             (typeof(Battleship.View.UICellView), c =>
             {
@@ -238,6 +245,42 @@ namespace Host
                 var rearrange = _Child<Button>(c, "RearrangeButton");
                 _Set(c, "m_RearrangeButton", rearrange);
                 _Set(c, "m_PlayerReadyDisabledComponents", new[] { rearrange.transform, null });
+            }),
+            // J16: the address the connection watch pings is this machine, never the public one the code names.
+            (typeof(ConnectionManager), c => _Set(c, "m_CheckAddress", "127.0.0.1")),
+            // J2: a feedback animation ends through the behaviour on its animator's controller.
+            (typeof(Battleship.Feedback.FeedbackAnimator), c => (c.GetComponent<Animator>() ?? c.gameObject.AddComponent<Animator>()).runtimeAnimatorController
+                = new RuntimeAnimatorController { Behaviours = { ScriptableObject.CreateInstance<FeedbackAnimBehaviour>() } }),
+            // J2: the coin's two faces and their materials; the coin animates itself and ends on entering its state.
+            (typeof(CoinTossObject), c =>
+            {
+                _Set(c, "m_Faces", new[] { _Child<MeshRenderer>(c, "Face0"), _Child<MeshRenderer>(c, "Face1") });
+                _Set(c, "m_Materials", new[] { new Material(), new Material() });
+                c.gameObject.AddComponent<Battleship.Feedback.FeedbackAnimator>();
+                c.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { Behaviours = { ScriptableObject.CreateInstance<CoinAnimBehaviour>() } };
+            }),
+            // J3: the action bar: Mine, Sonar, Bomb and the fleet's ability (AbilityButtons with icon, highlight and
+            // cost banner), then the plain end-turn button, in the abilities container.
+            (typeof(Battleship.View.UIPlayerInterface), c =>
+            {
+                var container = _Child<RectTransform>(c, "AbilitiesContainer");
+                _Set(c, "m_AbilitiesContainer", container);
+                _Set(c, "m_ActionButtons", Enumerable.Range(0, 5).Select(i =>
+                {
+                    if (i == 4)
+                        return _Child<Button>(container, "EndTurnButton");
+                    var button = _Child<Battleship.View.AbilityButton>(container, "AbilityButton" + i);
+                    _Children(button, typeof(Image), "AbilityIcon", "Highlight");
+                    _Child<TextMeshProUGUI>(_Child<RectTransform>(button, "Banner"), "Cost");
+                    return (Button)button;
+                }).ToArray());
+            }),
+            // J3: the abilities' animation prefabs carry no FeedbackAnimator; the code adds one that is destroyed at
+            // its end instead of going back to a pool (a blank prefab gets it on GetComponent, so it is set here).
+            (typeof(Battleship.Feedback.FeedbackAnimator), c =>
+            {
+                if (new[] { "Sonar", "Bomb", "Bombardment", "Arrow", "Projectiles", "SurgicalStrike", "Salvo" }.Contains(c.gameObject.name.Replace("(Clone)", "")))
+                    ((Battleship.Feedback.FeedbackAnimator)c).SetReturnToPool(false, true);
             }),
             // (new scene values go above this line)
         };

@@ -15,6 +15,7 @@ namespace Battleship
 
         #region EditorFields
         [SerializeField] private float m_CheckInterval;
+        [SerializeField] private string m_CheckAddress = "8.8.8.8";
 
         [SerializeField] private bool m_SendAllChecks;
         [SerializeField] private bool m_SendOnConnUp;
@@ -69,7 +70,7 @@ namespace Battleship
         public void ManualConnectionCheck()
         {
             // Probes with a 2 second timeout; the result arrives later through the callback.
-            FENLEREN.Utils.Web.CheckConnection((bool status) => _OnConnectionCheck(status), "8.8.8.8", 2f);
+            FENLEREN.Utils.Web.CheckConnection((bool status) => _OnConnectionCheck(status), m_CheckAddress, 2f);
             m_Cooldown = m_CheckInterval;
         }
 
@@ -87,7 +88,7 @@ namespace Battleship
             // check runs even during a double check.
             if ((m_Cooldown < 0) && !m_OnDoubleCheck || force)
             {
-                FENLEREN.Utils.Web.CheckConnection((bool status) => _OnConnectionCheck(status), "8.8.8.8", 2f);
+                FENLEREN.Utils.Web.CheckConnection((bool status) => _OnConnectionCheck(status), m_CheckAddress, 2f);
                 m_Cooldown = m_CheckInterval;
 
             }

@@ -48,9 +48,6 @@ namespace UnityEngine
 
         public static bool InternetReachable { get; set; } = true;
 
-        // Where Ping goes, whatever address the code names: this machine unless a run points it elsewhere.
-        public static string PingAddress { get; set; } = "127.0.0.1";
-
         // Set by Application.Quit; the host ends its loop when it sees it.
         public static bool QuitRequested { get; set; }
 
@@ -130,11 +127,15 @@ namespace UnityEngine
 
         public static void Reset()
         {
-            foreach (GameObject go in s_Objects.ToArray())
+            // A few rounds: an object made while the others go (a singleton looked up in OnDisable) goes as well.
+            for (int round = 0; round < 4; round++)
             {
-                if (!go.m_Destroyed && go.transform.m_Parent == null)
+                foreach (GameObject go in s_Objects.ToArray())
                 {
-                    Lifecycle.DestroyNow(go);
+                    if (!go.m_Destroyed && go.transform.m_Parent == null)
+                    {
+                        Lifecycle.DestroyNow(go);
+                    }
                 }
             }
             s_Objects.Clear();
@@ -159,7 +160,6 @@ namespace UnityEngine
             PlayerPrefs.s_Prefs = null;
             BeforeAwake = null;
             InternetReachable = true;
-            PingAddress = "127.0.0.1";
             QuitRequested = false;
         }
 

@@ -1,6 +1,5 @@
-// Stands in for Unity's UnityEngine.Ping: a real ICMP echo through System.Net.NetworkInformation, sent to the
-// address the host's setting EngineHost.PingAddress names (this machine) in place of the one the code names;
-// answered at once, so the game's own timeout, counted in frames, never outruns a reply.
+// Stands in for Unity's UnityEngine.Ping: a real ICMP echo through System.Net.NetworkInformation, answered at once,
+// so the game's own timeout, counted in frames, never outruns a reply.
 using System.Net.NetworkInformation;
 
 namespace UnityEngine
@@ -16,7 +15,7 @@ namespace UnityEngine
             {
                 using (System.Net.NetworkInformation.Ping p = new System.Net.NetworkInformation.Ping())
                 {
-                    PingReply reply = p.Send(EngineHost.PingAddress ?? address, 1000);
+                    PingReply reply = p.Send(address, 1000);
                     if (reply.Status == IPStatus.Success)
                     {
                         m_Time = (int)reply.RoundtripTime;

@@ -22,6 +22,10 @@ namespace Battleship.Tests
         {
             new Play().Run("wait 1");
             Assert.IsType<NullEventManager>(EventManager.Instance);
+            var dropped = new List<object>();
+            EventManager.Instance.RegisterListener("ProfileSaved", dropped.Add);
+            EventManager.Instance.SendEvent("ProfileSaved", "P0");
+            Assert.Empty(dropped);
 
             Play play = Play.OnMainMenu();
             IEventManager events = EventManager.Instance;
@@ -29,14 +33,17 @@ namespace Battleship.Tests
             var byName = new List<object>();
             var byEnum = new List<object>();
             UnityEngine.Events.UnityAction<object> nameListener = byName.Add;
+            UnityEngine.Events.UnityAction<object> enumListener = byEnum.Add;
             events.RegisterListener("ProfileSaved", nameListener);
-            events.RegisterListener(ETestEvent.ScoreChanged, byEnum.Add);
+            events.RegisterListener(ETestEvent.ScoreChanged, enumListener);
 
             events.SendEvent("ProfileSaved", "P1");
             events.SendEvent(ETestEvent.ScoreChanged.ToString(), 7);
             events.SendEvent("Nobody");
             events.UnregisterListener("ProfileSaved", nameListener);
+            events.UnregisterListener(ETestEvent.ScoreChanged, enumListener);
             events.SendEvent("ProfileSaved", "P2");
+            events.SendEvent(ETestEvent.ScoreChanged.ToString(), 8);
 
             Assert.Equal(new object[] { "P1" }, byName);
             Assert.Equal(new object[] { 7 }, byEnum);

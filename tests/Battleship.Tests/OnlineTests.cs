@@ -1,4 +1,5 @@
 using System.Text.RegularExpressions;
+using Battleship.Data;
 using UnityEngine;
 using Xunit;
 
@@ -18,6 +19,33 @@ namespace Battleship.Tests
         {
             return Play.OnMainMenu().Run("press OnInviteFriendClicked", "wait 1", "press OnCreateLobbyClicked", "wait 1",
                 "press OnClassicModeSelected", "wait 1", "press OnArenaSelectedClicked", "wait 2");
+        }
+
+        [Fact]
+        public void MatchmakingFindsNobodyAndTheFakeMatchEndsATurnWhenItsTimerRunsOut()
+        {
+            Play play = Play.OnMainMenu().Run("press OnDismiss", "press OnMatchmakingClicked", "wait 1", "press OnClassicModeSelected", "wait 5");
+            string opponent = Regex.Match(play.Output.ToString(), "\"fakeOpp\":\"([^\"]+)\"").Groups[1].Value;
+            Assert.Equal("menus: HeadToHeadMenu", play.Menus);
+            Assert.Contains("PlayerNameLabel: " + opponent, play.Screen);
+
+            play.Run("press OnReadyClicked", "wait 3");
+            Assert.Equal("menus: FleetDeploymentMenu", play.Menus);
+            Assert.Equal(opponent, _Label(play.Screen, "OpponentNameLabel"));
+
+            play.Run("press PerformAutoRearrange", "press OnReadyClicked", "wait 8", "press OnDismiss", "wait 1", "press OnDismiss", "wait 1");
+            Game game = GameController.Instance.GetGame();
+            Assert.True(game.OpponentInfo.IsFakeMPMatch);
+            Assert.Equal(GamePlayer.ELogicType.AI, game.players[1].logicType);
+            Assert.Equal(30f, game.matchTimer.maxTime);
+            Assert.Equal("Your turn", _Label(play.Screen, "TurnLabel"));
+
+            play.Run("wait " + (game.matchTimer.currTime - 2));
+            Assert.Equal("Your turn", _Label(play.Screen, "TurnLabel"));
+            Assert.Matches("^00:0[0-5]$", _Label(play.Screen, "TimeWarningText"));
+            play.Run("wait 5");
+            Assert.Equal("Enemy turn", _Label(play.Screen, "TurnLabel"));
+            Assert.DoesNotContain("Pointer down", play.Output.ToString());
         }
 
         [Fact]

@@ -9,10 +9,12 @@ namespace Battleship.Tests
     [Collection("Engine")]
     public class SettingsTests
     {
+        const string k_Lesson = "Title: Commanders";
+
         [Fact]
         public void TogglesAndVolumesActOnAudioAndAreKeptForTheNextStart()
         {
-            Play play = Play.OnMainMenu().Run("press OnSettingsClicked", "wait 1", "tap MusicToggle");
+            Play play = Play.OnMainMenu().Run("press OnDismiss", "press OnSettingsClicked", "wait 1", "tap MusicToggle");
             Assert.Equal("menus: SettingsMenu", play.Menus);
             Assert.True(AudioSystem.Instance.MusicAudioSource.mute);
             _Slide(play, "SfxVolumeSlider", 0.25f);
@@ -32,24 +34,103 @@ namespace Battleship.Tests
         [Fact]
         public void ReviewedConsentSwitchesAnalyticsAndTheFacebookButton()
         {
-            Play play = Play.OnMainMenu();
+            Play play = Play.OnMainMenu().Run("press OnDismiss");
             Assert.Contains("Connect Facebook", play.Screen);
             play.Run("press OnSettingsClicked", "wait 1", "press OnReviewConsentButtonClicked", "wait 1",
                 "tap Key1", "tap Key8", "tap ConfirmButton", "wait 1", "tap ConfirmButton", "wait 1", "key Escape", "wait 1");
             Assert.Equal("menus: SettingsMenu, PrivacyPolicyPopup", play.Menus);
             play.Run("tap CancelButton", "wait 1", "tap ConfirmButton", "wait 1");
             Assert.Equal(0, PlayerPrefs.GetInt("user_consent"));
-            Assert.EndsWith("[Analytics] Disabled", play.Output.ToString().Split("Popup confirm")[^1].Split('\n')
-                .Where(l => l.StartsWith("[Analytics]")).Last());
+            Assert.EndsWith("[Analytics] Disabled", _Since(play, "Popup confirm").Split('\n').Last(l => l.StartsWith("[Analytics]")));
             play.Run("key Escape", "wait 1");
             Assert.DoesNotContain("Connect Facebook", play.Screen);
 
             play.Run("press OnSettingsClicked", "wait 1", "press OnReviewConsentButtonClicked", "wait 1",
                 "tap Key1", "tap Key8", "tap ConfirmButton", "wait 1", "tap ConfirmButton", "wait 1", "tap ConfirmButton", "wait 1");
             Assert.Equal(1, PlayerPrefs.GetInt("user_consent"));
-            Assert.Contains("[Analytics] Init with 2 handlers", play.Output.ToString().Split("Popup confirm")[^1]);
+            Assert.Contains("[Analytics] Init with 2 handlers", _Since(play, "Popup confirm"));
             play.Run("key Escape", "wait 1");
             Assert.Contains("Connect Facebook", play.Screen);
+        }
+
+        [Fact]
+        public void LaunchCountBringsThePromptAndRatingOpensTheStoreAndStopsIt()
+        {
+            Play play = _PromptedStart();
+            Assert.Equal("menus: MainMenu, EnjoyingAppPopup", play.Menus);
+            play.Run("tap YesButton", "wait 1");
+            Assert.Equal("menus: MainMenu, RateAppPopup", play.Menus);
+            play.Run("tap RateButton", "wait 1");
+            Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=com.example.navalgame", play.Output.ToString());
+            Assert.Equal("menus: MainMenu", play.Menus);
+
+            for (int i = 0; i < 4; i++)
+                Assert.Equal("menus: MainMenu", new Play(play.SaveFolder).Run("wait 6").Menus);
+        }
+
+        [Fact]
+        public void FeedbackChoiceIsRecordedAndStopsThePrompt()
+        {
+            Play play = _PromptedStart().Run("tap NoButton", "wait 1");
+            Assert.Equal("menus: MainMenu, FeedbackPopup", play.Menus);
+            play.Run("tap Feedback3", "wait 1");
+            Assert.Equal("menus: MainMenu", play.Menus);
+            Assert.Contains("[Analytics.Amazon] RateAPPFeedback {Feedback: Connectivity}", play.Output.ToString());
+
+            for (int i = 0; i < 4; i++)
+                Assert.Equal("menus: MainMenu", new Play(play.SaveFolder).Run("wait 6").Menus);
+        }
+
+        [Fact]
+        public void DismissedRatePromptComesBackAfterThreeMoreLaunches()
+        {
+            Play play = _PromptedStart().Run("tap YesButton", "wait 1", "tap DismissButton", "wait 1");
+            Assert.Equal("menus: MainMenu", play.Menus);
+            Assert.DoesNotContain("OpenURL", play.Output.ToString());
+            for (int i = 0; i < 3; i++)
+                Assert.Equal("menus: MainMenu", new Play(play.SaveFolder).Run("wait 6").Menus);
+            Assert.Equal("menus: MainMenu, EnjoyingAppPopup", new Play(play.SaveFolder).Run("wait 6").Menus);
+        }
+
+        [Fact]
+        public void CommandersLessonShowsOnTheFirstMainMenuOnceDismissed()
+        {
+            Play play = Play.OnMainMenu();
+            Assert.Contains(k_Lesson, play.Screen);
+            Assert.Contains("Play Commanders mode to use abilities and energy.", play.Screen);
+            play.Run("press OnDismiss", "wait 1");
+            Assert.DoesNotContain(k_Lesson, play.Screen);
+            Assert.Contains("CompletedFTUE {Step: CommandersMode}", play.Output.ToString());
+
+            Play second = new Play(play.SaveFolder).Run("wait 6", "press OnSoloPlayClicked", "wait 1", "key Escape", "wait 1");
+            Assert.Equal("menus: MainMenu", second.Menus);
+            Assert.DoesNotContain(k_Lesson, second.Screen);
+        }
+
+        [Fact]
+        public void LessonLeftOpenShowsAgainAtTheNextStartAndBackDismissesIt()
+        {
+            Play play = new Play(Play.OnMainMenu().SaveFolder).Run("wait 6");
+            Assert.Contains(k_Lesson, play.Screen);
+            play.Run("key Escape", "wait 1");
+            Assert.Equal("menus: MainMenu", play.Menus);
+            Assert.DoesNotContain(k_Lesson, play.Screen);
+        }
+
+        /// The start on which the launch count brings the prompt: two wins (counted, which hands over to the
+        /// launch count) lie behind this player, then three launches are counted and the fourth brings it.
+        static Play _PromptedStart()
+        {
+            Play play = Play.OnMainMenu();
+            PlayerPrefs.SetInt("rate_won_games", -1);
+            for (int i = 0; i < 3; i++)
+                Assert.Equal("menus: MainMenu", new Play(play.SaveFolder).Run("wait 6").Menus);
+            return new Play(play.SaveFolder).Run("wait 6");
+        }
+
+        static string _Since(Play play, string marker)
+        {
+            return play.Output.ToString().Split(marker)[^1];
         }
 
         /// A drag of the named slider to that value (the host has no typed line for a slider yet).

@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Battleship;
 using Battleship.UI.MenuSystem;
 using FENLEREN.Purchasing;
@@ -49,24 +50,34 @@ namespace Battleship.Tests
         }
 
         [Fact]
-        public void PurchasesFromArenaAndCommanderSelectionFailAndRestoreReportsFailure()
+        public void PurchasesFromCommanderAndArenaSelectionFailAndRestoreReportsFailure()
         {
-            Play play = Play.OnMainMenu().Run("press OnCommanderSelectionClicked", "wait 1", "press SetSelectedIndex 3");
+            Play play = Play.OnMainMenu().Run("press OnSettingsClicked", "wait 1", "press RestorePurchases", "wait 1");
+            Assert.Contains("BodyLabel: Purchases could not be restored", play.Screen);
+
+            play.Run("tap DismissButton", "wait 1", "press OnBackPressed", "wait 1", "press OnCommanderSelectionClicked", "wait 1",
+                "press SetSelectedIndex 3");
             Assert.Contains("CommanderNameLabel: VIK", play.Screen);
             play.Run("press OnPurchaseButtonPressed", "wait 1");
             Assert.Contains("Purchase 'commander_vik' failed. Reason: 'PaymentDeclined'", play.Output.ToString());
             Assert.Contains("PurchaseCommanderButton", Buttons(play));
             Assert.DoesNotContain("CommanderChangeButton", Buttons(play));
 
-            play.Run("press OnBackPressed", "wait 1", "press OnSoloPlayClicked", "wait 1", "press OnClassicModeSelected", "wait 1",
+            play.Run("press OnBackPressed", "wait 1", "press OnSoloPlayClicked", "wait 1", "press OnCommanderModeSelected", "wait 1",
                 "press SetSelectedIndex 4");
             Assert.Contains("ArenaNameLabel: Strait of Gibraltar", play.Screen);
             play.Run("press OnPurchaseButtonClicked", "wait 1");
             Assert.Contains("Purchase 'arena_straitofgibraltar' failed. Reason: 'PaymentDeclined'", play.Output.ToString());
+            Assert.Contains("PurchaseButton", Buttons(play));
             Assert.DoesNotContain("SelectArenaButton", Buttons(play));
 
-            play.Run("press OnBackPressed", "wait 1", "press OnSettingsClicked", "wait 1", "press RestorePurchases", "wait 1");
-            Assert.Contains("BodyLabel: Purchases could not be restored", play.Screen);
+            // The lobby offers the locked commander's purchase, not Ready.
+            play.Run("press SetSelectedIndex 0", "press OnArenaSelectedClicked", "wait 1", "press SetSelectedIndex 3");
+            Assert.Contains("CommanderNameLabel: VIK", play.Screen);
+            play.Run("press OnPurchaseButtonClicked", "wait 1");
+            Assert.Equal(2, Regex.Matches(play.Output.ToString(), "Purchase 'commander_vik' failed").Count);
+            Assert.Contains("PurchaseCommanderButton", Buttons(play));
+            Assert.DoesNotContain("ReadyButton", Buttons(play));
         }
 
         [Fact]

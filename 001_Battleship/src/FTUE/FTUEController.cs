@@ -10,7 +10,8 @@ namespace Battleship.FTUE
 	public class FTUEController : FENLEREN.Singleton<FTUEController>
 	{
         /// <summary>
-        /// Reads the seen lessons in Awake, before MenuManager opens MainMenu, whose Setup triggers a lesson.
+        /// Reads the seen lessons in Awake, before MenuManager opens MainMenu, whose Setup triggers
+        /// a lesson.
         /// </summary>
         private void Awake()
 		{

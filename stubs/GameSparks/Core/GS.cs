@@ -1,4 +1,5 @@
-// Stands in for GameSparks' GameSparks.Core.GS: the connection state and its events.
+// Stands in for GameSparks' GameSparks.Core.GS: the connection state (lost while the phone's network is off) and its
+// events.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -69,13 +70,25 @@ namespace GameSparks.Core
             {
                 a();
             }
-            if (s_Connecting)
+            // The server is reached through the phone's network: with it off, the connection is lost (and made
+            // again once it is back on).
+            bool reachable = Application.internetReachability != NetworkReachability.NotReachable;
+            if (s_Connecting && reachable)
             {
                 s_Connecting = false;
                 Available = true;
                 if (s_OnAvailable != null)
                 {
                     s_OnAvailable(true);
+                }
+            }
+            else if (Available && !reachable)
+            {
+                s_Connecting = true;
+                Available = false;
+                if (s_OnAvailable != null)
+                {
+                    s_OnAvailable(false);
                 }
             }
         }

@@ -121,6 +121,12 @@ namespace Battleship.UI.MenuSystem
 			Close();
 		}
 
+		public override void OnBackPressed()
+		{
+			// Saves before MainMenu is enabled again, so its OnEnable shows the equipped commander.
+			Hide();
+		}
+
 		void OnDisable()
 		{
 			_SaveInfo();

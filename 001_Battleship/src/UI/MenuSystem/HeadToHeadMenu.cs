@@ -812,8 +812,9 @@ namespace Battleship.UI.MenuSystem
 
                 int aiDiff = -1;
                 // The difficulty is the index of the first toggle that is on, in child order. It
-                // stays -1 when no toggle is on.
-                Toggle[] diffToggles = m_DifficultyController.GetComponentsInChildren<Toggle>();
+                // stays -1 when no toggle is on. The Ready state has hidden the controller by now,
+                // so inactive toggles are included.
+                Toggle[] diffToggles = m_DifficultyController.GetComponentsInChildren<Toggle>(true);
                 for (int i = 0; i < diffToggles.Length; i++)
                 {
                     if (diffToggles[i].IsOn)

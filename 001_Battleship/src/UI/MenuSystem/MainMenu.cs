@@ -238,7 +238,8 @@ namespace Battleship.UI.MenuSystem
             _UpdateMissionList();
             _UpdateFacebookButtonStatus();
 
-            // Opened a frame later, once this menu is on the stack: opened from here it would go under MainMenu.
+            // Opened a frame later, once this menu is on the stack: opened from here, inside Open, the
+            // popup would be pushed first and hidden under MainMenu.
             if (Rate.RateController.Instance.ShouldTriggerPopup())
                 StartCoroutine(_ShowEnjoyingAppPopup());
 
