@@ -55,6 +55,7 @@ namespace Host
                 _Set(e, "id", id);
                 _Set(e, "prefab", Resources.Load<GameObject>("Pool/" + id));
             }))),
+            // J11: both volume sliders, wired to OnVolumeChanged as the scene wired them.
             (typeof(SettingsMenu), c =>
             {
                 foreach (string name in new[] { "MusicVolumeSlider", "SfxVolumeSlider" })
@@ -158,6 +159,7 @@ namespace Host
                 _Set(c, "m_Badge", _Child<Image>(c, "Badge"));
                 _Set(c, "m_Avatar", _Child<Image>(c, "Avatar"));
             }),
+            // J12: the rating popups, over MainMenu, with their buttons and the labels Awake sets.
             (typeof(EnjoyingAppPopup), c =>
             {
                 _Set(c, "DisableMenusUnderneath", false);
@@ -188,6 +190,7 @@ namespace Host
                 "SoundMissionBarCompleted", "SoundCollectingMedals", "SoundMissionReplacement", "SoundRankBadgeAppearing",
                 "SoundRankUpCelebration", "SoundRankBadgeSwitching", "SoundRankNumberChanging", "SoundRankStarAddedToBadge" }
                 .Select(n => new Battleship.Audio.SAudioFile { Name = Enum.Parse<Battleship.Audio.EAudioFile>(n), Clip = Resources.Load<AudioClip>("Audio/" + n), Volume = 1f }).ToArray())),
+            // J13: MainMenu's lesson, triggered by its Setup.
             (typeof(MainMenu), c => _Set(_Child<Battleship.FTUE.FTUELesson>(c, "CommandersModeLesson"), "m_FTUEId", Battleship.FTUE.EFTUEIds.CommandersMode)),
             // J2: the lobby's difficulty toggles (Easy, Normal, Hard) in a ToggleGroup, Normal on.
             (typeof(HeadToHeadMenu), c =>
@@ -233,11 +236,14 @@ namespace Host
                 foreach (var id in new[] { "VictoryCondition", "SingleShot", "ChainShot", "EndTurn", "Abilities", "Energy", "UniqueAbility", "EnergyBonus" })
                     _Child<Battleship.FTUE.FTUELesson>(c, id + "Lesson").Id = Enum.Parse<Battleship.FTUE.EFTUEIds>(id);
             }),
+            // J2: a cell's parts, and the grid it is laid out in (a clone gets its view under its grid's placeholder).
             (typeof(Battleship.View.UICellView), c =>
             {
+                _Set(c, "gridView", c.GetComponentInParent<Battleship.View.UIGridView>());
                 _Set(c, "m_CellImage", _Child<Image>(c, "CellImage"));
                 _Set(c, "m_Text", _Child<TextMeshProUGUI>(c, "Text"));
             }),
+            // J2: a deploy slot's compartment prefab (a slot clone lies below the blank-filling depth).
             (typeof(Battleship.View.Deploy.UIPlayerShipSlot), c => _Set(c, "m_CompartmentPrefab", Resources.Load<Image>("Compartment").transform)),
             // J2: what the deployment hides once the player is ready: the rearrange button, and the ship layer (set by Setup).
             (typeof(FleetDeploymentMenu), c =>
@@ -245,6 +251,11 @@ namespace Host
                 var rearrange = _Child<Button>(c, "RearrangeButton");
                 _Set(c, "m_RearrangeButton", rearrange);
                 _Set(c, "m_PlayerReadyDisabledComponents", new[] { rearrange.transform, null });
+                // The ship slots (hidden in classic) lie beside the grid, not over it.
+                var slots = _Child<RectTransform>(c, "PlayerDeployViewContainer");
+                slots.anchoredPosition = new Vector2(-700, 0);
+                _Set(c, "m_PlayerDeployViewContainer", slots.transform);
+                _Set(c, "m_PlayerDeployView", _Child<RectTransform>(slots, "PlayerDeployView").gameObject.AddComponent<Battleship.View.Deploy.UIPlayerDeployView>());
             }),
             // J16: the address the connection watch pings is this machine, never the public one the code names.
             (typeof(ConnectionManager), c => _Set(c, "m_CheckAddress", "127.0.0.1")),
@@ -282,6 +293,13 @@ namespace Host
                 if (new[] { "Sonar", "Bomb", "Bombardment", "Arrow", "Projectiles", "SurgicalStrike", "Salvo" }.Contains(c.gameObject.name.Replace("(Clone)", "")))
                     ((Battleship.Feedback.FeedbackAnimator)c).SetReturnToPool(false, true);
             }),
+            // J3: a ship compartment's coordinate label is a child (the compartment hides it, not itself).
+            (typeof(Battleship.View.UIPlayerShipCompartmentView), c => _Child<TextMeshProUGUI>(c, "CoordLabel")),
+            // J2: the end-of-match banner's sounds (it paces the banner by a clip's length), added to the list above.
+            (typeof(Battleship.Audio.AudioSystem), c => _Set(c, "m_SoundEffects", ((Battleship.Audio.SAudioFile[])_Field(c.GetType(), "m_SoundEffects").GetValue(c) ?? new Battleship.Audio.SAudioFile[0])
+                .Concat(new[] { "SoundPlayerVictory", "SoundPlayerDraw" }.Select(n => new Battleship.Audio.SAudioFile { Name = Enum.Parse<Battleship.Audio.EAudioFile>(n), Clip = Resources.Load<AudioClip>("Audio/" + n), Volume = 1f })).ToArray())),
+            // J2: a ship compartment's deploy splash (set off when a moved ship is dropped).
+            (typeof(Battleship.View.UIPlayerShipCompartmentView), c => _Set(c, "m_DeploySplashObj", _Child<RectTransform>(c, "DeploySplash").gameObject)),
             // (new scene values go above this line)
         };
 

@@ -46,14 +46,26 @@ public class BattleshipAchievements : FENLEREN.Singleton< BattleshipAchievements
         { EAchievementStats.STAT_MEDALS_COLLECTED, new[] { EAchievements.ACH_COLLECT_MEDALS_12, EAchievements.ACH_COLLECT_MEDALS_38, EAchievements.ACH_COLLECT_MEDALS_128 } },
     };
 
-    private System.Collections.Generic.Dictionary<EAchievementStats, int> m_Progress = new System.Collections.Generic.Dictionary<EAchievementStats, int>();
+    /// <summary>
+    /// Progress and achieved flags are kept in PlayerPrefs under "achievement_" + their name, so they last
+    /// from one start to the next; the saved flags are marked in AchievementSystem when this comes to life.
+    /// </summary>
+    private void Awake()
+    {
+        for ( int i = 0 ; i < (int)EAchievements.NUM_ACHIEVEMENTS ; ++i )
+        {
+            AchievementMetadata achievementObj = AchievementSystem.Instance.GetAchievementById( ((EAchievements)i).ToString() );
+            if ( achievementObj != null && UnityEngine.PlayerPrefs.GetInt( "achievement_" + (EAchievements)i ) == 1 )
+            {
+                achievementObj.achieved = true;
+            }
+        }
+    }
 
     public void IncrementProgress( EAchievementStats stat, int incrementValue = 1)
     {
-        int progress;
-        m_Progress.TryGetValue( stat, out progress );
-        progress += incrementValue;
-        m_Progress[stat] = progress;
+        int progress = UnityEngine.PlayerPrefs.GetInt( "achievement_" + stat ) + incrementValue;
+        UnityEngine.PlayerPrefs.SetInt( "achievement_" + stat, progress );
         M.LogF( "Achievements", "{0} progress {1}", stat, progress );
 
         foreach ( EAchievements achievement in s_StatAchievements[stat] )
@@ -72,6 +84,7 @@ public class BattleshipAchievements : FENLEREN.Singleton< BattleshipAchievements
         if ( achievementObj != null && !achievementObj.achieved )
         {
             achievementObj.achieved = true;
+            UnityEngine.PlayerPrefs.SetInt( "achievement_" + achievement, 1 );
             M.Log( "Achievements", "achieved " + achievement.ToString() );
             _CheckAllAchieved();
         }

@@ -74,7 +74,6 @@ namespace Battleship
 			if ( m_CurrentIndex >= 0 && m_CurrentIndex < m_QueueLength )
 			{
 				bool finished = m_Queue[ m_CurrentIndex ].IsFinished();
-				if (System.Environment.GetEnvironmentVariable("CLASSICDBG") != null) { string d = m_CurrentIndex + "/" + m_QueueLength + " " + _Dbg(m_Queue[ m_CurrentIndex ]); if (d != s_Dbg) { s_Dbg = d; System.Console.WriteLine("CLASSICDBG " + d); } } // CLASSICDBG
 				if ( finished )
 				{
 					m_Queue[ m_CurrentIndex ].OnEnd();
@@ -123,8 +122,7 @@ namespace Battleship
 
 		// Variables
 
-		private static FeedbackController	s_Instance = null; static string s_Dbg; // CLASSICDBG
-		static string _Dbg(object f) { if (f == null) return "null"; string n = f.GetType().Name + (((Feedback.IFeedback)f).IsFinished() ? "+" : "-"); if (f is UnityEngine.Component cc) { n += "(" + cc.gameObject.activeInHierarchy + " " + cc.GetComponent<UnityEngine.Animator>()?.enabled + " " + cc.GetComponent<UnityEngine.Animator>()?.runtimeAnimatorController + " " + ""; for (var tt = cc.transform; tt != null; tt = tt.parent) n += tt.name + ":" + tt.gameObject.activeSelf + "/"; n += ")"; } var bf = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance; for (var t = f.GetType(); t != null; t = t.BaseType) { var q = t.GetField("m_Queue", bf); var i = t.GetField("m_QueueIndex", bf); if (q != null && i != null) { var l = (System.Collections.IList)q.GetValue(f); int idx = (int)i.GetValue(f); return n + "[" + idx + "/" + l.Count + (idx >= 0 && idx < l.Count ? " " + _Dbg(l[idx]) : "") + "]"; } var fl = t.GetField("m_List", bf) ?? t.GetField("m_Feedbacks", bf); if (fl != null && fl.GetValue(f) is System.Collections.IList ll) { var parts = new System.Collections.Generic.List<string>(); foreach (var x in ll) parts.Add(_Dbg(x)); return n + "{" + string.Join(",", parts) + "}"; } } return n; } // CLASSICDBG
+		private static FeedbackController	s_Instance = null;
 		private	List<Feedback.IFeedback>	m_Queue = new List<Feedback.IFeedback>();
 
 		private int							m_CurrentIndex = -1;

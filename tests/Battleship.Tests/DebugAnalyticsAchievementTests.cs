@@ -29,11 +29,19 @@ namespace Battleship.Tests
         }
 
         [Fact]
-        public void GiveEnergyCheatWithoutAMatchGivesNothing()
+        public void GiveEnergyCheatGivesTheLocalPlayerEnergyInARunningMatchOnly()
         {
             Play play = Play.OnMainMenu();
             GameController.GiveEnergyCheat(3);
             Assert.Contains("Give Energy failed: no game found", play.Output.ToString());
+
+            _InBattle(play);
+            GamePlayer local = GameController.Instance.GetGame().GetLocalPlayer();
+            int before = local.Energy;
+            GameController.GiveEnergyCheat(3);
+            play.Run("wait 1");
+            Assert.Equal(before + 3, local.Energy);
+            Assert.Contains("EnergyLabel: " + (before + 3), play.Screen);
         }
 
         [Fact]
@@ -52,14 +60,34 @@ namespace Battleship.Tests
         [Fact]
         public void WithConsentTheGamesEventsReachBothHandlers()
         {
-            Play play = Play.OnMainMenu().Run("press OnConnectToFacebookClicked", "wait 1", "press OnShopClicked", "wait 1");
+            Play play = _InBattle(Play.OnMainMenu().Run("press OnConnectToFacebookClicked", "wait 1"))
+                .Run("cell OffenseGrid 0 0", "wait 1", "key Escape", "wait 1", "press OnQuitPressed", "wait 1", "tap YesButton", "wait 2");
+            Assert.Equal("menus: MainMenu", play.Menus);
             string log = play.Output.ToString();
             Assert.Contains("[Analytics] Init with 2 handlers", log);
             foreach (string handler in new[] { "Amazon", "Facebook" })
             {
                 Assert.Contains($"[Analytics.{handler}] AppLaunched {{}}", log);
                 Assert.Contains($"[Analytics.{handler}] FacebookLogin {{}}", log);
-                Assert.Contains($"[Analytics.{handler}] ShopEnter {{}}", log);
+                Assert.Contains($"[Analytics.{handler}] GameStart {{Variation: VsAI, Mode: Classic, Arena: MontevideoClassic, Commander: ENG, Difficulty: ", log);
+                Assert.Contains($"[Analytics.{handler}] Forfeit {{}}", log);
+            }
+        }
+
+        [Fact]
+        public void WithConsentTheAnswersToTheRatingPromptOfTwoWinsReachBothHandlers()
+        {
+            Play play = _WinMatch(Play.OnMainMenu(), "Easy").Run("press OnContinueClicked", "wait 5", "press OnMainMenuClicked", "wait 3");
+            Assert.Equal("menus: MainMenu", play.Menus);
+            _WinMatch(play, "Easy").Run("press OnContinueClicked", "wait 5", "press OnMainMenuClicked", "wait 3");
+            Assert.Equal("menus: MainMenu, EnjoyingAppPopup", play.Menus);
+
+            play.Run("tap YesButton", "wait 1", "tap RateButton", "wait 1");
+            string log = play.Output.ToString();
+            foreach (string handler in new[] { "Amazon", "Facebook" })
+            {
+                Assert.Contains($"[Analytics.{handler}] RateAPPEnjoying {{Response: Yes}}", log);
+                Assert.Contains($"[Analytics.{handler}] RateAPPRate {{Action: Rate}}", log);
             }
         }
 
@@ -67,24 +95,46 @@ namespace Battleship.Tests
         public void WithoutConsentAnalyticsIsDisabledAndNothingReachesTheHandlers()
         {
             Play play = new Play().Run("wait 6", "tap Key4", "tap Key0", "tap ConfirmButton", "wait 1",
-                "tap ConfirmButton", "wait 1", "tap CancelButton", "wait 1", "tap ConfirmButton", "wait 8",
-                "press OnShopClicked", "wait 1");
+                "tap ConfirmButton", "wait 1", "tap CancelButton", "wait 1", "tap ConfirmButton", "wait 8");
+            _InBattle(play);
             Assert.Equal(0, PlayerPrefs.GetInt("user_consent"));
             string log = play.Output.ToString();
             Assert.Contains("[Analytics] Disabled", log);
+            Assert.Contains("[GameController] EnterGame", log);
             Assert.DoesNotContain("[Analytics.", log);
+        }
+
+        [Fact]
+        public void AWonHardMatchUnlocksItsAchievementsThroughTheResultsAndRewards()
+        {
+            Play play = _WinMatch(Play.OnMainMenu(), "Hard");
+            Assert.Equal("menus: ResultsMenu", play.Menus);
+            foreach (EAch a in new[] { EAch.ACH_STREAK_4, EAch.ACH_WIN_GAMES_HARD_1, EAch.ACH_ACCURACY_50, EAch.ACH_SCORE_300 })
+                Assert.True(_Achieved(a), a.ToString());
+            foreach (EAch a in new[] { EAch.ACH_WIN_GAMES_HARD_10, EAch.ACH_WIN_GAMES_100, EAch.ACH_RANK_UP, EAch.ACH_ACHIEVE_ALL })
+                Assert.False(_Achieved(a), a.ToString());
+
+            play.Run("press OnContinueClicked", "wait 5");
+            Assert.Equal("menus: RewardsMenu", play.Menus);
+            Assert.Contains("RankLabel: 2", play.Screen);
+            Assert.True(_Achieved(EAch.ACH_RANK_UP));
+            Assert.Contains("[Achievements] STAT_MEDALS_COLLECTED progress 2", play.Output.ToString());
         }
 
         [Fact]
         public void AStatUnlocksTheAchievementsWhoseNumberItReaches()
         {
-            Play.OnMainMenu();
-            BattleshipAchievements achievements = BattleshipAchievements.Instance;
-
-            achievements.IncrementProgress(EStat.STAT_GAMES_WON_HARD);
+            Play play = Play.OnMainMenu();
+            BattleshipAchievements.Instance.IncrementProgress(EStat.STAT_GAMES_WON_HARD);
             Assert.True(_Achieved(EAch.ACH_WIN_GAMES_HARD_1));
             Assert.False(_Achieved(EAch.ACH_WIN_GAMES_HARD_10));
-            achievements.IncrementProgress(EStat.STAT_GAMES_WON_HARD, 8);
+            BattleshipAchievements.Instance.IncrementProgress(EStat.STAT_GAMES_WON_HARD, 8);
+            Assert.False(_Achieved(EAch.ACH_WIN_GAMES_HARD_10));
+
+            // The next start goes on from the saved progress and keeps what was achieved.
+            new Play(play.SaveFolder).Run("wait 6");
+            BattleshipAchievements achievements = BattleshipAchievements.Instance;
+            Assert.True(_Achieved(EAch.ACH_WIN_GAMES_HARD_1));
             Assert.False(_Achieved(EAch.ACH_WIN_GAMES_HARD_10));
             achievements.IncrementProgress(EStat.STAT_GAMES_WON_HARD);
             Assert.True(_Achieved(EAch.ACH_WIN_GAMES_HARD_10));
@@ -109,6 +159,26 @@ namespace Battleship.Tests
 
             achievements.SetAchieved(EAch.ACH_ACCURACY_50);
             Assert.True(_Achieved(EAch.ACH_ACHIEVE_ALL));
+        }
+
+        /// A Classic match against the computer (the difficulty's toggle tapped, else Normal), deployed and on
+        /// the player's first turn, past the lessons.
+        static Play _InBattle(Play play, string difficulty = null)
+        {
+            return play.Run("press OnDismiss", "press OnSoloPlayClicked", "wait 1", "press OnClassicModeSelected", "wait 1",
+                "press OnArenaSelectedClicked", "wait 1", "press OnReadyClicked", "wait 1", difficulty == null ? "" : "tap " + difficulty,
+                "press OnReadyClicked", "wait 2", "press PerformAutoRearrange", "wait 1", "press OnReadyClicked", "wait 8",
+                "press OnDismiss", "press OnDismiss", "wait 1");
+        }
+
+        /// A Classic match against the computer at that difficulty, every shot on a ship, to the results.
+        static Play _WinMatch(Play play, string difficulty)
+        {
+            _InBattle(play, difficulty);
+            Game game = GameController.Instance.GetGame();
+            foreach (Cell cell in game.GetOpponentForPlayer(game.GetLocalPlayer().playerId).grid.cellList.Where(c => c.ship != null))
+                play.Run($"cell OffenseGrid {cell.id.row} {cell.id.col}", "wait 2", "press OnDismiss", "wait 1");
+            return play.Run("wait 10");
         }
 
         static bool _Achieved(EAch achievement)

@@ -22,7 +22,7 @@ namespace Battleship.Tests
         }
 
         [Fact]
-        public void MatchmakingFindsNobodyAndTheFakeMatchEndsATurnWhenItsTimerRunsOut()
+        public void MatchmakingFindsNobodyAndTheFakeMatchRunsOnATurnTimerToRewards()
         {
             Play play = Play.OnMainMenu().Run("press OnDismiss", "press OnMatchmakingClicked", "wait 1", "press OnClassicModeSelected", "wait 5");
             string opponent = Regex.Match(play.Output.ToString(), "\"fakeOpp\":\"([^\"]+)\"").Groups[1].Value;
@@ -46,6 +46,21 @@ namespace Battleship.Tests
             play.Run("wait 5");
             Assert.Equal("Enemy turn", _Label(play.Screen, "TurnLabel"));
             Assert.DoesNotContain("Pointer down", play.Output.ToString());
+
+            // The player's turn comes back, and every cell of the opponent's fleet is fired at.
+            for (int i = 0; i < 30 && _Label(play.Screen, "TurnLabel") != "Your turn"; i++)
+                play.Run("wait 1");
+            // A tap while a sinking ship's feedback still plays is not taken: the player taps again.
+            foreach (Cell cell in game.players[1].grid.cellList.Where(c => c != null && c.ship != null))
+                for (int i = 0; i < 3 && cell.state != Cell.State.HIT; i++)
+                    play.Run("cell OffenseGrid " + cell.id.row + " " + cell.id.col, "wait 2", "press OnDismiss");
+            play.Run("wait 10");
+            Assert.Equal("menus: ResultsMenu", play.Menus);
+            Assert.Contains("PlayerNameLabel: " + opponent, play.Screen);
+            play.Run("press OnContinueClicked", "wait 8");
+            Assert.Equal("menus: RewardsMenu", play.Menus);
+            play.Run("press OnMainMenuClicked", "wait 2");
+            Assert.Equal("menus: MainMenu", play.Menus);
         }
 
         [Fact]

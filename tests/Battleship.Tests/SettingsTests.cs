@@ -23,6 +23,8 @@ namespace Battleship.Tests
             play.Run("press OpenURL https://example.org/terms", "key Escape", "wait 1");
             Assert.Contains("OpenURL: https://example.org/terms", play.Output.ToString());
             Assert.Equal("menus: MainMenu", play.Menus);
+            Assert.Contains("[Analytics.Amazon] MusicDisabled {}", play.Output.ToString());
+            Assert.DoesNotContain("SoundEffectsDisabled", play.Output.ToString());
 
             Play second = new Play(play.SaveFolder).Run("wait 6");
             Assert.True(AudioSystem.Instance.MusicAudioSource.mute);
@@ -54,10 +56,14 @@ namespace Battleship.Tests
         }
 
         [Fact]
-        public void LaunchCountBringsThePromptAndRatingOpensTheStoreAndStopsIt()
+        public void SecondWonMatchBringsThePromptAndRatingOpensTheStoreAndStopsIt()
         {
-            Play play = _PromptedStart();
+            Play play = _WonMatch(Play.OnMainMenu().Run("press OnDismiss"));
+            if (play.Menus != "menus: MainMenu") File.WriteAllText("/tmp/settings-notes/out.txt", play.Output.ToString());
+            Assert.Equal("menus: MainMenu", play.Menus);
+            _WonMatch(play.Run("press OnDismiss"));
             Assert.Equal("menus: MainMenu, EnjoyingAppPopup", play.Menus);
+            Assert.Contains("BodyLabel: Are you enjoying Battleship?", play.Screen);
             play.Run("tap YesButton", "wait 1");
             Assert.Equal("menus: MainMenu, RateAppPopup", play.Menus);
             play.Run("tap RateButton", "wait 1");
@@ -115,6 +121,57 @@ namespace Battleship.Tests
             play.Run("key Escape", "wait 1");
             Assert.Equal("menus: MainMenu", play.Menus);
             Assert.DoesNotContain(k_Lesson, play.Screen);
+        }
+
+        [Fact]
+        public void FirstMatchLessonsShowOnceAndAreRememberedAtTheNextStart()
+        {
+            Play play = _InBattle(Play.OnMainMenu().Run("press OnDismiss"));
+            Assert.Contains("Title: Victory", play.Screen);
+            play.Run("press OnDismiss", "wait 1");
+            Assert.Contains("Title: Fire", play.Screen);
+            play.Run("press OnDismiss", "wait 1", _ShotAtShip(), "wait 1.5");
+            Assert.Contains("Title: Hit!", play.Screen);
+            play.Run("press OnDismiss", "wait 1", _ShotAtShip(), "wait 1.5");
+            Assert.DoesNotContain("Title: ", play.Screen);
+            Assert.Equal(2, _Opponent().GetNumCellsWithState(Battleship.Data.Cell.State.HIT));
+
+            Play second = _InBattle(new Play(play.SaveFolder).Run("wait 6"));
+            Assert.DoesNotContain("Title: ", second.Screen);
+            second.Run(_ShotAtShip(), "wait 1.5").Run(_ShotAtShip(), "wait 1.5");
+            Assert.DoesNotContain("Title: ", second.Screen);
+            Assert.Equal(2, _Opponent().GetNumCellsWithState(Battleship.Data.Cell.State.HIT));
+        }
+
+        static Play _InBattle(Play play)
+        {
+            return play.Run("press OnSoloPlayClicked", "wait 1", "press OnClassicModeSelected", "wait 1", "press OnArenaSelectedClicked", "wait 1",
+                "press OnReadyClicked", "wait 1", "press OnReadyClicked", "wait 2", "press PerformAutoRearrange", "wait 1", "press OnReadyClicked", "wait 8");
+        }
+
+        /// A Classic match against the computer, won by firing only at its ships, and back to MainMenu.
+        static Play _WonMatch(Play play)
+        {
+            _InBattle(play);
+            Battleship.Data.Game game = GameController.Instance.GetGame();
+            for (int i = 0; i < 80 && !game.m_Ended && _Opponent().cellList.Any(c => c.ship != null && c.state == Battleship.Data.Cell.State.UNATTACKED); i++)
+                play.Run("press OnDismiss", _ShotAtShip(), "wait 1.5");
+            for (int i = 0; i < 20 && play.Menus != "menus: ResultsMenu"; i++)
+                play.Run("wait 1");
+            return play.Run("press OnContinueClicked", "wait 3", "press OnMainMenuClicked", "wait 1");
+        }
+
+        static Battleship.Data.Grid _Opponent()
+        {
+            Battleship.Data.Game game = GameController.Instance.GetGame();
+            return game.GetOpponentForPlayer(game.GetLocalPlayer().playerId).grid;
+        }
+
+        /// The tap on the opponent's grid at an unattacked cell of one of its ships (the test knows where they lie).
+        static string _ShotAtShip()
+        {
+            Battleship.Data.Cell cell = _Opponent().cellList.Where(c => c.ship != null && c.state == Battleship.Data.Cell.State.UNATTACKED).First();
+            return "cell OffenseGrid " + cell.id.row + " " + cell.id.col;
         }
 
         /// The start on which the launch count brings the prompt: two wins (counted, which hands over to the

@@ -92,8 +92,8 @@ namespace Battleship.Data
 		}
 
 		/// <summary>
-		/// The first mode always seeds the result, even when it returns -1. A mode with no entries
-		/// can therefore give -1, which the next mode then replaces as if unset.
+		/// A mode with no entries gives -1, which is skipped like the -1 ("no data") of
+		/// GetHighest and GetTotal.
 		/// </summary>
 		public int GetLowest(UserStats.EUserStat stat)
 		{
@@ -102,7 +102,7 @@ namespace Battleship.Data
 			{
                 int temp = UserStats[s].GetLowest(stat);
 
-				if (temp < lowest || lowest == -1)
+				if (temp != -1 && (temp < lowest || lowest == -1))
 				{
                     lowest = temp;
 				}

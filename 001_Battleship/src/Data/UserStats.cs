@@ -153,13 +153,13 @@ namespace Battleship.Data
 		}
 
 		/// <summary>
-		/// Treats a stored -1 as unset, so the first value is always accepted. This is used for
-		/// "fastest"-style stats.
+		/// Treats a stored -1 or 0 (a commander's new array is zero-filled) as unset, so the first
+		/// value is always accepted. This is used for "fastest"-style stats.
 		/// </summary>
 		public void SetIfLower(string commanderId, EUserStat stat, int value)
 		{
 			int oldValue = GetStat(commanderId, stat);
-			if (value < oldValue || oldValue == -1)
+			if (value < oldValue || oldValue <= 0)
 			{
 				SetStat(commanderId, stat, value);
 			}
@@ -172,7 +172,8 @@ namespace Battleship.Data
 
 			foreach (int[] arr in m_Stats.Values)
 			{
-				if (arr[s] < lowest || lowest == -1)
+				// 0 is unset, as in SetIfLower.
+				if (arr[s] > 0 && (arr[s] < lowest || lowest == -1))
 				{
 					lowest = arr[s];
 				}

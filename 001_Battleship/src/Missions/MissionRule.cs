@@ -50,7 +50,8 @@ namespace Battleship.Missions
 	{
 	    public bool Check(MissionStats stats, MissionPropertiesWrapper args)
 	    {
-	        return stats.arena == args.arena;
+	        // The Classic grid of the arena ("<arena>Classic") also satisfies the rule.
+	        return stats.arena == args.arena || stats.arena == args.arena + "Classic";
 	    }
 	}
 

@@ -162,7 +162,8 @@ namespace Battleship.Missions
                         value = (finishedGame && m_Player.fleetDescId.Equals(m.MissionProps.commander)) ? 1 : 0;
                         break;
                     case EMission.PlayGamesInArenaMission:
-                        value = (finishedGame && m_Player.ArenaDescId.Equals(m.MissionProps.arena)) ? 1 : 0;
+                        // As PlayInArenaRule: the arena's Classic grid counts too.
+                        value = (finishedGame && (m_Player.ArenaDescId.Equals(m.MissionProps.arena) || m_Player.ArenaDescId.Equals(m.MissionProps.arena + "Classic"))) ? 1 : 0;
                         break;
                     case EMission.FirstShotCountMission:
                         value = hitFirstShot ? 1 : 0;

@@ -64,6 +64,8 @@ namespace Battleship.View
 		}
 		public void UpdateCellColour(){ _UpdateCellColour();}
 		public void DestroyPeg(){
+			// A cell struck by an action without a shot feedback (guided projectiles, corvus) holds no peg.
+			if(m_Peg == null) return;
 			m_Peg.Deactivate();
 			m_Peg = null;
 		}

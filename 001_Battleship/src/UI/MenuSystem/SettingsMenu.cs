@@ -56,15 +56,15 @@ namespace Battleship.UI.MenuSystem
 			m_RevisionNumberLabel.text = string.Empty;
 			m_RestorePurchasesButton.gameObject.SetActive(false);
 
-			// Save here the initial values
-            m_MusicOriginal = m_MusicToggle.IsOn;
-            m_SfxOriginal = m_SfxToggle.IsOn;
-
 			// Init with stored values
             m_MusicToggle.IsOn = AppController.Instance.User.gameSettings.music;
             m_SfxToggle.IsOn = AppController.Instance.User.gameSettings.sfx;
 			m_MusicVolumeSlider.value = AppController.Instance.User.gameSettings.musicVolume;
 			m_SfxVolumeSlider.value = AppController.Instance.User.gameSettings.sfxVolume;
+
+			// Save here the initial values
+            m_MusicOriginal = m_MusicToggle.IsOn;
+            m_SfxOriginal = m_SfxToggle.IsOn;
 
 			// Listeners are added after the stored values are set, so loading them does not
 			// trigger a save.

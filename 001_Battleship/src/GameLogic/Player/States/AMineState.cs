@@ -6,7 +6,7 @@ using Battleship.Data.Logic;
 
 namespace Battleship.GameLogic.Player.States {
   /// <summary>
-  /// AI state that lays a mine on one of the AI's own probed but empty cells.
+  /// AI state that lays a mine on one of the AI's own unattacked, empty cells.
   /// </summary>
   public class AMineState : PlayerState {
     Cell m_SelectedCell;
@@ -24,9 +24,9 @@ namespace Battleship.GameLogic.Player.States {
     }
 
     static bool _IsValidCell(Cell cell) {
-      // Only probed cells with no ship qualify, so the mine sits where the opponent has already
-      // looked.
-      return cell.state == Cell.State.PROBE && cell.ship == null;
+      // Only unattacked cells with no ship can take a mine (ActionMine's rules); HasViableMineCells
+      // looks for such a cell next to a probe.
+      return cell.state == Cell.State.UNATTACKED && cell.ship == null;
     }
 
     bool _DoMine() {

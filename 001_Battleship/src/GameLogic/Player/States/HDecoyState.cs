@@ -154,8 +154,7 @@ namespace Battleship.GameLogic.Player.States
 
         public override string GetInstructions()
         {
-            // This text is fixed at four and does not follow m_NumDecoys.
-            return "Decoy: Pick 4 cells to place decoy ships on.";
+            return "Decoy: Pick " + m_NumDecoys + " cells to place decoy ships on.";
         }
     } // class HDecoyState
 } // namespace Battleship.GameLogic.Player.States

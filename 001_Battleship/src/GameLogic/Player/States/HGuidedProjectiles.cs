@@ -211,7 +211,7 @@ namespace Battleship.GameLogic.Player.States
 
 		public override string GetInstructions()
 		{
-			return "Guided Projectiles: Will hit 2 random ship pieces";
+			return "Guided Projectiles: Will hit " + m_Ability.accuracy + " random ship pieces";
 		}
 	}
 } // namespace Battleship.GameLogic.Player.States

@@ -191,6 +191,13 @@ namespace Battleship.GameLogic.Player.States
 
 		public override bool Update()
 		{
+			// Enter made the copies before the own grid was switched in and laid out again, so they
+			// follow the grid's current layout, as the fleet's own views do.
+			for (int i = 0; i < m_Ships.Count; i++)
+			{
+				m_Ships[i].Refresh(true);
+			}
+
 			HighlightErrors();
 
 			if (Input.GetMouseButtonDown(0))

@@ -170,7 +170,7 @@ namespace Battleship.GameLogic.Player.States
 
 		public override string GetInstructions()
 		{
-			return "Near Miss Detector: Pick " + m_Ability.accuracy + " missed shot cells. If they are near misses, they will turn yellow";
+			return "Near Miss Detector: Pick " + m_SelectedCells.Length + " missed shot cells. If they are near misses, they will turn yellow";
 		}
 	}
 } // namespace Battleship.GameLogic.Player.States

@@ -185,7 +185,7 @@ namespace Battleship.GameLogic.Player.States
 
 		public override string GetInstructions()
 		{
-			return "Shield: Pick 4 cells to place a shield over - protecting each cell from 1 attack.";
+			return "Shield: Pick " + m_NumShields + " cells to place a shield over - protecting each cell from 1 attack.";
 		}
 	}
 }
