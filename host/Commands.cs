@@ -77,10 +77,10 @@ namespace Host
             m_Out.WriteLine("? no active " + handler);
         }
 
-        /// A click on the active button or toggle of that object name.
+        /// A click on the active button or toggle of that object name (or PARENT/NAME).
         public void Tap(string name)
         {
-            Selectable target = _Active<Selectable>().LastOrDefault(s => s.gameObject.name == name && s.interactable);
+            Selectable target = _Active<Selectable>().LastOrDefault(s => _Named(s.transform, name) && s.interactable);
             if (target is Button button)
                 button.onClick.Invoke();
             else if (target != null)
@@ -154,6 +154,15 @@ namespace Host
                 throw new ArgumentException("no active grid " + grid);
             RectTransform cell = view.GetCellView(row, col).rectTransform;
             return cell.TransformPoint(cell.rect.center);
+        }
+
+        /// NAME, or PARENT/NAME where several objects share a name.
+        static bool _Named(Transform transform, string name)
+        {
+            int slash = name.LastIndexOf('/');
+            if (slash < 0)
+                return transform.name == name;
+            return transform.name == name.Substring(slash + 1) && transform.parent != null && _Named(transform.parent, name.Substring(0, slash));
         }
 
         static IEnumerable<T> _Active<T>() where T : Component

@@ -309,6 +309,8 @@ namespace Host
         public static void Start(string saveFolder)
         {
             EngineHost.Reset();
+            // The game's feedback queue is a plain static: empty at a start, as in a new process.
+            FeedbackController.Instance.Reset();
             EngineHost.PersistentDataPath = saveFolder;
             EngineHost.BeforeAwake = _SetSceneValues;
             EngineHost.RegisterScene(0, "Splash", () =>

@@ -188,7 +188,9 @@ namespace Battleship.Tests
 
             // Shield (on the bar): the own ship cells picked are shielded.
             Coord[] shielded = _Cells(me, true).Take(2).ToArray();
-            _Fire(play, me, 3, "tap Shield", "wait 1", _Cell("DefenseGrid", shielded[0]), _Cell("DefenseGrid", shielded[1]));
+            play.Run("wait 1", "tap Shield", "wait 1");
+            Assert.Contains("StateLabel: Shield: Pick 2 cells", play.Screen);
+            _Fire(play, me, 3, _Cell("DefenseGrid", shielded[0]), _Cell("DefenseGrid", shielded[1]));
             Assert.All(shielded, c => Assert.Equal(Cell.State.SHIELD, me.grid[c].state));
 
             // Jammer: in the computer's next turn, none of its abilities can be used.
@@ -215,7 +217,9 @@ namespace Battleship.Tests
             Coord area = them.grid.cellList.Select(c => c.id).Where(c => c.x <= them.grid.bounds.w - 3 && c.y <= them.grid.bounds.h - 3
                 && small.compartmentList.All(s => s.GetGridCoord().x - c.x is >= 0 and < 3 && s.GetGridCoord().y - c.y is >= 0 and < 3))
                 .OrderBy(c => _InArea(them.grid, c, x => x.ship != null)).First();
-            _Fire(play, me, 5, "tap GuidedProjectiles", "wait 1", _Cell("OffenseGrid", area));
+            play.Run("wait 1", "tap GuidedProjectiles", "wait 1");
+            Assert.Contains("StateLabel: Guided Projectiles: Will hit 3 ", play.Screen);
+            _Fire(play, me, 5, _Cell("OffenseGrid", area));
             Assert.Equal(Math.Min(3, _InArea(them.grid, area, c => c.ship != null)), _InArea(them.grid, area, c => c.state == Cell.State.HIT));
             Assert.False(small.IsActive());
             _Dismiss(play);
@@ -249,7 +253,9 @@ namespace Battleship.Tests
             Assert.Equal("RYN", me.commanderId);
             GameController.GiveEnergyCheat(30);
             Coord[] decoys = _Cells(me, false).Take(2).ToArray();
-            _Fire(play, me, 3, "tap Decoy", "wait 1", _Cell("DefenseGrid", decoys[0]), _Cell("DefenseGrid", decoys[1]));
+            play.Run("wait 1", "tap Decoy", "wait 1");
+            Assert.Contains("StateLabel: Decoy: Pick 2 cells", play.Screen);
+            _Fire(play, me, 3, _Cell("DefenseGrid", decoys[0]), _Cell("DefenseGrid", decoys[1]));
             Assert.All(decoys, c => Assert.Equal(Cell.State.DECOY, me.grid[c].state));
 
             // Air force: a ship dragged on the own grid to free cells moves there.
@@ -290,9 +296,60 @@ namespace Battleship.Tests
             play.Run("wait 2");
         }
 
+        [Fact]
+        public void ComputersAbilityStatesStrikeThePlayersGridForTheirCost()
+        {
+            // The computer's commander is set in the lobby (the opponent's edit); each state is run as the computer's
+            // turn runs it, after its reasoning has weighed the grid.
+            var fleets = new (int index, string commander, string[] abilities)[]
+            {
+                (0, "ENG", new[] { "AS", "TP", "PS", "BB", "SR", "MN" }), (1, "IGN", new[] { "SV", "ST", "RD" }),
+                (2, "ITA", new[] { "CV", "JM", "SH" }), (3, "VIK", new[] { "BM" }), (4, "NPL", new[] { "AC" }),
+            };
+            foreach (var (index, commander, abilities) in fleets)
+            {
+                Play play = _ToMyTurn(_StartMatch(1, null, index));
+                Game game = _Game();
+                GamePlayer me = game.GetLocalPlayer(), computer = _Opponent(game);
+                Assert.Equal(commander, computer.commanderId);
+                game.currentPlayerTurn = computer.playerId;
+                computer.Energy = 40;
+                // A hit and a miss of the computer on the player's grid, for corvus and sonar.
+                Assert.Equal(EActionErrorCode.NoError, game.ExecuteAction(new ActionSingleShot(computer.playerId, _Cells(me, true)[0])));
+                Assert.Equal(EActionErrorCode.NoError, game.ExecuteAction(new ActionSingleShot(computer.playerId, _Cells(me, false)[0])));
+                foreach (string ability in abilities)
+                {
+                    AIPlayerLogic logic = (AIPlayerLogic)computer.Logic;
+                    logic.reasoning.DeliberateAction();
+                    PlayerState state = _ComputerState(ability, game, computer);
+                    int energy = computer.Energy, attacked = _Attacked(me.grid);
+                    state.Enter();
+                    bool done = false;
+                    for (int i = 0; i < 10 && !done; i++)
+                        done = state.Update();
+                    state.Exit();
+                    Assert.True(done, commander + " " + ability + " never finished");
+                    Assert.Contains(game.history.GetGameTurn(game.currentTurn).actions, a => a.type == ability && a.playerId == computer.playerId);
+                    Assert.Equal(energy - computer.GetCostForAbility(computer.FindAbility(ability)), computer.Energy);
+                    if (ability is "AS" or "TP" or "PS" or "BB" or "SV" or "ST" or "CV" or "BM" or "AC")
+                        Assert.True(_Attacked(me.grid) > attacked, commander + " " + ability + " struck nothing");
+                }
+                play.Run("wait 3");
+            }
+        }
+
+        static PlayerState _ComputerState(string ability, Game game, GamePlayer computer) => ability switch
+        {
+            "AS" => new AAirStrikeState(game, computer), "TP" => new ATorpedoState(game, computer), "PS" => new AProjectilesState(game, computer),
+            "BB" => new ABombState(game, computer), "SR" => new ASonarState(game, computer), "MN" => new AMineState(game, computer),
+            "SV" => new ASalvoState(game, computer), "ST" => new ASurgicalStrikeState(game, computer), "RD" => new ARadarState(game, computer),
+            "CV" => new ACorvusState(game, computer), "JM" => new AJammerState(game, computer), "SH" => new AShieldState(game, computer),
+            "BM" => new ABombardmentState(game, computer), _ => new AArchersState(game, computer),
+        };
+
         // ---- helpers ----
 
-        static Play _StartMatch(int commanderIndex, string purchase = null)
+        static Play _StartMatch(int commanderIndex, string purchase = null, int opponentIndex = -1)
         {
             // The feedback queue is a plain singleton: what an earlier test left playing in this process goes.
             FeedbackController.Instance.Reset();
@@ -301,8 +358,10 @@ namespace Battleship.Tests
                 UnityPurchasing.TestMarkPurchased(purchase);
             return play.Run("wait 6", "tap Key2", "tap Key0", "tap ConfirmButton", "wait 1", "tap ConfirmButton", "wait 1", "tap ConfirmButton", "wait 8",
                 "press OnSoloPlayClicked", "wait 1", "press OnCommanderModeSelected", "wait 1", "press OnArenaSelectedClicked", "wait 1",
-                "press SetSelectedIndex " + commanderIndex, "wait 1", "press OnReadyClicked", "wait 1", "press OnReadyClicked", "wait 3",
-                "press OnReadyClicked", "wait 8");
+                "press SetSelectedIndex " + commanderIndex, "wait 1")
+                .Run(opponentIndex < 0 ? new[] { "press OnReadyClicked", "wait 1" }
+                    : new[] { "press OnCommanderEditClicked Opponent", "press SetSelectedIndex " + opponentIndex, "press OnLockCommanderClicked", "wait 1" })
+                .Run("press OnReadyClicked", "wait 3", "press OnReadyClicked", "wait 8");
         }
 
         /// Plays on (lessons dismissed, the computer's turn waited out) until the player can act on their turn.

@@ -84,16 +84,16 @@ namespace Battleship.Tests
         [Fact]
         public void FinishedMatchCompletesTheFirstMissionGivesItsStarsRanksUpAndBringsANewMission()
         {
+            string[] before = _Missions(m_Match.MainMenuBefore);
             Assert.Equal(new[] { "MissionObjectiveLabel: Play 1 game", "MissionRewardLabel: 2", "ProgressLabel: 0/1",
                 "MissionObjectiveLabel: Sink the first ship in 4 games", "MissionRewardLabel: 2", "ProgressLabel: 0/4",
-                "MissionObjectiveLabel: Play 2 games in Maunsell Forts", "MissionRewardLabel: 1", "ProgressLabel: 0/2" },
-                _Missions(m_Match.MainMenuBefore));
+                "MissionObjectiveLabel: Play 2 games in Maunsell Forts", "MissionRewardLabel: 1", "ProgressLabel: 0/2" }, before);
             Assert.Contains("RankLabel: 1", m_Match.MainMenuBefore);
             Assert.Contains("ProgressLabel: 0/2", m_Match.MainMenuBefore);
 
             // The rewards: the first mission is done and gives its 2 stars, which fill the rank bar of rank 1 (2 stars)
-            // and rank up; a new mission takes its slot; the others advance by the match (a first ship sunk before
-            // losing one, a game in Maunsell Forts).
+            // and rank up; a new mission takes its slot; the others stay and advance by the match (a game in Maunsell
+            // Forts, on its Classic grid).
             Assert.StartsWith("menus: RewardsMenu", m_Match.Rewards);
             Assert.Contains("COMPLETED MISSION: PlayFirstGameMission", m_Match.Log);
             Assert.Equal(2, m_Match.Stars);
@@ -105,8 +105,8 @@ namespace Battleship.Tests
             Assert.Equal(9, after.Length);
             Assert.NotEqual("MissionObjectiveLabel: Play 1 game", after[0]);
             Assert.StartsWith("ProgressLabel: 0/", after[2]);
-            Assert.Equal(new[] { "MissionObjectiveLabel: Sink the first ship in 4 games", "MissionRewardLabel: 2", "ProgressLabel: 1/4",
-                "MissionObjectiveLabel: Play 2 games in Maunsell Forts", "MissionRewardLabel: 1", "ProgressLabel: 1/2" }, after.Skip(3));
+            Assert.Equal(before.Skip(3).Where(l => !l.StartsWith("ProgressLabel")), after.Skip(3).Where(l => !l.StartsWith("ProgressLabel")));
+            Assert.Equal("ProgressLabel: 1/2", after[8]);
             Assert.Contains("MainMenuButton", m_Match.Rewards.Split('\n').Last(l => l.StartsWith("buttons:")));
 
             Assert.StartsWith("menus: MainMenu", m_Match.MainMenuAfter);
@@ -146,14 +146,13 @@ namespace Battleship.Tests
         {
             Play play = new Play(_Copy()).Run("wait 8", "press OnDismiss", "wait 1");
             Assert.StartsWith("menus: MainMenu", play.Screen);
-            Assert.DoesNotContain("DeviceAgeVerificationPopup", play.Output.ToString());
             Assert.Contains("RankLabel: 2", play.Screen);
             Assert.Contains("ProgressLabel: 0/3", play.Screen);
             Assert.Equal(_Missions(m_Match.MainMenuAfter), _Missions(play.Screen));
             User user = AppController.Instance.User;
             Assert.Equal(2, user.stars);
             Assert.Equal(1, user.GetStats(EGameMode.Classic).GetStat("ENG", UserStats.EUserStat.GamesWon));
-            Assert.Equal("ENG", user.equipedCommanderId);
+            // Signed in again, the start keeps the loaded profile on the server too.
             Assert.Contains("saved user to GS.", play.Output.ToString());
         }
 

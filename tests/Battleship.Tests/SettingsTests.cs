@@ -59,7 +59,6 @@ namespace Battleship.Tests
         public void SecondWonMatchBringsThePromptAndRatingOpensTheStoreAndStopsIt()
         {
             Play play = _WonMatch(Play.OnMainMenu().Run("press OnDismiss"));
-            if (play.Menus != "menus: MainMenu") File.WriteAllText("/tmp/settings-notes/out.txt", play.Output.ToString());
             Assert.Equal("menus: MainMenu", play.Menus);
             _WonMatch(play.Run("press OnDismiss"));
             Assert.Equal("menus: MainMenu, EnjoyingAppPopup", play.Menus);
