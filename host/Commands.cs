@@ -37,6 +37,7 @@ namespace Host
                     case "press": Press(words[1], words.Skip(2).ToArray()); break;
                     case "tap": Tap(words[1]); break;
                     case "type": Type(string.Join(" ", words.Skip(1))); break;
+                    case "slide": Slide(words[1], _Float(words[2])); break;
                     case "cell": Cell(words[1], int.Parse(words[2]), int.Parse(words[3])); break;
                     case "drag": Drag(words[1], int.Parse(words[2]), int.Parse(words[3]), int.Parse(words[4]), int.Parse(words[5])); break;
                     case "key": Key((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); break;
@@ -87,6 +88,17 @@ namespace Host
                 target.OnPointerUp(new PointerEventData(null));
             else
                 m_Out.WriteLine("? no active button " + name);
+            EngineHost.Frame();
+        }
+
+        /// The active slider of that object name moved to value.
+        public void Slide(string name, float value)
+        {
+            Slider slider = _Active<Slider>().LastOrDefault(s => _Named(s.transform, name) && s.interactable);
+            if (slider == null)
+                m_Out.WriteLine("? no active slider " + name);
+            else
+                slider.value = value;
             EngineHost.Frame();
         }
 

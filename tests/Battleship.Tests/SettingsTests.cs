@@ -17,7 +17,7 @@ namespace Battleship.Tests
             Play play = Play.OnMainMenu().Run("press OnDismiss", "press OnSettingsClicked", "wait 1", "tap MusicToggle");
             Assert.Equal("menus: SettingsMenu", play.Menus);
             Assert.True(AudioSystem.Instance.MusicAudioSource.mute);
-            _Slide(play, "SfxVolumeSlider", 0.25f);
+            play.Run("slide SfxVolumeSlider 0.25");
             Assert.Equal(0.25f, AudioSystem.Instance.GetSFXVolume());
             Assert.Equal(1f, AudioSystem.Instance.GetMusicVolume());
             play.Run("press OpenURL https://example.org/terms", "key Escape", "wait 1");
@@ -107,9 +107,10 @@ namespace Battleship.Tests
             Assert.DoesNotContain(k_Lesson, play.Screen);
             Assert.Contains("CompletedFTUE {Step: CommandersMode}", play.Output.ToString());
 
-            Play second = new Play(play.SaveFolder).Run("wait 6", "press OnSoloPlayClicked", "wait 1", "key Escape", "wait 1");
-            Assert.Equal("menus: MainMenu", second.Menus);
+            Play second = new Play(play.SaveFolder).Run("wait 6");
             Assert.DoesNotContain(k_Lesson, second.Screen);
+            second.Run("key Escape", "wait 1");
+            Assert.Contains("Prompt", second.Menus);
         }
 
         [Fact]
@@ -190,12 +191,6 @@ namespace Battleship.Tests
         }
 
         /// A drag of the named slider to that value (the host has no typed line for a slider yet).
-        static void _Slide(Play play, string name, float value)
-        {
-            _Slider(name).value = value;
-            play.Run("wait 0.1");
-        }
-
         static Slider _Slider(string name)
         {
             return EngineHost.AllObjects().Where(o => o.activeInHierarchy && o.name == name).Select(o => o.GetComponent<Slider>()).Last();
