@@ -40,11 +40,11 @@ namespace Battleship.Tests
             Game game = GameController.Instance.GetGame();
             GamePlayer me = game.GetLocalPlayer(), computer = game.GetOpponentForPlayer(me.playerId);
             var seen = new System.Text.StringBuilder();
-            _Settle(play, seen);
-            _Fire(play, computer.grid.cellList.First(x => x.ship == null), seen);
+            play.Settle(seen);
+            play.Fire(computer.grid.cellList.First(x => x.ship == null), seen);
             Assert.True(game.currentTurn >= 2, "the computer played no turn");
             foreach (Cell cell in computer.grid.cellList.Where(x => x.ship != null))
-                _Fire(play, cell, seen);
+                play.Fire(cell, seen);
             Assert.Contains("Miss", seen.ToString());
             Assert.Contains("Hit!", seen.ToString());
             Assert.Contains("Enemy turn", seen.ToString());
@@ -80,7 +80,7 @@ namespace Battleship.Tests
             Game game = GameController.Instance.GetGame();
             GamePlayer me = game.GetLocalPlayer(), computer = game.GetOpponentForPlayer(me.playerId);
             Cell water = computer.grid.cellList.First(x => x.ship == null);
-            _Fire(play, water, null);
+            play.Fire(water);
             int shots = me.PlayerStats.Shots, turn = game.currentTurn;
 
             play.Run($"cell OffenseGrid {water.id.row} {water.id.col}", "wait 4");
@@ -101,7 +101,7 @@ namespace Battleship.Tests
             Assert.Equal(Battleship.GameLogic.Player.AIPlayerLogic.EAIDifficulty.Hard, ((Battleship.GameLogic.Player.AIPlayerLogic)computer.Logic).aiDiff);
 
             int shotsTaken = me.grid.cellList.Count(x => !x.IsAttackable(false, true));
-            _Fire(play, computer.grid.cellList.First(x => x.ship == null), null);
+            play.Fire(computer.grid.cellList.First(x => x.ship == null));
             Assert.True(me.grid.cellList.Count(x => !x.IsAttackable(false, true)) > shotsTaken, "the computer fired no shot");
         }
 
@@ -113,39 +113,7 @@ namespace Battleship.Tests
             Play play = Play.OnMainMenu().Run(s_ToLobby).Run("press OnReadyClicked", "tap " + difficulty, "press OnReadyClicked",
                 "wait 2", "press PerformAutoRearrange", "press OnReadyClicked", "wait 1");
             Assert.Contains("GameplayMenu", play.Menus);
-            return _Settle(play, null);
-        }
-
-        /// Taps the cell until the shot is taken, then waits for the player's next turn or the results.
-        static void _Fire(Play play, Cell cell, System.Text.StringBuilder seen)
-        {
-            for (int tries = 0; tries < 5 && cell.IsAttackable(false, true); tries++)
-            {
-                play.Run($"cell OffenseGrid {cell.id.row} {cell.id.col}");
-                for (int i = 0; i < 4 && cell.IsAttackable(false, true); i++)
-                    play.Run("wait 0.5");
-            }
-            Assert.False(cell.IsAttackable(false, true), "the shot at " + cell.id + " was not taken\n" + play.Screen);
-            _Settle(play, seen);
-        }
-
-        /// Waits, dismissing the lessons shown, until the player can fire again or the results show.
-        static Play _Settle(Play play, System.Text.StringBuilder seen)
-        {
-            for (int i = 0; i < 120; i++)
-            {
-                play.Run("wait 0.5");
-                string screen = play.Screen;
-                seen?.Append(screen);
-                if (screen.Contains("ResultsMenu"))
-                    break;
-                Game game = GameController.Instance.GetGame();
-                if (FTUEController.Instance.GetCurrentLesson() != null)
-                    play.Run("press OnDismiss");
-                else if (game != null && game.currentPlayerTurn == game.GetLocalPlayer().playerId && FeedbackController.Instance.IsFinished())
-                    break;
-            }
-            return play;
+            return play.Settle();
         }
 
         static UIGridView _Grid(string name)

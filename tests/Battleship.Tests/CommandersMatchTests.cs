@@ -23,9 +23,10 @@ namespace Battleship.Tests
             Assert.Equal(EGameMode.Commanders, game.GameModifiers.GameMode);
             Assert.Equal("IGN", me.commanderId);
 
-            // Misses only, turn after turn, until the computer has used an ability of its own fleet; each turn gives
-            // 2 energy, and the action bar offers Mine, Sonar, Bomb and the fleet's Salvo with their costs.
-            for (int turn = 0; turn < 12 && !_UsedAbility(game, computer); turn++)
+            // Misses only, turn after turn, until the computer has used an ability of its own fleet and the player has
+            // the 5 energy of a salvo; each turn gives 2 energy, and the action bar offers Mine, Sonar, Bomb and the
+            // fleet's Salvo with their costs.
+            for (int turn = 0; turn < 12 && (!_UsedAbility(game, computer) || me.Energy < 5); turn++)
             {
                 _ToMyTurn(play);
                 int energy = me.Energy;
@@ -78,9 +79,10 @@ namespace Battleship.Tests
             GameController.GiveEnergyCheat(3 - me.Energy);
             play.Run("wait 1");
 
-            // Bomb costs 4: its button is disabled and the state is not entered, even through the bar's handler.
+            // Bomb costs 4: its button is disabled; torpedo (4, off the bar) is refused by the bar's handler too.
             Assert.DoesNotContain("Bomb", _Buttons(play));
-            play.Run("press OnActionPressed Bomb", "press OnActionPressed Torpedo", "wait 1");
+            play.Run("tap Bomb", "press OnActionPressed Torpedo", "wait 1");
+            Assert.Contains("? no active button Bomb", play.Output.ToString());
             Assert.Equal(GamePlayer.EState.SingleShot, me.state);
             Assert.Equal(EActionErrorCode.PlayerMustHaveEnergyRule,
                 game.ExecuteAction(new ActionBomb(me.playerId, me.FindAbility(ActionBomb.TYPE_ID), _Square(_Opponent(game).grid))));

@@ -40,6 +40,39 @@ namespace Battleship.Tests
             return this;
         }
 
+        /// Taps the cell of the opponent's grid until the shot is taken, then waits for the player's next turn or
+        /// the results.
+        public Play Fire(Battleship.Data.Cell cell, System.Text.StringBuilder seen = null)
+        {
+            for (int tries = 0; tries < 5 && cell.IsAttackable(false, true); tries++)
+            {
+                Run($"cell OffenseGrid {cell.id.row} {cell.id.col}");
+                for (int i = 0; i < 4 && cell.IsAttackable(false, true); i++)
+                    Run("wait 0.5");
+            }
+            Assert.False(cell.IsAttackable(false, true), "the shot at " + cell.id + " was not taken\n" + Screen);
+            return Settle(seen);
+        }
+
+        /// Waits, dismissing the lessons shown, until the player can fire again or the results show.
+        public Play Settle(System.Text.StringBuilder seen = null)
+        {
+            for (int i = 0; i < 120; i++)
+            {
+                Run("wait 0.5");
+                string screen = Screen;
+                seen?.Append(screen);
+                if (screen.Contains("ResultsMenu"))
+                    break;
+                Battleship.Data.Game game = Battleship.GameController.Instance.GetGame();
+                if (Battleship.FTUE.FTUEController.Instance.GetCurrentLesson() != null)
+                    Run("press OnDismiss");
+                else if (game != null && game.currentPlayerTurn == game.GetLocalPlayer().playerId && Battleship.FeedbackController.Instance.IsFinished())
+                    break;
+            }
+            return this;
+        }
+
         public string Screen => m_Commands.Screen();
 
         /// The open menus and popups, as `screen` names them.

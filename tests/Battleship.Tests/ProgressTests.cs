@@ -28,12 +28,12 @@ namespace Battleship.Tests
             play.Run("press OnSoloPlayClicked", "wait 1", "press OnClassicModeSelected", "wait 1", "press SetSelectedIndex 1",
                 "press OnArenaSelectedClicked", "wait 1", "press OnReadyClicked", "tap Easy", "press OnReadyClicked", "wait 2",
                 "press PerformAutoRearrange", "press OnReadyClicked", "wait 1");
-            _Settle(play);
+            play.Settle();
             Game game = GameController.Instance.GetGame();
             GamePlayer computer = game.GetOpponentForPlayer(game.GetLocalPlayer().playerId);
-            _Fire(play, computer.grid.cellList.First(x => x.ship == null));
+            play.Fire(computer.grid.cellList.First(x => x.ship == null));
             foreach (Cell cell in computer.grid.cellList.Where(x => x.ship != null))
-                _Fire(play, cell);
+                play.Fire(cell);
             Turns = game.currentTurn;
             Results = play.Run("wait 5").Screen;
             play.Run("press OnContinueClicked", "wait 1");
@@ -45,28 +45,6 @@ namespace Battleship.Tests
             Stars = AppController.Instance.User.stars;
             Log = play.Output.ToString();
             SaveFolder = play.SaveFolder;
-        }
-
-        /// Taps the cell of the computer's grid until the shot is taken, then waits for the next turn or the results.
-        static void _Fire(Play play, Cell cell)
-        {
-            for (int tries = 0; tries < 5 && cell.IsAttackable(false, true); tries++)
-                play.Run($"cell OffenseGrid {cell.id.row} {cell.id.col}", "wait 1");
-            _Settle(play);
-        }
-
-        /// Waits, dismissing the lessons shown, until the player can fire again or the results show.
-        static void _Settle(Play play)
-        {
-            for (int i = 0; i < 120 && !play.Menus.Contains("ResultsMenu"); i++)
-            {
-                play.Run("wait 0.5");
-                Game game = GameController.Instance.GetGame();
-                if (FTUEController.Instance.GetCurrentLesson() != null)
-                    play.Run("press OnDismiss");
-                else if (game != null && game.currentPlayerTurn == game.GetLocalPlayer().playerId && FeedbackController.Instance.IsFinished())
-                    break;
-            }
         }
     }
 
