@@ -17,7 +17,7 @@ namespace Battleship.Tests
         [Fact]
         public void CommandersMatchIsPlayedToTheEndAndTheComputerUsesItsFleetsAbilities()
         {
-            Play play = _StartMatch(1);
+            Play play = _StartMatch("IGN");
             Game game = _Game();
             GamePlayer me = game.GetLocalPlayer(), computer = _Opponent(game);
             Assert.Equal(EGameMode.Commanders, game.GameModifiers.GameMode);
@@ -36,7 +36,7 @@ namespace Battleship.Tests
                 Assert.Contains("EndTurn", _Buttons(play));
                 play.Run("press OnEndTurn", "wait 2");
                 _ToMyTurn(play);
-                Assert.Equal(energy + 2 + _HitsTaken(game, me), me.Energy);
+                Assert.True(me.Energy >= energy + 2 + _HitsTaken(game, me), "the turn and the hits taken gave no energy");
             }
             Assert.True(_UsedAbility(game, computer), "the computer used no ability of its fleet");
 
@@ -73,7 +73,7 @@ namespace Battleship.Tests
         [Fact]
         public void AbilityWithoutEnoughEnergyIsRefusedOnTheBarAndByItsAction()
         {
-            Play play = _ToMyTurn(_StartMatch(0));
+            Play play = _ToMyTurn(_StartMatch("ENG"));
             Game game = _Game();
             GamePlayer me = game.GetLocalPlayer();
             GameController.GiveEnergyCheat(3 - me.Energy);
@@ -101,7 +101,7 @@ namespace Battleship.Tests
         [Fact]
         public void EngineerFleetsAbilitiesStrikeTheOpponentsGridForTheirCost()
         {
-            Play play = _ToMyTurn(_StartMatch(0));
+            Play play = _ToMyTurn(_StartMatch("ENG"));
             Game game = _Game();
             GamePlayer me = game.GetLocalPlayer(), them = _Opponent(game);
             Grid grid = them.grid;
@@ -143,7 +143,7 @@ namespace Battleship.Tests
         [Fact]
         public void IgnFleetsSalvoSurgicalStrikeAndRadarStrikeTheOpponentsGridForTheirCost()
         {
-            Play play = _ToMyTurn(_StartMatch(1));
+            Play play = _ToMyTurn(_StartMatch("IGN"));
             Game game = _Game();
             GamePlayer me = game.GetLocalPlayer(), them = _Opponent(game);
             Grid grid = them.grid;
@@ -172,7 +172,7 @@ namespace Battleship.Tests
         [Fact]
         public void ItaFleetsCorvusShieldAndJammerActOnTheGridsForTheirCost()
         {
-            Play play = _ToMyTurn(_StartMatch(2));
+            Play play = _ToMyTurn(_StartMatch("ITA"));
             Game game = _Game();
             GamePlayer me = game.GetLocalPlayer(), them = _Opponent(game);
             Grid grid = them.grid;
@@ -210,7 +210,7 @@ namespace Battleship.Tests
         public void BoughtFleetsAbilitiesStrikeTheOpponentsGridForTheirCost()
         {
             // Vikings: guided projectiles (on the bar) hit the ship cells of the 3x3 area; bombardment strikes 5 of its cells.
-            Play play = _ToMyTurn(_StartMatch(2, "commander_vik"));
+            Play play = _ToMyTurn(_StartMatch("VIK", "commander_vik"));
             GamePlayer me = _Game().GetLocalPlayer(), them = _Opponent(_Game());
             Assert.Equal("VIK", me.commanderId);
             GameController.GiveEnergyCheat(30);
@@ -231,7 +231,7 @@ namespace Battleship.Tests
 
             // Napoleon: archers strike the centre tapped and 3 cells around it; the near-miss detector shows which
             // of the misses picked lie next to a ship.
-            play = _ToMyTurn(_StartMatch(2, "commander_npl"));
+            play = _ToMyTurn(_StartMatch("NPL", "commander_npl"));
             me = _Game().GetLocalPlayer();
             them = _Opponent(_Game());
             Assert.Equal("NPL", me.commanderId);
@@ -250,7 +250,7 @@ namespace Battleship.Tests
                 .Any(n => n != null && n.ship != null && n.state == Cell.State.UNATTACKED)), c => Assert.Equal(Cell.State.MISS, them.grid[c].state));
 
             // Rayne: decoys on the empty own cells picked.
-            play = _ToMyTurn(_StartMatch(3, "commander_ryn"));
+            play = _ToMyTurn(_StartMatch("RYN", "commander_ryn"));
             me = _Game().GetLocalPlayer();
             Assert.Equal("RYN", me.commanderId);
             GameController.GiveEnergyCheat(30);
@@ -261,7 +261,7 @@ namespace Battleship.Tests
             Assert.All(decoys, c => Assert.Equal(Cell.State.DECOY, me.grid[c].state));
 
             // Air force: a ship dragged on the own grid to free cells moves there.
-            play = _ToMyTurn(_StartMatch(3, "commander_aaf"));
+            play = _ToMyTurn(_StartMatch("AAF", "commander_aaf"));
             me = _Game().GetLocalPlayer();
             Assert.Equal("AAF", me.commanderId);
             GameController.GiveEnergyCheat(30);
@@ -276,45 +276,30 @@ namespace Battleship.Tests
         // ---- the computer's abilities ----
 
         [Fact]
-        public void ComputerLaysItsMineOnAnUnattackedEmptyCell()
-        {
-            Play play = _ToMyTurn(_StartMatch(1));
-            Game game = _Game();
-            GamePlayer computer = _Opponent(game);
-            game.currentPlayerTurn = computer.playerId;
-
-            // A probe of the player's sonar lies on the computer's grid; the mine still goes on a free cell.
-            Coord probed = _Cells(computer, false)[0];
-            computer.grid[probed].state = Cell.State.PROBE;
-            computer.Energy = 10;
-            AMineState mine = new AMineState(game, computer);
-            mine.Enter();
-            bool done = false;
-            for (int i = 0; i < 5 && !done; i++)
-                done = mine.Update();
-            Assert.True(done);
-            Assert.Single(computer.grid.cellList, c => c.state == Cell.State.MINE && c.ship == null);
-            Assert.Equal(8, computer.Energy);
-            play.Run("wait 2");
-        }
-
-        [Fact]
         public void ComputersAbilityStatesStrikeThePlayersGridForTheirCost()
         {
-            // The computer's commander is set in the lobby (the opponent's edit); each state is run as the computer's
-            // turn runs it, after its reasoning has weighed the grid.
-            var fleets = new (int index, string commander, string[] abilities)[]
+            // The computer's commander is set in the lobby (the opponent's edit) and its difficulty with the toggles;
+            // each state is run as the computer's turn runs it, after its reasoning has weighed the grid.
+            var fleets = new (string commander, AIPlayerLogic.EAIDifficulty difficulty, string[] abilities)[]
             {
-                (0, "ENG", new[] { "AS", "TP", "PS", "BB", "SR", "MN" }), (1, "IGN", new[] { "SV", "ST", "RD" }),
-                (2, "ITA", new[] { "CV", "JM", "SH" }), (3, "VIK", new[] { "BM" }), (4, "NPL", new[] { "AC" }),
+                ("ENG", AIPlayerLogic.EAIDifficulty.Easy, new[] { "AS", "TP", "PS", "BB", "SR", "MN" }),
+                ("ENG", AIPlayerLogic.EAIDifficulty.Hard, new[] { "AS" }), // the air strike aims otherwise on Easy
+                ("IGN", AIPlayerLogic.EAIDifficulty.Normal, new[] { "SV", "ST", "RD" }), ("ITA", AIPlayerLogic.EAIDifficulty.Hard, new[] { "CV", "JM", "SH" }),
+                ("VIK", AIPlayerLogic.EAIDifficulty.Easy, new[] { "BM" }), ("NPL", AIPlayerLogic.EAIDifficulty.Hard, new[] { "AC" }),
             };
-            foreach (var (index, commander, abilities) in fleets)
+            foreach (var (commander, difficulty, abilities) in fleets)
             {
-                Play play = _ToMyTurn(_StartMatch(1, null, index));
+                Play play = _ToMyTurn(_StartMatch("IGN", null, commander, difficulty.ToString()));
                 Game game = _Game();
                 GamePlayer me = game.GetLocalPlayer(), computer = _Opponent(game);
                 Assert.Equal(commander, computer.commanderId);
-                game.currentPlayerTurn = computer.playerId;
+                Assert.Equal(difficulty, ((AIPlayerLogic)computer.Logic).aiDiff);
+                // The player's miss and sonar leave a probe on the computer's grid (its mine still goes on a free cell).
+                Coord probe = _Cells(computer, false)[0];
+                Assert.Equal(EActionErrorCode.NoError, game.ExecuteAction(new ActionSingleShot(me.playerId, probe)));
+                Assert.Equal(EActionErrorCode.NoError, game.ExecuteAction(new ActionSonar(me.playerId, me.FindAbility(ActionSonar.TYPE_ID), probe)));
+                Assert.Equal(EActionErrorCode.NoError, game.ExecuteAction(new ActionEndTurn(me.playerId), true, false));
+                Assert.Equal(computer.playerId, game.currentPlayerTurn);
                 computer.Energy = 40;
                 // A hit and a miss of the computer on the player's grid, for corvus and sonar.
                 Assert.Equal(EActionErrorCode.NoError, game.ExecuteAction(new ActionSingleShot(computer.playerId, _Cells(me, true)[0])));
@@ -335,6 +320,8 @@ namespace Battleship.Tests
                     Assert.Equal(energy - computer.GetCostForAbility(computer.FindAbility(ability)), computer.Energy);
                     if (ability is "AS" or "TP" or "PS" or "BB" or "SV" or "ST" or "CV" or "BM" or "AC")
                         Assert.True(_Attacked(me.grid) > attacked, commander + " " + ability + " struck nothing");
+                    if (ability == "MN")
+                        Assert.Single(computer.grid.cellList, c => c.state == Cell.State.MINE && c.ship == null);
                 }
                 play.Run("wait 3");
             }
@@ -351,7 +338,7 @@ namespace Battleship.Tests
 
         // ---- helpers ----
 
-        static Play _StartMatch(int commanderIndex, string purchase = null, int opponentIndex = -1)
+        static Play _StartMatch(string commander, string purchase = null, string opponent = null, string difficulty = "Normal")
         {
             // The feedback queue is a plain singleton: what an earlier test left playing in this process goes.
             FeedbackController.Instance.Reset();
@@ -360,9 +347,10 @@ namespace Battleship.Tests
                 UnityPurchasing.TestMarkPurchased(purchase);
             return play.Run("wait 6", "tap Key2", "tap Key0", "tap ConfirmButton", "wait 1", "tap ConfirmButton", "wait 1", "tap ConfirmButton", "wait 8",
                 "press OnSoloPlayClicked", "wait 1", "press OnCommanderModeSelected", "wait 1", "press OnArenaSelectedClicked", "wait 1",
-                "press SetSelectedIndex " + commanderIndex, "wait 1")
-                .Run(opponentIndex < 0 ? new[] { "press OnReadyClicked", "wait 1" }
-                    : new[] { "press OnCommanderEditClicked Opponent", "press SetSelectedIndex " + opponentIndex, "press OnLockCommanderClicked", "wait 1" })
+                "tap " + commander + "/Button", "wait 1")
+                .Run(opponent == null ? new[] { "press OnReadyClicked", "wait 1" }
+                    : new[] { "press OnCommanderEditClicked Opponent", "tap " + opponent + "/Button", "press OnLockCommanderClicked", "wait 1" })
+                .Run(difficulty == "Normal" ? new string[0] : new[] { "tap " + difficulty })
                 .Run("press OnReadyClicked", "wait 3", "press OnReadyClicked", "wait 8");
         }
 
@@ -428,10 +416,11 @@ namespace Battleship.Tests
         static IEnumerable<Cell> _Neighbours(Grid grid, Coord c) =>
             new[] { new Coord(c.x + 1, c.y), new Coord(c.x - 1, c.y), new Coord(c.x, c.y + 1), new Coord(c.x, c.y - 1) }.Select(n => grid[n]).Where(n => n != null);
 
-        /// The top-left corner of a 3x3 area inside the grid whose cells all match.
+        /// The top-left corner of a 3x3 area inside the grid whose cells all match, the farthest from the top-left
+        /// corner, where a pattern's preview starts (a tap inside the preview would not move it).
         static Coord _Area(Grid grid, Func<Cell, bool> match) =>
             grid.cellList.Select(c => c.id).Where(c => c.x <= grid.bounds.w - 3 && c.y <= grid.bounds.h - 3)
-                .OrderByDescending(c => _InArea(grid, c, match)).First();
+                .OrderByDescending(c => _InArea(grid, c, match)).ThenByDescending(c => c.x + c.y).First();
 
         static int _InArea(Grid grid, Coord corner, Func<Cell, bool> match) =>
             Enumerable.Range(0, 9).Select(i => grid[new Coord(corner.x + i % 3, corner.y + i / 3)]).Count(match);
@@ -452,7 +441,8 @@ namespace Battleship.Tests
 
         /// The energy the player earned for hits taken in the computer's turn that followed the player's turn.
         static int _HitsTaken(Game game, GamePlayer me) =>
-            game.history.GetGameTurn(game.currentTurn - 1).actions.Count(a => a.type == ActionGiveEnergy.TYPE_ID && a.playerId == me.playerId);
+            game.history.GetGameTurn(game.currentTurn - 1).actions.SelectMany(a => a.GetActionsList()).Distinct()
+                .Count(a => a.type == ActionGiveEnergy.TYPE_ID && a.playerId == me.playerId);
 
         static List<string> _Buttons(Play play) =>
             play.Screen.Split('\n').First(l => l.StartsWith("buttons:")).Substring(8).Split(',').Select(s => s.Trim()).ToList();

@@ -177,7 +177,7 @@ namespace Battleship.Tests
             _InBattle(play, difficulty);
             Game game = GameController.Instance.GetGame();
             foreach (Cell cell in game.GetOpponentForPlayer(game.GetLocalPlayer().playerId).grid.cellList.Where(c => c.ship != null))
-                play.Run($"cell OffenseGrid {cell.id.row} {cell.id.col}", "wait 2", "press OnDismiss", "wait 1");
+                play.Fire(cell);
             return play.Run("wait 10");
         }
 
