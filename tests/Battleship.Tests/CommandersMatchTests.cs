@@ -42,7 +42,9 @@ namespace Battleship.Tests
 
             // The fleet's ability from the bar, then single shots at the ships, a hit giving another shot.
             int before = me.Energy;
+            _Dismiss(play);
             play.Run("tap Salvo", "wait 1");
+            _Dismiss(play);
             foreach (Coord c in _Cells(computer, false).Take(3))
                 play.Run(_Cell("OffenseGrid", c));
             play.Run("press OnAccept", "wait 5");
@@ -340,8 +342,6 @@ namespace Battleship.Tests
 
         static Play _StartMatch(string commander, string purchase = null, string opponent = null, string difficulty = "Normal")
         {
-            // The feedback queue is a plain singleton: what an earlier test left playing in this process goes.
-            FeedbackController.Instance.Reset();
             Play play = new Play();
             if (purchase != null)
                 UnityPurchasing.TestMarkPurchased(purchase);
