@@ -1,7 +1,8 @@
 // The start: plays the engine player's part. It registers the game's two scenes (Scenes.cs), loads scene 0,
-// and reads the player's input as typed lines (Commands.cs) until `quit` or the end of the input.
+// and reads the player's input as typed lines (Commands.cs) until `quit`, the game's own quit, or the end of the input.
 using System;
 using System.IO;
+using UnityEngine;
 
 namespace Host
 {
@@ -14,7 +15,7 @@ namespace Host
             Scenes.Start(saveFolder);
             var commands = new Commands(Console.Out);
             string line;
-            while ((line = Console.ReadLine()) != null)
+            while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
             {
                 if (!commands.Run(line))
                     break;
