@@ -26,7 +26,9 @@ namespace Battleship.Tests
             // Misses only, turn after turn, until the computer has used an ability of its own fleet and the player has
             // the 5 energy of a salvo; each turn gives 2 energy, and the action bar offers Mine, Sonar, Bomb and the
             // fleet's Salvo with their costs.
-            for (int turn = 0; turn < 12 && (!_UsedAbility(game, computer) || me.Energy < 5); turn++)
+            // (A turn in which the computer's jammer holds the player's abilities is played as the others.)
+            for (int turn = 0; turn < 12 && (!_UsedAbility(game, computer) || me.Energy < 5
+                || me.Logic.IsStateAvailable(GamePlayer.EState.Salvo) != GameLogic.Rules.EStateTransitionErrorCode.None); turn++)
             {
                 _ToMyTurn(play);
                 int energy = me.Energy;
@@ -216,16 +218,18 @@ namespace Battleship.Tests
             GamePlayer me = _Game().GetLocalPlayer(), them = _Opponent(_Game());
             Assert.Equal("VIK", me.commanderId);
             GameController.GiveEnergyCheat(30);
-            // An area around the smallest ship: its cells are struck first, and it sinks.
+            // An area around the smallest ship: the ship cells are struck first, so with no more than 3 of them it sinks.
             Ship small = them.fleet[4];
             Coord area = them.grid.cellList.Select(c => c.id).Where(c => c.x <= them.grid.bounds.w - 3 && c.y <= them.grid.bounds.h - 3
                 && small.compartmentList.All(s => s.GetGridCoord().x - c.x is >= 0 and < 3 && s.GetGridCoord().y - c.y is >= 0 and < 3))
                 .OrderBy(c => _InArea(them.grid, c, x => x.ship != null)).First();
+            int shipCells = _InArea(them.grid, area, c => c.ship != null);
             play.Run("wait 1", "tap GuidedProjectiles", "wait 1");
             Assert.Contains("StateLabel: Guided Projectiles: Will hit 3 ", play.Screen);
             _Fire(play, me, 5, _Cell("OffenseGrid", area));
-            Assert.Equal(Math.Min(3, _InArea(them.grid, area, c => c.ship != null)), _InArea(them.grid, area, c => c.state == Cell.State.HIT));
-            Assert.False(small.IsActive());
+            Assert.Equal(Math.Min(3, shipCells), _InArea(them.grid, area, c => c.state == Cell.State.HIT));
+            if (shipCells <= 3)
+                Assert.False(small.IsActive());
             _Dismiss(play);
             area = _Area(them.grid, c => c.state == Cell.State.UNATTACKED);
             _Fire(play, me, 6, "press OnActionPressed Bombardment", "wait 1", $"cell OffenseGrid {area.y + 1} {area.x + 1}");
