@@ -44,9 +44,14 @@ namespace Battleship.Tests
 
             // The fleet's ability from the bar, then single shots at the ships, a hit giving another shot.
             int before = me.Energy;
-            _Dismiss(play);
-            play.Run("tap Salvo", "wait 1");
-            _Dismiss(play);
+            // The special ability's lesson may come up first: it is closed and the button tapped again.
+            for (int i = 0; i < 5 && me.state != GamePlayer.EState.Salvo; i++)
+            {
+                play.Run("wait 1");
+                _Dismiss(play);
+                play.Run("tap Salvo", "wait 1");
+            }
+            Assert.Equal(GamePlayer.EState.Salvo, me.state);
             foreach (Coord c in _Cells(computer, false).Take(3))
                 play.Run(_Cell("OffenseGrid", c));
             play.Run("press OnAccept", "wait 5");

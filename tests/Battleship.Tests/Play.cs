@@ -22,6 +22,8 @@ namespace Battleship.Tests
         {
             SaveFolder = saveFolder ?? Path.Combine(Path.GetTempPath(), "battleship-test-" + Guid.NewGuid().ToString("N"));
             Console.SetOut(Output);
+            // The game's shared random (fleets, layouts, coin toss) seeded, so a test plays the same match each run.
+            Battleship.GameController.s_Random = new System.Random(0);
             Scenes.Start(SaveFolder);
             m_Commands = new Commands(Output);
         }
