@@ -63,6 +63,11 @@ namespace Host
                     object[] values = _Arguments(method.GetParameters(), args);
                     if (values == null)
                         continue;
+                    if (!_Offered(behaviour, handler))
+                    {
+                        m_Out.WriteLine("? " + handler + ": its button is hidden or disabled");
+                        return;
+                    }
                     try
                     {
                         method.Invoke(behaviour, values);
@@ -83,7 +88,16 @@ namespace Host
         {
             Selectable target = _Active<Selectable>().LastOrDefault(s => _Named(s.transform, name) && s.interactable);
             if (target is Button button)
-                button.onClick.Invoke();
+            {
+                try
+                {
+                    button.onClick.Invoke();
+                }
+                catch (TargetInvocationException e)
+                {
+                    Debug.LogException(e.InnerException);
+                }
+            }
             else if (target != null)
                 target.OnPointerUp(new PointerEventData(null));
             else
@@ -175,6 +189,14 @@ namespace Host
             if (slash < 0)
                 return transform.name == name;
             return transform.name == name.Substring(slash + 1) && transform.parent != null && _Named(transform.parent, name.Substring(0, slash));
+        }
+
+        /// False where the scene wired buttons to this handler of behaviour and none of them is shown and enabled.
+        static bool _Offered(MonoBehaviour behaviour, string handler)
+        {
+            List<Button> wired = EngineHost.AllObjects().SelectMany(o => o.GetComponents<Button>()).Where(b => Enumerable.Range(0, b.onClick.GetPersistentEventCount())
+                .Any(i => b.onClick.GetPersistentTarget(i) == behaviour && b.onClick.GetPersistentMethodName(i) == handler)).ToList();
+            return wired.Count == 0 || wired.Any(b => b.gameObject.activeInHierarchy && b.enabled && b.interactable);
         }
 
         static IEnumerable<T> _Active<T>() where T : Component

@@ -148,9 +148,9 @@ namespace Host
                 }).ToArray());
             }),
             // The price label is child 0 of a purchase button.
-            (typeof(BestDealsShopEntryDetails), c => _Set(c, "m_PurchaseButton", _Child<TextMeshProUGUI>(_Child<Button>(c, "PurchaseButton"), "PriceLabel").transform.parent.GetComponent<Button>())),
-            (typeof(CommanderShopEntryDetails), c => _Set(c, "m_PurchaseButton", _Child<TextMeshProUGUI>(_Child<Button>(c, "PurchaseButton"), "PriceLabel").transform.parent.GetComponent<Button>())),
-            (typeof(ArenaShopEntryDetails), c => _Set(c, "m_PurchaseButton", _Child<TextMeshProUGUI>(_Child<Button>(c, "PurchaseButton"), "PriceLabel").transform.parent.GetComponent<Button>())),
+            (typeof(BestDealsShopEntryDetails), c => _Button(c, "m_PurchaseButton", "OnPuchaseButtonPressed", "PriceLabel")),
+            (typeof(CommanderShopEntryDetails), c => _Button(c, "m_PurchaseButton", "OnPuchaseButtonPressed", "PriceLabel")),
+            (typeof(ArenaShopEntryDetails), c => _Button(c, "m_PurchaseButton", "OnPuchaseButtonPressed", "PriceLabel")),
             (typeof(Battleship.UI.Elements.FleetPreview), c => _Set(c, "m_ShipStyle", ScriptableObject.CreateInstance<Battleship.Style.ShipStyle>())),
             // A badge deep in a panel (the lobby's player panels) lies below the blank-filling depth.
             (typeof(PlayerBadge), c =>
@@ -248,8 +248,8 @@ namespace Host
             // J2: what the deployment hides once the player is ready: the rearrange button, and the ship layer (set by Setup).
             (typeof(FleetDeploymentMenu), c =>
             {
-                var rearrange = _Child<Button>(c, "RearrangeButton");
-                _Set(c, "m_RearrangeButton", rearrange);
+                var rearrange = _Button(c, "m_RearrangeButton", "PerformAutoRearrange");
+                _Button(c, "m_ReadyButton", "OnReadyClicked");
                 _Set(c, "m_PlayerReadyDisabledComponents", new[] { rearrange.transform, null });
                 // The ship slots (hidden in classic) lie beside the grid, not over it.
                 var slots = _Child<RectTransform>(c, "PlayerDeployViewContainer");
@@ -300,6 +300,48 @@ namespace Host
                 .Concat(new[] { "SoundPlayerVictory", "SoundPlayerDraw" }.Select(n => new Battleship.Audio.SAudioFile { Name = Enum.Parse<Battleship.Audio.EAudioFile>(n), Clip = Resources.Load<AudioClip>("Audio/" + n), Volume = 1f })).ToArray())),
             // J2: a ship compartment's deploy splash (set off when a moved ship is dropped).
             (typeof(Battleship.View.UIPlayerShipCompartmentView), c => _Set(c, "m_DeploySplashObj", _Child<RectTransform>(c, "DeploySplash").gameObject)),
+            // The menus' buttons that the scene wired to their handlers and that the menus' code shows, hides, enables
+            // or disables (the facebook and share buttons are components beside theirs).
+            (typeof(MainMenu), c =>
+            {
+                _Button(c, "m_FacebookButton", "OnConnectToFacebookClicked");
+                _Button(c, "m_QuitButton", "ShowExitPopup");
+            }),
+            (typeof(ProfileMenu), c => _Button(c, "m_FacebookButton", "OnFacebookButtonClicked")),
+            (typeof(FacebookButton), c => _Set(c, "m_Button", c.GetComponent<Button>())),
+            (typeof(ShareButton), c => _Set(c, "m_ButtonComponent", c.GetComponent<Button>())),
+            (typeof(SettingsMenu), c => _Button(c, "m_RestorePurchasesButton", "RestorePurchases")),
+            (typeof(CommanderSelectionMenu), c =>
+            {
+                _Button(c, "m_CommanderChangeButton", "OnChangeButtonPressed");
+                _Button(c, "m_CancelChangeButton", "OnCancelChangeButtonPressed");
+                _Button(c, "m_CommanderLockButton", "OnLockCommanderClicked");
+                _Button(c, "m_PurchaseCommanderButton", "OnPurchaseButtonPressed");
+            }),
+            (typeof(ArenaSelectionMenu), c =>
+            {
+                _Button(c, "m_PurchaseButton", "OnPurchaseButtonClicked");
+                _Button(c, "m_SelectArenaButton", "OnArenaSelectedClicked");
+            }),
+            (typeof(HeadToHeadMenu), c =>
+            {
+                _Button(c, "m_ReadyButton", "OnReadyClicked");
+                _Button(c, "m_LockCommanderButton", "OnLockCommanderClicked");
+                _Button(c, "m_CancelCommanderSelectionButton", "OnCancelCommanderSelection");
+                _Button(c, "m_CancelReadyButton", "OnCancelReady");
+                _Button(c, "m_ShareCodeButton", "OnShareButtonClicked");
+                _Set(c, "m_EditCommanderButtons", new[] { "Player", "Opponent" }.Select(player =>
+                {
+                    Button edit = _Child<Image>(c, "Edit" + player + "CommanderButton").gameObject.AddComponent<Button>();
+                    edit.onClick.AddPersistentListener(c, "OnCommanderEditClicked", player);
+                    return edit;
+                }).ToArray());
+            }),
+            (typeof(RewardsMenu), c =>
+            {
+                _Button(c, "m_MainMenuButton", "OnMainMenuClicked");
+                _Button(c, "m_RematchButton", "OnRematchClicked");
+            }),
             // (new scene values go above this line)
         };
 
@@ -361,6 +403,18 @@ namespace Host
             foreach (string name in names)
                 _Child(owner, name, component);
             return owner;
+        }
+
+        /// A button (an image) named after owner's field, with its label as child 0, wired to owner's handler; the field holds
+        /// it, or the component of the field's type beside it.
+        static Button _Button(Component owner, string field, string handler, string label = "Label")
+        {
+            Button button = _Child<Image>(owner, field.Substring(2)).gameObject.AddComponent<Button>();
+            _Child<TextMeshProUGUI>(button, label);
+            button.onClick.AddPersistentListener(owner, handler);
+            Type type = _Field(owner.GetType(), field).FieldType;
+            _Set(owner, field, type == typeof(Button) ? button : button.gameObject.AddComponent(type));
+            return button;
         }
 
         /// A centred square child of owner, size px wide, y px above the centre.

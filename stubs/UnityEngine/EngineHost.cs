@@ -151,7 +151,6 @@ namespace UnityEngine
             Time.s_Frame = 0;
             Time.s_TimeScale = 1f;
             Input._Reset();
-            Random.InitState(0);
             TouchScreenKeyboard.s_Open = null;
             Debug.unityLogger.logEnabled = true;
             Screen.SetResolution(1080, 1920, true);

@@ -1,9 +1,9 @@
-// Stands in for Unity's UnityEngine.Random: a seeded generator, so a run is the same each time.
+// Stands in for Unity's UnityEngine.Random: seeded anew at each launch, as the engine does (InitState seeds it).
 namespace UnityEngine
 {
     public static class Random
     {
-        private static System.Random s_Random = new System.Random(0);
+        private static System.Random s_Random = new System.Random();
 
         public static void InitState(int seed) { s_Random = new System.Random(seed); }
 

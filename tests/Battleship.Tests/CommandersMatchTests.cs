@@ -354,12 +354,21 @@ namespace Battleship.Tests
             Play play = new Play();
             if (purchase != null)
                 UnityPurchasing.TestMarkPurchased(purchase);
-            return play.Run("wait 6", "tap Key2", "tap Key0", "tap ConfirmButton", "wait 1", "tap ConfirmButton", "wait 1", "tap ConfirmButton", "wait 8",
+            play.Run("wait 6", "tap Key2", "tap Key0", "tap ConfirmButton", "wait 1", "tap ConfirmButton", "wait 1", "tap ConfirmButton", "wait 8",
                 "press OnSoloPlayClicked", "wait 1", "press OnCommanderModeSelected", "wait 1", "press OnArenaSelectedClicked", "wait 1",
-                "tap " + commander + "/Button", "wait 1")
-                .Run(opponent == null ? new[] { "press OnReadyClicked", "wait 1" }
-                    : new[] { "press OnCommanderEditClicked Opponent", "tap " + opponent + "/Button", "press OnLockCommanderClicked", "wait 1" })
-                .Run(difficulty == "Normal" ? new string[0] : new[] { "tap " + difficulty })
+                "tap " + commander + "/Button", "wait 1");
+            if (opponent == null)
+                play.Run("press OnReadyClicked", "wait 1");
+            else
+            {
+                // The lobby's edit buttons for the computer's commander are hidden: the test calls their handlers.
+                var lobby = UnityEngine.Object.FindObjectOfType<Battleship.UI.MenuSystem.HeadToHeadMenu>();
+                lobby.OnCommanderEditClicked("Opponent");
+                play.Run("tap " + opponent + "/Button");
+                lobby.OnLockCommanderClicked();
+                play.Run("wait 1");
+            }
+            return play.Run(difficulty == "Normal" ? new string[0] : new[] { "tap " + difficulty })
                 .Run("press OnReadyClicked", "wait 3", "press OnReadyClicked", "wait 8");
         }
 

@@ -77,9 +77,9 @@ namespace Battleship.Tests
         [Fact]
         public void WithConsentTheAnswersToTheRatingPromptOfTwoWinsReachBothHandlers()
         {
-            Play play = _WinMatch(Play.OnMainMenu(), "Easy").Run("press OnContinueClicked", "wait 5", "press OnMainMenuClicked", "wait 3");
+            Play play = _WinMatch(Play.OnMainMenu(), "Easy").ToMainMenu();
             Assert.Equal("menus: MainMenu", play.Menus);
-            _WinMatch(play, "Easy").Run("press OnContinueClicked", "wait 5", "press OnMainMenuClicked", "wait 3");
+            _WinMatch(play, "Easy").ToMainMenu();
             Assert.Equal("menus: MainMenu, EnjoyingAppPopup", play.Menus);
 
             play.Run("tap YesButton", "wait 1", "tap RateButton", "wait 1");

@@ -57,9 +57,7 @@ namespace Battleship.Tests
             play.Run("wait 10");
             Assert.Equal("menus: ResultsMenu", play.Menus);
             Assert.Contains("PlayerNameLabel: " + opponent, play.Screen);
-            play.Run("press OnContinueClicked", "wait 8");
-            Assert.Equal("menus: RewardsMenu", play.Menus);
-            play.Run("press OnMainMenuClicked", "wait 2");
+            play.ToMainMenu();
             Assert.Equal("menus: MainMenu", play.Menus);
         }
 

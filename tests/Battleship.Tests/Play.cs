@@ -22,8 +22,9 @@ namespace Battleship.Tests
         {
             SaveFolder = saveFolder ?? Path.Combine(Path.GetTempPath(), "battleship-test-" + Guid.NewGuid().ToString("N"));
             Console.SetOut(Output);
-            // The game's shared random (fleets, layouts, coin toss) seeded, so a test plays the same match each run.
+            // The game's shared random (fleets, layouts, coin toss) and the engine's seeded, so a test plays the same match each run.
             Battleship.GameController.s_Random = new System.Random(0);
+            UnityEngine.Random.InitState(0);
             Scenes.Start(SaveFolder);
             m_Commands = new Commands(Output);
         }
@@ -73,6 +74,15 @@ namespace Battleship.Tests
                     break;
             }
             return this;
+        }
+
+        /// From ResultsMenu through the rewards, once they show their main menu button, back to MainMenu.
+        public Play ToMainMenu()
+        {
+            Run("press OnContinueClicked", "wait 1");
+            for (int i = 0; i < 30 && !Screen.Contains("MainMenuButton"); i++)
+                Run("wait 1");
+            return Run("press OnMainMenuClicked", "wait 1");
         }
 
         public string Screen => m_Commands.Screen();

@@ -158,7 +158,7 @@ namespace Battleship.Tests
                 play.Run("press OnDismiss", _ShotAtShip(), "wait 1.5");
             for (int i = 0; i < 20 && play.Menus != "menus: ResultsMenu"; i++)
                 play.Run("wait 1");
-            return play.Run("press OnContinueClicked", "wait 3", "press OnMainMenuClicked", "wait 1");
+            return play.ToMainMenu();
         }
 
         static Battleship.Data.Grid _Opponent()

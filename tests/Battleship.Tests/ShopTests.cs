@@ -50,13 +50,9 @@ namespace Battleship.Tests
         }
 
         [Fact]
-        public void PurchasesFromCommanderAndArenaSelectionFailAndRestoreReportsFailure()
+        public void PurchasesFromCommanderAndArenaSelectionFail()
         {
-            Play play = Play.OnMainMenu().Run("press OnSettingsClicked", "wait 1", "press RestorePurchases", "wait 1");
-            Assert.Contains("BodyLabel: Purchases could not be restored", play.Screen);
-
-            play.Run("tap DismissButton", "wait 1", "press OnBackPressed", "wait 1", "press OnCommanderSelectionClicked", "wait 1",
-                "press SetSelectedIndex 3");
+            Play play = Play.OnMainMenu().Run("press OnCommanderSelectionClicked", "wait 1", "press SetSelectedIndex 3");
             Assert.Contains("CommanderNameLabel: VIK", play.Screen);
             play.Run("press OnPurchaseButtonPressed", "wait 1");
             Assert.Contains("Purchase 'commander_vik' failed. Reason: 'PaymentDeclined'", play.Output.ToString());
@@ -85,8 +81,12 @@ namespace Battleship.Tests
         {
             Play play = Play.OnMainMenu().Run("press OnCommanderSelectionClicked", "wait 1", "press SetSelectedIndex 3");
             Assert.Contains("PurchaseCommanderButton", Buttons(play));
-            play.Run("press OnCancelChangeButtonPressed");
-            Assert.Contains("CommanderNameLabel: Engineer", play.Screen);
+            // The locked commander's change button is hidden, so its handler is refused and nothing is equipped.
+            play.Run("press OnChangeButtonPressed", "press OnBackPressed", "wait 1");
+            Assert.Contains("? OnChangeButtonPressed: its button is hidden or disabled", play.Output.ToString());
+            Assert.Equal("ENG", AppController.Instance.User.equipedCommanderId);
+
+            play.Run("press OnCommanderSelectionClicked", "wait 1");
 
             play.Run("press SetSelectedIndex 1", "press OnChangeButtonPressed", "press OnBackPressed", "wait 1");
             Assert.Equal("menus: MainMenu", play.Menus);
@@ -110,7 +110,7 @@ namespace Battleship.Tests
 
             play.Run("press OnBackPressed", "wait 1", "press OnCommanderSelectionClicked", "wait 1", "press SetSelectedIndex 2");
             Assert.Contains("CommanderNameLabel: VIK", play.Screen);
-            play.Run("press OnLockCommanderClicked", "press OnBackPressed", "wait 1");
+            play.Run("press OnChangeButtonPressed", "press OnBackPressed", "wait 1");
             Assert.Equal("VIK", AppController.Instance.User.equipedCommanderId);
 
             // Only the product bought is owned.

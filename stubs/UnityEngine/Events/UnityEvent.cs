@@ -11,6 +11,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
+            _InvokePersistent(new object[0]);
             foreach (Delegate d in _Snapshot())
             {
                 ((UnityAction)d)();

@@ -24,17 +24,23 @@ namespace UnityEngine.Events
         {
             [SerializeField] internal Object m_Target;
             [SerializeField] internal string m_MethodName;
+            [SerializeField] internal string m_Argument;
         }
 
         [SerializeField] internal List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
 
         /// <summary>
-        /// Stand-in only (the editor's wiring): the host's scene values wire an event to a public handler of target.
+        /// Stand-in only (the editor's wiring): the host's scene values wire an event to a public handler of target,
+        /// with the string argument the editor gave it, if any.
         /// </summary>
-        public void AddPersistentListener(Object target, string methodName)
+        public void AddPersistentListener(Object target, string methodName, string argument = null)
         {
-            m_PersistentCalls.Add(new PersistentCall { m_Target = target, m_MethodName = methodName });
+            m_PersistentCalls.Add(new PersistentCall { m_Target = target, m_MethodName = methodName, m_Argument = argument });
         }
+
+        public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
+        public Object GetPersistentTarget(int index) { return m_PersistentCalls[index].m_Target; }
+        public string GetPersistentMethodName(int index) { return m_PersistentCalls[index].m_MethodName; }
 
         internal void _InvokePersistent(object[] args)
         {
@@ -42,7 +48,7 @@ namespace UnityEngine.Events
             {
                 if (call.m_Target != null)
                 {
-                    call.m_Target.GetType().GetMethod(call.m_MethodName).Invoke(call.m_Target, args);
+                    call.m_Target.GetType().GetMethod(call.m_MethodName).Invoke(call.m_Target, call.m_Argument != null ? new object[] { call.m_Argument } : args);
                 }
             }
         }
