@@ -91,6 +91,16 @@ namespace Battleship.Tests
         }
 
         [Fact]
+        public void AHitThatOpensTheTurnIsAHitStreakOfOne()
+        {
+            Play play = _ToBattle("Easy");
+            Game game = GameController.Instance.GetGame();
+            GamePlayer me = game.GetLocalPlayer(), computer = game.GetOpponentForPlayer(me.playerId);
+            play.Fire(computer.grid.cellList.First(x => x.ship != null)).Fire(computer.grid.cellList.First(x => x.ship == null));
+            Assert.Equal(1, me.PlayerStats.LongestChain);
+        }
+
+        [Fact]
         public void HardFromTheLobbyReachesTheComputerWhichAnswersAMiss()
         {
             // The lobby's toggles are hidden by the Ready state before they are read.

@@ -113,6 +113,7 @@ namespace Battleship.Tests
                 Assert.True(_Achieved(a), a.ToString());
             foreach (EAch a in new[] { EAch.ACH_WIN_GAMES_HARD_10, EAch.ACH_WIN_GAMES_100, EAch.ACH_RANK_UP, EAch.ACH_ACHIEVE_ALL })
                 Assert.False(_Achieved(a), a.ToString());
+            Assert.Contains("[Achievements] STAT_SHIPS_DESTROYED progress 5", play.Output.ToString());
 
             play.Run("press OnContinueClicked", "wait 5");
             Assert.Equal("menus: RewardsMenu", play.Menus);

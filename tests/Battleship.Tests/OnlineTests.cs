@@ -21,19 +21,24 @@ namespace Battleship.Tests
                 "press OnClassicModeSelected", "wait 1", "press OnArenaSelectedClicked", "wait 2");
         }
 
-        [Fact]
-        public void MatchmakingFindsNobodyAndTheFakeMatchRunsOnATurnTimerToRewards()
+        /// Matchmaking finds nobody: the fake online match's lobby and deployment, to the player's first turn.
+        static Play _InFakeMatch(out string opponent)
         {
             Play play = Play.OnMainMenu().Run("press OnDismiss", "press OnMatchmakingClicked", "wait 1", "press OnClassicModeSelected", "wait 5");
-            string opponent = Regex.Match(play.Output.ToString(), "\"fakeOpp\":\"([^\"]+)\"").Groups[1].Value;
+            opponent = Regex.Match(play.Output.ToString(), "\"fakeOpp\":\"([^\"]+)\"").Groups[1].Value;
             Assert.Equal("menus: HeadToHeadMenu", play.Menus);
             Assert.Contains("PlayerNameLabel: " + opponent, play.Screen);
 
             play.Run("press OnReadyClicked", "wait 3");
             Assert.Equal("menus: FleetDeploymentMenu", play.Menus);
             Assert.Equal(opponent, _Label(play.Screen, "OpponentNameLabel"));
+            return play.Run("press PerformAutoRearrange", "press OnReadyClicked", "wait 8", "press OnDismiss", "wait 1", "press OnDismiss", "wait 1");
+        }
 
-            play.Run("press PerformAutoRearrange", "press OnReadyClicked", "wait 8", "press OnDismiss", "wait 1", "press OnDismiss", "wait 1");
+        [Fact]
+        public void MatchmakingFindsNobodyAndTheFakeMatchRunsOnATurnTimerToRewards()
+        {
+            Play play = _InFakeMatch(out string opponent);
             Game game = GameController.Instance.GetGame();
             Assert.True(game.OpponentInfo.IsFakeMPMatch);
             Assert.Equal(GamePlayer.ELogicType.AI, game.players[1].logicType);
@@ -59,6 +64,24 @@ namespace Battleship.Tests
             Assert.Contains("PlayerNameLabel: " + opponent, play.Screen);
             play.ToMainMenu();
             Assert.Equal("menus: MainMenu", play.Menus);
+        }
+
+        [Fact]
+        public void ServerLostWhileTheComputerPlaysTheFakeMatchLetsItsTurnEndAndReconnects()
+        {
+            Play play = _InFakeMatch(out _);
+            Game game = GameController.Instance.GetGame();
+            Cell miss = game.players[1].grid.cellList.First(c => c != null && c.ship == null);
+            play.Run("cell OffenseGrid " + miss.id.row + " " + miss.id.col, "wait 0.5");
+            Assert.Equal(game.players[1].playerId, game.currentPlayerTurn);
+
+            play.Run("net off", "wait 10");
+            Assert.Contains("[GameController] GSUnavailable", play.Output.ToString());
+            Assert.Equal("menus: GameplayMenu", play.Menus);
+            Assert.Equal(game.GetLocalPlayer().playerId, game.currentPlayerTurn);
+            Assert.Equal("Your turn", _Label(play.Screen, "TurnLabel"));
+            play.Run("net on", "wait 10");
+            Assert.Contains("[GameController] GSAvailable", play.Output.ToString());
         }
 
         [Fact]

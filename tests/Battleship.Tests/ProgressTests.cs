@@ -64,7 +64,7 @@ namespace Battleship.Tests
         {
             string[] before = _Missions(m_Match.MainMenuBefore);
             Assert.Equal(new[] { "MissionObjectiveLabel: Play 1 game", "MissionRewardLabel: 2", "ProgressLabel: 0/1",
-                "MissionObjectiveLabel: Sink the first ship in 4 games", "MissionRewardLabel: 2", "ProgressLabel: 0/4",
+                "MissionObjectiveLabel: Hit a ship before any of yours is hit in 4 games", "MissionRewardLabel: 2", "ProgressLabel: 0/4",
                 "MissionObjectiveLabel: Play 2 games in Maunsell Forts", "MissionRewardLabel: 1", "ProgressLabel: 0/2" }, before);
             Assert.Contains("RankLabel: 1", m_Match.MainMenuBefore);
             Assert.Contains("ProgressLabel: 0/2", m_Match.MainMenuBefore);

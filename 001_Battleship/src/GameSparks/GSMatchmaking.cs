@@ -559,6 +559,7 @@ namespace Battleship.GameSparks
                 case 1:
                     M.Log(LOG_TAG, "cancel match response");
                     _CancelledMatchMaking(json);
+                    phase = EMATCHMAKING.None;
                     _FakeMPMatch(json);
                     break;
                 case 2:

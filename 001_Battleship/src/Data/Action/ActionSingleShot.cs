@@ -81,7 +81,7 @@ namespace Battleship.Data.Action
                 if (ActionUtils.AttackCell(game, this, playerId, m_TargetCoord, triggerChainedActions, GamePlayer.EState.SingleShot) == Cell.State.HIT)
                 {
                     UserStats stats = (player.User != null) ? player.User.GetStats(game.GameModifiers.GameMode) : null;
-                    GameTurn gameTurn = game.history.GetGameTurn(game.currentTurn);
+                    GameTurn gameTurn = game.history.GetGameTurn(game.currentTurn) ?? new GameTurn(game.currentTurn);
 
                     if (gameTurn != null)
                     {

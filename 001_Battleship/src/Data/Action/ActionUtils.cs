@@ -45,6 +45,7 @@ namespace Battleship.Data.Action
             if (destroyed && stats != null)
             {
                 stats.Increment(attacker.commanderId, UserStats.EUserStat.TotalShipsDestroyed);
+                BattleshipAchievements.Instance.IncrementProgress(BattleshipAchievements.EAchievementStats.STAT_SHIPS_DESTROYED);
             }
 
             if (triggerChainedActions)
