@@ -208,10 +208,13 @@ namespace Host
                 _Set(c, "m_OpponentGridColours", ScriptableObject.CreateInstance<Battleship.Style.PlayerGridColours>());
                 ((RectTransform)c.transform).sizeDelta = new Vector2(1080, 1920);
                 _Placeholder(c, "CurrentGridPlaceholder", 900, 0);
-                // A cell's peg: an image with its label child.
-                var peg = Resources.Load<Image>("GenericGridCellAttachment");
+                // A cell's peg: an image with its label child; the ship compartments and the pegs laid on groups of cells.
+                var peg = _Prefab<Battleship.View.UIGridCellAttachment>("GenericGridCellAttachment");
                 _Child<TextMeshProUGUI>(peg, "Text");
                 _Set(c, "m_GenericGridCellAttachmentPrefab", peg.transform);
+                _Set(c, "m_GenericGridCellGroupAttachmentPrefab", _Prefab<Battleship.View.UIGridCellGroupAttachment>("GenericGridCellGroupAttachment").transform);
+                _Set(c, "m_ShipCompartmentPrefab", _Prefab<Battleship.View.UIPlayerShipCompartmentView>("ShipCompartmentPrefab").transform);
+                _Set(c, "m_CellPrefab", _Prefab<Battleship.View.UICellView>("CellPrefab").transform);
             }),
             // J2: each battle grid with its placeholders: 0 attacking, 1 defending, 2 the opponent's fleet revealed.
             (typeof(GameplayMenu), c =>
@@ -232,17 +235,20 @@ namespace Host
                 _Set(c, "m_TurnViewTransform", _Child<Battleship.View.UITurnView>(c, "TurnView").transform);
                 _Set(c, "m_InterfaceTransform", _Child<Battleship.View.UIPlayerInterface>(c, "Interface").transform);
                 _Set(c, "m_FeedbackTransform", _Child<Battleship.View.UIPlayerFeedback>(c, "Feedback").transform);
+                // The coin tossed at the start of a match.
+                _Prefab<CoinTossObject>("Animation/CoinToss");
                 // The match's lessons (FTUE): each a popup that the player dismisses.
                 foreach (var id in new[] { "VictoryCondition", "SingleShot", "ChainShot", "EndTurn", "Abilities", "Energy", "UniqueAbility", "EnergyBonus" })
                     _Child<Battleship.FTUE.FTUELesson>(c, id + "Lesson").Id = Enum.Parse<Battleship.FTUE.EFTUEIds>(id);
             }),
-            // J2: a cell's parts, and the grid it is laid out in (a clone gets its view under its grid's placeholder).
+            // J2: a cell's parts.
             (typeof(Battleship.View.UICellView), c =>
             {
-                _Set(c, "gridView", c.GetComponentInParent<Battleship.View.UIGridView>());
                 _Set(c, "m_CellImage", _Child<Image>(c, "CellImage"));
                 _Set(c, "m_Text", _Child<TextMeshProUGUI>(c, "Text"));
             }),
+            (typeof(Battleship.View.UIOpponentShipView), c => _Set(c, "m_CellViewPrefab", _Prefab<Battleship.View.UIOpponentShipCellView>("CellViewPrefab").gameObject)),
+            (typeof(Battleship.View.Deploy.UIPlayerDeployView), c => _Set(c, "m_ShipSlotPrefab", _Prefab<Battleship.View.Deploy.UIPlayerShipSlot>("ShipSlotPrefab").transform)),
             // J2: a deploy slot's compartment prefab (a slot clone lies below the blank-filling depth).
             (typeof(Battleship.View.Deploy.UIPlayerShipSlot), c => _Set(c, "m_CompartmentPrefab", Resources.Load<Image>("Compartment").transform)),
             // J2: what the deployment hides once the player is ready: the rearrange button, and the ship layer (set by Setup).
@@ -286,20 +292,16 @@ namespace Host
                     return (Button)button;
                 }).ToArray());
             }),
-            // J3: the abilities' animation prefabs carry no FeedbackAnimator; the code adds one that is destroyed at
-            // its end instead of going back to a pool (a blank prefab gets it on GetComponent, so it is set here).
-            (typeof(Battleship.Feedback.FeedbackAnimator), c =>
-            {
-                if (new[] { "Sonar", "Bomb", "Bombardment", "Arrow", "Projectiles", "SurgicalStrike", "Salvo" }.Contains(c.gameObject.name.Replace("(Clone)", "")))
-                    ((Battleship.Feedback.FeedbackAnimator)c).SetReturnToPool(false, true);
-            }),
             // J3: a ship compartment's coordinate label is a child (the compartment hides it, not itself).
             (typeof(Battleship.View.UIPlayerShipCompartmentView), c => _Child<TextMeshProUGUI>(c, "CoordLabel")),
-            // J2: the end-of-match banner's sounds (it paces the banner by a clip's length), added to the list above.
+            // J2: the end-of-match banner's sounds (it paces the banner by a clip's length) and the results' banner sound,
+            // added to the list above.
             (typeof(Battleship.Audio.AudioSystem), c => _Set(c, "m_SoundEffects", ((Battleship.Audio.SAudioFile[])_Field(c.GetType(), "m_SoundEffects").GetValue(c) ?? new Battleship.Audio.SAudioFile[0])
-                .Concat(new[] { "SoundPlayerVictory", "SoundPlayerDraw" }.Select(n => new Battleship.Audio.SAudioFile { Name = Enum.Parse<Battleship.Audio.EAudioFile>(n), Clip = Resources.Load<AudioClip>("Audio/" + n), Volume = 1f })).ToArray())),
+                .Concat(new[] { "SoundPlayerVictory", "SoundPlayerDraw", "SoundCommandersBannerSlidingDown" }.Select(n => new Battleship.Audio.SAudioFile { Name = Enum.Parse<Battleship.Audio.EAudioFile>(n), Clip = Resources.Load<AudioClip>("Audio/" + n), Volume = 1f })).ToArray())),
             // J2: a ship compartment's deploy splash (set off when a moved ship is dropped).
             (typeof(Battleship.View.UIPlayerShipCompartmentView), c => _Set(c, "m_DeploySplashObj", _Child<RectTransform>(c, "DeploySplash").gameObject)),
+            // A lesson's popup.
+            (typeof(Battleship.FTUE.FTUELesson), c => _Set(c, "m_Prefab", _Prefab<Battleship.FTUE.FTUEScreen>("FTUEScreen").gameObject)),
             // The menus' buttons that the scene wired to their handlers and that the menus' code shows, hides, enables
             // or disables (the facebook and share buttons are components beside theirs).
             (typeof(MainMenu), c =>
@@ -341,6 +343,15 @@ namespace Host
             {
                 _Button(c, "m_MainMenuButton", "OnMainMenuClicked");
                 _Button(c, "m_RematchButton", "OnRematchClicked");
+                // The rank-up animation: the badge it animates, and the listener of its events.
+                _Prefab<PlayerBadge>("Animation/PlayerBadgeRankAnimation");
+                _Prefab<PlayerBadgeAnimated>("Animation/PlayerBadgeRankAnimation");
+            }),
+            // The results' animation clip, whose events play the banner's sound, flag the winner and fade the stats in.
+            (typeof(ResultsMenu), c => c.gameObject.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController
+            {
+                animationClips = new[] { new AnimationClip { events = new[] { ("PlaySoundEffect", 0f), ("CheckWinner", 0.5f), ("FadeLabels", 1f) }
+                    .Select(e => new AnimationEvent { functionName = e.Item1, time = e.Item2 }).ToArray() } },
             }),
             // (new scene values go above this line)
         };
@@ -403,6 +414,14 @@ namespace Host
             foreach (string name in names)
                 _Child(owner, name, component);
             return owner;
+        }
+
+        /// The prefab asset of that name with the game's script T on it (a blank field of T's that comes back to
+        /// this prefab finds it loaded).
+        static T _Prefab<T>(string name) where T : Component
+        {
+            var prefab = Resources.Load<GameObject>(name);
+            return prefab.GetComponent<T>() ?? prefab.AddComponent<T>();
         }
 
         /// A button (an image) named after owner's field, with its label as child 0, wired to owner's handler; the field holds

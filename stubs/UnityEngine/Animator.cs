@@ -1,6 +1,8 @@
-// Stands in for UnityEngine.Animator: keeps the current state and its time; every clip is blank, so a state has no length.
+// Stands in for UnityEngine.Animator: keeps the current state and its time; every clip is blank, so a state has no length,
+// but the events a clip carries are raised at their times as the state plays.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 
 namespace UnityEngine
@@ -27,6 +29,8 @@ namespace UnityEngine
             public bool m_Played;
             public int m_Phase;
             public float m_NormalizedTime;
+            public float m_Time;
+            public int m_NextEvent;
         }
 
         private static ConditionalWeakTable<Animator, Run> s_Runs = new ConditionalWeakTable<Animator, Run>();
@@ -68,6 +72,8 @@ namespace UnityEngine
             run.m_Played = true;
             run.m_Phase = 0;
             run.m_NormalizedTime = float.IsInfinity(normalizedTime) ? 0f : normalizedTime;
+            run.m_Time = 0f;
+            run.m_NextEvent = 0;
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
@@ -104,6 +110,8 @@ namespace UnityEngine
                 run.m_Played = false;
                 run.m_Phase = 0;
                 run.m_NormalizedTime = 0f;
+                run.m_Time = 0f;
+                run.m_NextEvent = 0;
             }
         }
 
@@ -120,6 +128,7 @@ namespace UnityEngine
             {
                 return;
             }
+            _RaiseEvents(run);
             if (run.m_Phase == 0)
             {
                 _Call(0, run.m_Played);
@@ -134,6 +143,33 @@ namespace UnityEngine
                 _Call(0, run.m_Played);
                 run.m_Phase = 2;
             }
+        }
+
+        // The events of the state's clip whose time has come, sent to the scripts on this object (as SendMessage).
+        private void _RaiseEvents(Run run)
+        {
+            AnimationClip clip = null;
+            foreach (AnimationClip c in m_Controller != null ? m_Controller.animationClips : new AnimationClip[0])
+            {
+                if (run.m_Played ? c.name == run.m_StateName : clip == null)
+                {
+                    clip = c;
+                }
+            }
+            if (clip == null)
+            {
+                return;
+            }
+            for (; run.m_NextEvent < clip.events.Length && clip.events[run.m_NextEvent].time <= run.m_Time; run.m_NextEvent++)
+            {
+                foreach (MonoBehaviour script in GetComponents<MonoBehaviour>())
+                {
+                    MethodInfo function = script.GetType().GetMethod(clip.events[run.m_NextEvent].functionName,
+                        BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+                    function?.Invoke(script, null);
+                }
+            }
+            run.m_Time += Time.deltaTime * m_Speed;
         }
 
         private AnimatorStateInfo _Info()

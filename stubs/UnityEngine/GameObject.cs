@@ -146,7 +146,8 @@ namespace UnityEngine
         public Component GetComponent(Type type)
         {
             Component c = _Find(type);
-            if (c == null && m_IsBlank && !m_Destroyed && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
+            // A blank object gives the engine's components on request, never the game's own scripts.
+            if (c == null && m_IsBlank && !m_Destroyed && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type.Assembly == typeof(Component).Assembly)
             {
                 c = AddComponent(type);
             }

@@ -23,6 +23,11 @@ namespace UnityEngine
 
         public static Object Load(string path, Type type)
         {
+            // An untyped load of a path with no data file is the prefab that Load<GameObject> gives.
+            if (type == typeof(Object) && _DataFile(path) == null)
+            {
+                type = typeof(GameObject);
+            }
             string key = type.FullName + "|" + path;
             Object cached;
             if (s_Cache.TryGetValue(key, out cached) && cached != null)

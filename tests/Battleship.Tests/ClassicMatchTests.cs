@@ -52,9 +52,12 @@ namespace Battleship.Tests
             Assert.Contains("You win!", seen.ToString());
             Assert.Equal(me.playerId, game.winnerId);
 
-            // Both players' stats on the results: shots, hits, misses, accuracy of the player, then the computer's.
+            // Both players' stats on the results, faded in by the menu's clip after its sound: shots, hits, misses,
+            // accuracy of the player, then the computer's.
             Assert.Contains("ResultsMenu", play.Menus);
-            play.Run("wait 2");
+            play.Run("wait 3");
+            Assert.Contains("playing sound: SoundCommandersBannerSlidingDown", play.Output.ToString());
+            Assert.Equal(1f, UnityEngine.Object.FindObjectOfType<Battleship.UI.MenuSystem.ResultsMenu>().GetComponentsInChildren<TMPro.TextMeshProUGUI>().First(l => l.name == "TurnsLabel").color.a);
             string[] table = play.Screen.Split('\n').Where(l => l.Contains("TableEntryPrefab")).Select(l => l.Split(": ")[1].Trim()).ToArray();
             Assert.Equal(new[] { "Shots", "Hits", "Misses", "Accuracy", "Hit streak", "Score", "18", "17", "1", "94%" }, table.Take(10));
             int turns = game.currentTurn / 2;

@@ -119,12 +119,6 @@ namespace Battleship.UI.MenuSystem
 			{
 				label.color = new Color(1,1,1,0);
 			}
-
-			// The menu's animation clip raised these steps as events; with no clip they run as the
-			// menu opens.
-			PlaySoundEffect();
-			CheckWinner();
-			FadeLabels();
 		}
 
 		public void CheckWinner ()

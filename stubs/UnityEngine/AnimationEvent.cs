@@ -1,0 +1,9 @@
+// Stands in for UnityEngine.AnimationEvent: a function of the animated object's scripts, called at a time of the clip.
+namespace UnityEngine
+{
+    public class AnimationEvent
+    {
+        public string functionName { get; set; }
+        public float time { get; set; }
+    }
+}
