@@ -55,7 +55,7 @@ namespace Host
                 _Set(e, "id", id);
                 _Set(e, "prefab", Resources.Load<GameObject>("Pool/" + id));
             }))),
-            // J11: both volume sliders, wired to OnVolumeChanged as the scene wired them.
+            // The settings' volume sliders, wired to OnVolumeChanged as the scene wired them.
             (typeof(SettingsMenu), c =>
             {
                 foreach (string name in new[] { "MusicVolumeSlider", "SfxVolumeSlider" })
@@ -159,7 +159,7 @@ namespace Host
                 _Set(c, "m_Badge", _Child<Image>(c, "Badge"));
                 _Set(c, "m_Avatar", _Child<Image>(c, "Avatar"));
             }),
-            // J12: the rating popups, over MainMenu, with their buttons and the labels Awake sets.
+            // The rating popups, over MainMenu, with their buttons and the labels Awake sets.
             (typeof(EnjoyingAppPopup), c =>
             {
                 _Set(c, "DisableMenusUnderneath", false);
@@ -190,9 +190,9 @@ namespace Host
                 "SoundMissionBarCompleted", "SoundCollectingMedals", "SoundMissionReplacement", "SoundRankBadgeAppearing",
                 "SoundRankUpCelebration", "SoundRankBadgeSwitching", "SoundRankNumberChanging", "SoundRankStarAddedToBadge" }
                 .Select(n => new Battleship.Audio.SAudioFile { Name = Enum.Parse<Battleship.Audio.EAudioFile>(n), Clip = Resources.Load<AudioClip>("Audio/" + n), Volume = 1f }).ToArray())),
-            // J13: MainMenu's lesson, triggered by its Setup.
+            // MainMenu's first-time lesson, triggered by its Setup.
             (typeof(MainMenu), c => _Set(_Child<Battleship.FTUE.FTUELesson>(c, "CommandersModeLesson"), "m_FTUEId", Battleship.FTUE.EFTUEIds.CommandersMode)),
-            // J2: the lobby's difficulty toggles (Easy, Normal, Hard) in a ToggleGroup, Normal on.
+            // A match: the lobby's difficulty toggles (Easy, Normal, Hard) in a ToggleGroup, Normal on.
             (typeof(HeadToHeadMenu), c =>
             {
                 var difficulty = _Children(_Child<RectTransform>(c, "DifficultyController"), typeof(Battleship.UI.Toggle), "Easy", "Normal", "Hard");
@@ -200,7 +200,7 @@ namespace Host
                 difficulty.gameObject.AddComponent<Battleship.UI.ToggleGroup>();
                 _Set(c, "m_DifficultyController", difficulty.transform);
             }),
-            // J2: a grid view's styles, and a screen-wide rect with a 900 px placeholder (more than 35 px a cell).
+            // A match: a grid view's styles, and a screen-wide rect with a 900 px placeholder (more than 35 px a cell).
             (typeof(Battleship.View.UIGridView), c =>
             {
                 _Set(c, "m_GridStyle", ScriptableObject.CreateInstance<Battleship.Style.GridStyle>());
@@ -216,7 +216,7 @@ namespace Host
                 _Set(c, "m_ShipCompartmentPrefab", _Prefab<Battleship.View.UIPlayerShipCompartmentView>("ShipCompartmentPrefab").transform);
                 _Set(c, "m_CellPrefab", _Prefab<Battleship.View.UICellView>("CellPrefab").transform);
             }),
-            // J2: each battle grid with its placeholders: 0 attacking, 1 defending, 2 the opponent's fleet revealed.
+            // A match: each battle grid with its placeholders: 0 attacking, 1 defending, 2 the opponent's fleet revealed.
             (typeof(GameplayMenu), c =>
             {
                 foreach (string grid in new[] { "OffenseGrid", "DefenseGrid" })
@@ -241,7 +241,7 @@ namespace Host
                 foreach (var id in new[] { "VictoryCondition", "SingleShot", "ChainShot", "EndTurn", "Abilities", "Energy", "UniqueAbility", "EnergyBonus" })
                     _Child<Battleship.FTUE.FTUELesson>(c, id + "Lesson").Id = Enum.Parse<Battleship.FTUE.EFTUEIds>(id);
             }),
-            // J2: a cell's parts.
+            // A match: a cell's parts.
             (typeof(Battleship.View.UICellView), c =>
             {
                 _Set(c, "m_CellImage", _Child<Image>(c, "CellImage"));
@@ -249,9 +249,9 @@ namespace Host
             }),
             (typeof(Battleship.View.UIOpponentShipView), c => _Set(c, "m_CellViewPrefab", _Prefab<Battleship.View.UIOpponentShipCellView>("CellViewPrefab").gameObject)),
             (typeof(Battleship.View.Deploy.UIPlayerDeployView), c => _Set(c, "m_ShipSlotPrefab", _Prefab<Battleship.View.Deploy.UIPlayerShipSlot>("ShipSlotPrefab").transform)),
-            // J2: a deploy slot's compartment prefab (a slot clone lies below the blank-filling depth).
+            // A match: a deploy slot's compartment prefab (a slot clone lies below the blank-filling depth).
             (typeof(Battleship.View.Deploy.UIPlayerShipSlot), c => _Set(c, "m_CompartmentPrefab", Resources.Load<Image>("Compartment").transform)),
-            // J2: what the deployment hides once the player is ready: the rearrange button, and the ship layer (set by Setup).
+            // A match: what the deployment hides once the player is ready: the rearrange button, and the ship layer (set by Setup).
             (typeof(FleetDeploymentMenu), c =>
             {
                 var rearrange = _Button(c, "m_RearrangeButton", "PerformAutoRearrange");
@@ -263,12 +263,12 @@ namespace Host
                 _Set(c, "m_PlayerDeployViewContainer", slots.transform);
                 _Set(c, "m_PlayerDeployView", _Child<RectTransform>(slots, "PlayerDeployView").gameObject.AddComponent<Battleship.View.Deploy.UIPlayerDeployView>());
             }),
-            // J16: the address the connection watch pings is this machine, never the public one the code names.
+            // The address the connection watch pings is this machine, never the public one the code names.
             (typeof(ConnectionManager), c => _Set(c, "m_CheckAddress", "127.0.0.1")),
-            // J2: a feedback animation ends through the behaviour on its animator's controller.
+            // A match: a feedback animation ends through the behaviour on its animator's controller.
             (typeof(Battleship.Feedback.FeedbackAnimator), c => (c.GetComponent<Animator>() ?? c.gameObject.AddComponent<Animator>()).runtimeAnimatorController
                 = new RuntimeAnimatorController { Behaviours = { ScriptableObject.CreateInstance<FeedbackAnimBehaviour>() } }),
-            // J2: the coin's two faces and their materials; the coin animates itself and ends on entering its state.
+            // A match: the coin's two faces and their materials; the coin animates itself and ends on entering its state.
             (typeof(CoinTossObject), c =>
             {
                 _Set(c, "m_Faces", new[] { _Child<MeshRenderer>(c, "Face0"), _Child<MeshRenderer>(c, "Face1") });
@@ -276,7 +276,7 @@ namespace Host
                 c.gameObject.AddComponent<Battleship.Feedback.FeedbackAnimator>();
                 c.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { Behaviours = { ScriptableObject.CreateInstance<CoinAnimBehaviour>() } };
             }),
-            // J3: the action bar: Mine, Sonar, Bomb and the fleet's ability (AbilityButtons with icon, highlight and
+            // Commanders mode: the action bar: Mine, Sonar, Bomb and the fleet's ability (AbilityButtons with icon, highlight and
             // cost banner), then the plain end-turn button, in the abilities container.
             (typeof(Battleship.View.UIPlayerInterface), c =>
             {
@@ -292,13 +292,13 @@ namespace Host
                     return (Button)button;
                 }).ToArray());
             }),
-            // J3: a ship compartment's coordinate label is a child (the compartment hides it, not itself).
+            // Commanders mode: a ship compartment's coordinate label is a child (the compartment hides it, not itself).
             (typeof(Battleship.View.UIPlayerShipCompartmentView), c => _Child<TextMeshProUGUI>(c, "CoordLabel")),
-            // J2: the end-of-match banner's sounds (it paces the banner by a clip's length) and the results' banner sound,
+            // A match: the end-of-match banner's sounds (it paces the banner by a clip's length) and the results' banner sound,
             // added to the list above.
             (typeof(Battleship.Audio.AudioSystem), c => _Set(c, "m_SoundEffects", ((Battleship.Audio.SAudioFile[])_Field(c.GetType(), "m_SoundEffects").GetValue(c) ?? new Battleship.Audio.SAudioFile[0])
                 .Concat(new[] { "SoundPlayerVictory", "SoundPlayerDraw", "SoundCommandersBannerSlidingDown" }.Select(n => new Battleship.Audio.SAudioFile { Name = Enum.Parse<Battleship.Audio.EAudioFile>(n), Clip = Resources.Load<AudioClip>("Audio/" + n), Volume = 1f })).ToArray())),
-            // J2: a ship compartment's deploy splash (set off when a moved ship is dropped).
+            // A match: a ship compartment's deploy splash (set off when a moved ship is dropped).
             (typeof(Battleship.View.UIPlayerShipCompartmentView), c => _Set(c, "m_DeploySplashObj", _Child<RectTransform>(c, "DeploySplash").gameObject)),
             // A lesson's popup.
             (typeof(Battleship.FTUE.FTUELesson), c => _Set(c, "m_Prefab", _Prefab<Battleship.FTUE.FTUEScreen>("FTUEScreen").gameObject)),

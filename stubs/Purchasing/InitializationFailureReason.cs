@@ -3,8 +3,5 @@ namespace UnityEngine.Purchasing
 {
     public enum InitializationFailureReason
     {
-        PurchasingUnavailable,
-        NoProductsAvailable,
-        AppNotKnown,
     }
 }

@@ -11,7 +11,6 @@ namespace UnityEngine
 
         public static void Log(object message) { if (s_Logger.logEnabled) Console.Out.WriteLine(message); }
         public static void Log(object message, Object context) { Log(message); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { if (s_Logger.logEnabled) Console.Error.WriteLine("Warning: " + message); }
         public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { if (s_Logger.logEnabled) Console.Error.WriteLine("Error: " + message); }

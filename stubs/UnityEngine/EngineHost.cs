@@ -13,7 +13,6 @@ namespace UnityEngine
         internal static readonly List<KeyValuePair<Object, float>> s_PendingDestroys = new List<KeyValuePair<Object, float>>();
         internal static readonly Dictionary<int, KeyValuePair<string, Action>> s_Scenes = new Dictionary<int, KeyValuePair<string, Action>>();
         internal static readonly List<AsyncOperation> s_SceneOps = new List<AsyncOperation>();
-        internal static int s_ActiveScene = -1;
 
         private static string s_PersistentDataPath;
         private static string s_ResourcesPath;
@@ -71,7 +70,6 @@ namespace UnityEngine
                     Lifecycle.DestroyNow(go);
                 }
             }
-            s_ActiveScene = buildIndex;
             s_Scenes[buildIndex].Value();
         }
 
@@ -144,7 +142,6 @@ namespace UnityEngine
             s_PendingDestroys.Clear();
             s_Scenes.Clear();
             s_SceneOps.Clear();
-            s_ActiveScene = -1;
             Time.s_Time = 0;
             Time.s_Unscaled = 0;
             Time.s_FixedTime = 0;

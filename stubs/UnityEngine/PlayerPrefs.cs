@@ -53,7 +53,6 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) { _Set(key, value); }
-        public static void SetFloat(string key, float value) { _Set(key, value); }
         public static void SetString(string key, string value) { _Set(key, value); }
 
         public static int GetInt(string key) { return _Get(key, 0); }
@@ -71,12 +70,6 @@ namespace UnityEngine
             {
                 Save();
             }
-        }
-
-        public static void DeleteAll()
-        {
-            _Prefs.Clear();
-            Save();
         }
 
         public static void Save()

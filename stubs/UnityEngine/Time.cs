@@ -12,7 +12,6 @@ namespace UnityEngine
         internal static float s_TimeScale = 1f;
 
         public static float deltaTime { get { return k_Frame * s_TimeScale; } }
-        public static float unscaledDeltaTime { get { return k_Frame; } }
         public static float time { get { return (float)s_Time; } }
         public static float realtimeSinceStartup { get { return (float)s_Unscaled; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;

@@ -1,10 +1,9 @@
-// J3: a match against the computer in Commanders mode, and the rules of the fleets' abilities: each is chosen on
+// A match against the computer in Commanders mode, and the rules of the fleets' abilities: each is chosen on
 // the action bar (or through the handler the bar calls), aimed on the grid, accepted, and strikes for its cost.
 using Battleship.Data;
 using Battleship.Data.Action;
 using Battleship.GameLogic.Player;
 using Battleship.GameLogic.Player.States;
-using UnityEngine.Purchasing;
 using Xunit;
 
 namespace Battleship.Tests
@@ -351,11 +350,7 @@ namespace Battleship.Tests
 
         static Play _StartMatch(string commander, string purchase = null, string opponent = null, string difficulty = "Normal")
         {
-            Play play = new Play();
-            if (purchase != null)
-                UnityPurchasing.TestMarkPurchased(purchase);
-            play.Run("wait 6", "tap Key2", "tap Key0", "tap ConfirmButton", "wait 1", "tap ConfirmButton", "wait 1", "tap ConfirmButton", "wait 8",
-                "press OnSoloPlayClicked", "wait 1", "press OnCommanderModeSelected", "wait 1", "press OnArenaSelectedClicked", "wait 1",
+            Play play = Play.OnMainMenu(purchase).Run("press OnSoloPlayClicked", "wait 1", "press OnCommanderModeSelected", "wait 1", "press OnArenaSelectedClicked", "wait 1",
                 "tap " + commander + "/Button", "wait 1");
             if (opponent == null)
                 play.Run("press OnReadyClicked", "wait 1");

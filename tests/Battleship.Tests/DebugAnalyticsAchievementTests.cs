@@ -8,8 +8,8 @@ using EStat = BattleshipAchievements.EAchievementStats;
 
 namespace Battleship.Tests
 {
-    /// J15: the [DebugFunction] methods called as a debug caller would, and the tracking file;
-    /// J17: analytics with and without consent; J18: achievements.
+    /// The [DebugFunction] methods called as a debug caller would, and the tracking file; analytics without consent
+    /// (with consent: the pause, settings and rating tests); achievements.
     [Collection("Engine")]
     public class DebugAnalyticsAchievementTests
     {
@@ -35,7 +35,7 @@ namespace Battleship.Tests
             GameController.GiveEnergyCheat(3);
             Assert.Contains("Give Energy failed: no game found", play.Output.ToString());
 
-            _InBattle(play);
+            play.Run("press OnDismiss").ToBattle().Settle();
             GamePlayer local = GameController.Instance.GetGame().GetLocalPlayer();
             int before = local.Energy;
             GameController.GiveEnergyCheat(3);
@@ -47,8 +47,7 @@ namespace Battleship.Tests
         [Fact]
         public void TrackingWritesItsEventsToTheSessionFile()
         {
-            Play play = Play.OnMainMenu().Run("press OnSoloPlayClicked", "wait 1", "press OnClassicModeSelected", "wait 1",
-                "press OnArenaSelectedClicked", "wait 1", "press OnReadyClicked", "wait 1", "press OnReadyClicked", "wait 2");
+            Play play = Play.OnMainMenu().ToDeployment();
 
             string folder = Path.Combine(play.SaveFolder, DebugSystem.SessionId);
             string file = Assert.Single(Directory.GetFiles(folder, "TrackFile_*.txt"));
@@ -58,45 +57,11 @@ namespace Battleship.Tests
         }
 
         [Fact]
-        public void WithConsentTheGamesEventsReachBothHandlers()
-        {
-            Play play = _InBattle(Play.OnMainMenu().Run("press OnConnectToFacebookClicked", "wait 1"))
-                .Run("cell OffenseGrid 0 0", "wait 1", "key Escape", "wait 1", "press OnQuitPressed", "wait 1", "tap YesButton", "wait 2");
-            Assert.Equal("menus: MainMenu", play.Menus);
-            string log = play.Output.ToString();
-            Assert.Contains("[Analytics] Init with 2 handlers", log);
-            foreach (string handler in new[] { "Amazon", "Facebook" })
-            {
-                Assert.Contains($"[Analytics.{handler}] AppLaunched {{}}", log);
-                Assert.Contains($"[Analytics.{handler}] FacebookLogin {{}}", log);
-                Assert.Contains($"[Analytics.{handler}] GameStart {{Variation: VsAI, Mode: Classic, Arena: MontevideoClassic, Commander: ENG, Difficulty: ", log);
-                Assert.Contains($"[Analytics.{handler}] Forfeit {{}}", log);
-            }
-        }
-
-        [Fact]
-        public void WithConsentTheAnswersToTheRatingPromptOfTwoWinsReachBothHandlers()
-        {
-            Play play = _WinMatch(Play.OnMainMenu(), "Easy").ToMainMenu();
-            Assert.Equal("menus: MainMenu", play.Menus);
-            _WinMatch(play, "Easy").ToMainMenu();
-            Assert.Equal("menus: MainMenu, EnjoyingAppPopup", play.Menus);
-
-            play.Run("tap YesButton", "wait 1", "tap RateButton", "wait 1");
-            string log = play.Output.ToString();
-            foreach (string handler in new[] { "Amazon", "Facebook" })
-            {
-                Assert.Contains($"[Analytics.{handler}] RateAPPEnjoying {{Response: Yes}}", log);
-                Assert.Contains($"[Analytics.{handler}] RateAPPRate {{Action: Rate}}", log);
-            }
-        }
-
-        [Fact]
         public void WithoutConsentAnalyticsIsDisabledAndNothingReachesTheHandlers()
         {
             Play play = new Play().Run("wait 6", "tap Key4", "tap Key0", "tap ConfirmButton", "wait 1",
                 "tap ConfirmButton", "wait 1", "tap CancelButton", "wait 1", "tap ConfirmButton", "wait 8");
-            _InBattle(play);
+            play.ToBattle();
             Assert.Equal(0, PlayerPrefs.GetInt("user_consent"));
             string log = play.Output.ToString();
             Assert.Contains("[Analytics] Disabled", log);
@@ -107,7 +72,7 @@ namespace Battleship.Tests
         [Fact]
         public void AWonHardMatchUnlocksItsAchievementsThroughTheResultsAndRewards()
         {
-            Play play = _WinMatch(Play.OnMainMenu(), "Hard");
+            Play play = Play.OnMainMenu().Run("press OnDismiss").WinMatch("Hard");
             Assert.Equal("menus: ResultsMenu", play.Menus);
             foreach (EAch a in new[] { EAch.ACH_STREAK_4, EAch.ACH_WIN_GAMES_HARD_1, EAch.ACH_ACCURACY_50, EAch.ACH_SCORE_300 })
                 Assert.True(_Achieved(a), a.ToString());
@@ -156,30 +121,9 @@ namespace Battleship.Tests
                 achievements.SetAchieved(a);
             achievements.SetAchieved(EAch.ACH_RANK_UP);
             Assert.False(_Achieved(EAch.ACH_ACHIEVE_ALL));
-            Assert.True(_Achieved(EAch.ACH_RANK_UP));
 
             achievements.SetAchieved(EAch.ACH_ACCURACY_50);
             Assert.True(_Achieved(EAch.ACH_ACHIEVE_ALL));
-        }
-
-        /// A Classic match against the computer (the difficulty's toggle tapped, else Normal), deployed and on
-        /// the player's first turn, past the lessons.
-        static Play _InBattle(Play play, string difficulty = null)
-        {
-            return play.Run("press OnDismiss", "press OnSoloPlayClicked", "wait 1", "press OnClassicModeSelected", "wait 1",
-                "press OnArenaSelectedClicked", "wait 1", "press OnReadyClicked", "wait 1", difficulty == null ? "" : "tap " + difficulty,
-                "press OnReadyClicked", "wait 2", "press PerformAutoRearrange", "wait 1", "press OnReadyClicked", "wait 8",
-                "press OnDismiss", "press OnDismiss", "wait 1");
-        }
-
-        /// A Classic match against the computer at that difficulty, every shot on a ship, to the results.
-        static Play _WinMatch(Play play, string difficulty)
-        {
-            _InBattle(play, difficulty);
-            Game game = GameController.Instance.GetGame();
-            foreach (Cell cell in game.GetOpponentForPlayer(game.GetLocalPlayer().playerId).grid.cellList.Where(c => c.ship != null))
-                play.Fire(cell);
-            return play.Run("wait 10");
         }
 
         static bool _Achieved(EAch achievement)

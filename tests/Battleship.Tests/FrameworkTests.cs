@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Battleship.Tests
 {
-    /// J19: the framework calls the game itself does not make, each made by the test as a caller would,
+    /// The framework calls the game itself does not make, each made by the test as a caller would,
     /// inside the started game.
     [Collection("Engine")]
     public class FrameworkTests

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Battleship.Tests
 {
-    /// J5: matchmaking finds nobody, so the game's own fake online match follows; J6: playing a friend by a code.
+    /// Matchmaking finds nobody, so the game's own fake online match follows; playing a friend by a code.
     [Collection("Engine")]
     public class OnlineTests
     {

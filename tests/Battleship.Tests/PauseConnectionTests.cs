@@ -5,36 +5,39 @@ using Xunit;
 
 namespace Battleship.Tests
 {
-    /// J4 pause and forfeit; J16 the connection watch and a lost server.
+    /// Pause and forfeit; the connection watch and a lost server.
     [Collection("Engine")]
     public class PauseConnectionTests
     {
         const string k_NoConnection = "BodyLabel: No internet connection";
 
-        static Play _Deploying()
-        {
-            return Play.OnMainMenu().Run("press OnDismiss", "press OnSoloPlayClicked", "wait 1", "press OnClassicModeSelected", "wait 1",
-                "press OnArenaSelectedClicked", "wait 1", "press OnReadyClicked", "wait 1", "press OnReadyClicked", "wait 2");
-        }
-
         [Fact]
         public void BackKeyPausesTheBattleAndYesOnForfeitEndsTheMatchOnMainMenu()
         {
-            Play play = _Deploying().Run("press PerformAutoRearrange", "wait 1", "press OnReadyClicked", "wait 8",
-                "press OnDismiss", "press OnDismiss", "wait 1", "cell OffenseGrid 0 0", "wait 1", "key Escape", "wait 1");
+            // With consent, the game's events on the way (the facebook login refused) reach both analytics handlers.
+            Play play = Play.OnMainMenu().Run("press OnDismiss", "press OnConnectToFacebookClicked", "wait 1").ToBattle()
+                .Run("press OnDismiss", "press OnDismiss", "wait 1", "cell OffenseGrid 0 0", "wait 1", "key Escape", "wait 1");
             Assert.Equal("menus: PauseMenu", play.Menus);
 
             play.Run("press OnQuitPressed", "wait 1", "tap YesButton", "wait 2");
             Assert.Equal("menus: MainMenu", play.Menus);
             Assert.Null(GameController.Instance.GetGame());
-            Assert.Contains("AI received notify: FG forfeited the game", play.Output.ToString());
-            Assert.Contains("[Analytics.Amazon] Forfeit {}", play.Output.ToString());
+            string log = play.Output.ToString();
+            Assert.Contains("AI received notify: FG forfeited the game", log);
+            Assert.Contains("[Analytics] Init with 2 handlers", log);
+            foreach (string handler in new[] { "Amazon", "Facebook" })
+            {
+                Assert.Contains($"[Analytics.{handler}] AppLaunched {{}}", log);
+                Assert.Contains($"[Analytics.{handler}] FacebookLogin {{}}", log);
+                Assert.Contains($"[Analytics.{handler}] GameStart {{Variation: VsAI, Mode: Classic, Arena: MontevideoClassic, Commander: ENG, Difficulty: ", log);
+                Assert.Contains($"[Analytics.{handler}] Forfeit {{}}", log);
+            }
         }
 
         [Fact]
         public void PauseInDeploymentKeepsItsTogglesAndNoOrBackReturnsToTheMatch()
         {
-            Play play = _Deploying().Run("press OnPauseClicked", "wait 1", "tap MusicToggle", "tap SfxToggle");
+            Play play = Play.OnMainMenu().Run("press OnDismiss").ToDeployment().Run("press OnPauseClicked", "wait 1", "tap MusicToggle", "tap SfxToggle");
             Assert.Equal("menus: PauseMenu", play.Menus);
             Assert.True(AudioSystem.Instance.MusicAudioSource.mute);
             Assert.False(AppController.Instance.User.gameSettings.sfx);
@@ -78,7 +81,7 @@ namespace Battleship.Tests
         [Fact]
         public void ServerLostInAMatchAgainstTheComputerLetsPlayGoOn()
         {
-            Play play = _Deploying().Run("net off", "wait 1");
+            Play play = Play.OnMainMenu().Run("press OnDismiss").ToDeployment().Run("net off", "wait 1");
             Assert.Equal("menus: FleetDeploymentMenu", play.Menus);
             Assert.Contains("[GameController] GSUnavailable", play.Output.ToString());
             Assert.NotNull(GameController.Instance.GetGame());

@@ -29,11 +29,39 @@ namespace Battleship.Tests
             m_Commands = new Commands(Output);
         }
 
-        /// A first start that gives consent as an adult and waits on the main menu.
-        public static Play OnMainMenu()
+        /// A first start that gives consent as an adult and waits on the main menu; the product a test bought (before
+        /// the store starts) is owned.
+        public static Play OnMainMenu(string purchase = null)
         {
-            return new Play().Run("wait 6", "tap Key2", "tap Key0", "tap ConfirmButton", "wait 1",
+            Play play = new Play();
+            if (purchase != null)
+                UnityEngine.Purchasing.UnityPurchasing.TestMarkPurchased(purchase);
+            return play.Run("wait 6", "tap Key2", "tap Key0", "tap ConfirmButton", "wait 1",
                 "tap ConfirmButton", "wait 1", "tap ConfirmButton", "wait 8");
+        }
+
+        /// From the main menu: solo play, Classic, the first arena's lobby, the difficulty's toggle tapped (else
+        /// Normal), on to the deployment.
+        public Play ToDeployment(string difficulty = null)
+        {
+            return Run("press OnSoloPlayClicked", "wait 1", "press OnClassicModeSelected", "wait 1", "press OnArenaSelectedClicked", "wait 1",
+                "press OnReadyClicked", "wait 1", difficulty == null ? "" : "tap " + difficulty, "press OnReadyClicked", "wait 2");
+        }
+
+        /// The deployment's rearrange and ready: into the battle, its first lessons still open.
+        public Play ToBattle(string difficulty = null)
+        {
+            return ToDeployment(difficulty).Run("press PerformAutoRearrange", "wait 1", "press OnReadyClicked", "wait 8");
+        }
+
+        /// A battle won by firing at every cell of the computer's ships, to the results.
+        public Play WinMatch(string difficulty = null)
+        {
+            ToBattle(difficulty).Settle();
+            Battleship.Data.Game game = Battleship.GameController.Instance.GetGame();
+            foreach (Battleship.Data.Cell cell in game.GetOpponentForPlayer(game.GetLocalPlayer().playerId).grid.cellList.Where(c => c.ship != null))
+                Fire(cell);
+            return Run("wait 5");
         }
 
         public Play Run(params string[] lines)

@@ -2,19 +2,30 @@ using Battleship.Data;
 using Battleship.FTUE;
 using Battleship.Ranks;
 using Battleship.UI.MenuSystem;
+using Battleship.View;
 using UnityEngine;
 using Xunit;
 
 namespace Battleship.Tests
 {
-    /// One first start that plays a Classic match against the computer (easy, Maunsell Forts) to a win and goes
-    /// through ResultsMenu and RewardsMenu back to MainMenu; the tests read what it showed and start again from
-    /// copies of its save folder.
+    /// One first start that plays a Classic match against the computer (easy, Maunsell Forts) to a win: a ship turned
+    /// and moved in the deployment, one miss, then every cell of the computer's ships; through ResultsMenu and
+    /// RewardsMenu back to MainMenu. The tests read what it showed and start again from copies of its save folder.
     public class FinishedMatch
     {
+        public static readonly string[] ToLobby = { "press OnSoloPlayClicked", "wait 1", "press OnClassicModeSelected", "wait 1",
+            "press SetSelectedIndex 1", "press OnArenaSelectedClicked", "wait 1" };
+
         public readonly string SaveFolder;
         public readonly string MainMenuBefore;
+        public readonly string Lobby;
+        public readonly bool ShipMoved;
+        public readonly bool ComputerPlayed;
+        public readonly string Seen;
+        public readonly bool Won;
         public readonly string Results;
+        public readonly bool ResultsFadedIn;
+        public readonly int ComputerShots;
         public readonly string Rewards;
         public readonly string MainMenuAfter;
         public readonly string Log;
@@ -25,17 +36,33 @@ namespace Battleship.Tests
         {
             Play play = Play.OnMainMenu().Run("press OnDismiss", "wait 1");
             MainMenuBefore = play.Screen;
-            play.Run("press OnSoloPlayClicked", "wait 1", "press OnClassicModeSelected", "wait 1", "press SetSelectedIndex 1",
-                "press OnArenaSelectedClicked", "wait 1", "press OnReadyClicked", "tap Easy", "press OnReadyClicked", "wait 2",
-                "press PerformAutoRearrange", "press OnReadyClicked", "wait 1");
-            play.Settle();
+            Lobby = play.Run(ToLobby).Screen;
+            play.Run("press OnReadyClicked", "tap Easy", "press OnReadyClicked", "wait 2", "press PerformAutoRearrange");
+
+            // One ship turned a full circle by four taps, dragged to free water and back, then ready.
+            UIGridView deploy = _Grid("GridView");
+            var (r, c) = _ShipCells(deploy)[0];
+            var (r2, c2) = _FreeShift(deploy, r, c);
+            play.Run($"cell GridView {r} {c}", $"cell GridView {r} {c}", $"cell GridView {r} {c}", $"cell GridView {r} {c}");
+            play.Run($"drag GridView {r} {c} {r2} {c2}");
+            ShipMoved = _ShipCells(deploy).Contains((r2, c2));
+            play.Run($"drag GridView {r2} {c2} {r} {c}", "press OnReadyClicked", "wait 1");
+
+            // The battle: one miss (the computer answers on its turn), then every cell of the computer's ships.
             Game game = GameController.Instance.GetGame();
-            GamePlayer computer = game.GetOpponentForPlayer(game.GetLocalPlayer().playerId);
-            play.Fire(computer.grid.cellList.First(x => x.ship == null));
+            GamePlayer me = game.GetLocalPlayer(), computer = game.GetOpponentForPlayer(me.playerId);
+            var seen = new System.Text.StringBuilder();
+            play.Settle(seen);
+            play.Fire(computer.grid.cellList.First(x => x.ship == null), seen);
+            ComputerPlayed = game.currentTurn >= 2;
             foreach (Cell cell in computer.grid.cellList.Where(x => x.ship != null))
-                play.Fire(cell);
+                play.Fire(cell, seen);
+            Seen = seen.ToString();
+            Won = game.winnerId == me.playerId;
             Turns = game.currentTurn;
+            ComputerShots = computer.PlayerStats.Shots;
             Results = play.Run("wait 5").Screen;
+            ResultsFadedIn = UnityEngine.Object.FindObjectOfType<ResultsMenu>().GetComponentsInChildren<TMPro.TextMeshProUGUI>().First(l => l.name == "TurnsLabel").color.a == 1f;
             play.Run("press OnContinueClicked", "wait 1");
             for (int i = 0; i < 30 && !play.Screen.Contains("MainMenuButton"); i++)
                 play.Run("wait 1");
@@ -46,9 +73,46 @@ namespace Battleship.Tests
             Log = play.Output.ToString();
             SaveFolder = play.SaveFolder;
         }
+
+        static UIGridView _Grid(string name)
+        {
+            return EngineHost.AllObjects().Where(o => o.activeInHierarchy && o.name == name).Select(o => o.GetComponent<UIGridView>()).Last();
+        }
+
+        /// The deploy grid's cells under a ship, as the player sees them, those of the first ship found first.
+        static List<(int, int)> _ShipCells(UIGridView grid, UIPlayerShipView ship = null)
+        {
+            var cells = new List<(int, int)>();
+            for (int r = 0; r < 10; r++)
+                for (int c = 0; c < 10; c++)
+                {
+                    RectTransform rt = grid.GetCellView(r, c).rectTransform;
+                    var compartment = grid.GetShipCompartmentByPosition(rt.TransformPoint(rt.rect.center));
+                    if (compartment != null && (ship == null || compartment.shipView == ship))
+                        cells.Add((r, c));
+                }
+            return cells;
+        }
+
+        /// A cell to drag the ship at (r, c) to, so that the whole ship lies on free water of the grid.
+        static (int, int) _FreeShift(UIGridView grid, int r, int c)
+        {
+            RectTransform at = grid.GetCellView(r, c).rectTransform;
+            var ship = grid.GetShipCompartmentByPosition(at.TransformPoint(at.rect.center)).shipView;
+            var own = _ShipCells(grid, ship);
+            var others = _ShipCells(grid).Except(own).ToList();
+            for (int dr = -9; dr <= 9; dr++)
+                for (int dc = -9; dc <= 9; dc++)
+                {
+                    var moved = own.Select(x => (x.Item1 + dr, x.Item2 + dc)).ToList();
+                    if ((dr != 0 || dc != 0) && moved.All(x => x.Item1 >= 0 && x.Item1 < 10 && x.Item2 >= 0 && x.Item2 < 10 && !others.Contains(x) && !own.Contains(x)))
+                        return (r + dr, c + dc);
+                }
+            throw new InvalidOperationException("no free water for the ship");
+        }
     }
 
-    /// J7 missions and ranks, J8 profile, J14 saving the profile.
+    /// The Classic match played to a win, and what it leaves: missions and ranks, the profile, the saved profile.
     [Collection("Engine")]
     public class ProgressTests : IClassFixture<FinishedMatch>
     {
@@ -57,6 +121,37 @@ namespace Battleship.Tests
         public ProgressTests(FinishedMatch match)
         {
             m_Match = match;
+        }
+
+        [Fact]
+        public void ClassicMatchOnEasyIsPlayedToAWinAndItsStatsAreKept()
+        {
+            Assert.Contains("ArenaNameLabel: Maunsell Forts", m_Match.Lobby);
+            Assert.Contains("GamesPlayedLabel: 0", m_Match.Lobby);
+            Assert.True(m_Match.ShipMoved, "the dragged ship did not move");
+            Assert.Contains("FleetDeployed {Move: 2, Rearrange: 1, Rotate: 4}", m_Match.Log);
+            Assert.Contains("MaunsellFortsClassic", m_Match.Log);
+            Assert.True(m_Match.ComputerPlayed, "the computer played no turn");
+            foreach (string banner in new[] { "Miss", "Hit!", "Enemy turn", "Ship sunk!", "You win!" })
+                Assert.Contains(banner, m_Match.Seen);
+            Assert.True(m_Match.Won);
+
+            // Both players' stats on the results, faded in by the menu's clip after its sound: shots, hits, misses,
+            // accuracy of the player, then the computer's.
+            Assert.StartsWith("menus: ResultsMenu", m_Match.Results);
+            Assert.Contains("playing sound: SoundCommandersBannerSlidingDown", m_Match.Log);
+            Assert.True(m_Match.ResultsFadedIn);
+            string[] table = m_Match.Results.Split('\n').Where(l => l.Contains("TableEntryPrefab")).Select(l => l.Split(": ")[1].Trim()).ToArray();
+            Assert.Equal(new[] { "Shots", "Hits", "Misses", "Accuracy", "Hit streak", "Score", "18", "17", "1", "94%" }, table.Take(10));
+            int turns = m_Match.Turns / 2;
+            Assert.Equal((100 + (turns > 16 ? 20 : 100 - 5 * turns) + 94 + 100).ToString(), table[11]);
+            Assert.Equal(m_Match.ComputerShots.ToString(), table[12]);
+            Assert.StartsWith("menus: MainMenu", m_Match.MainMenuAfter);
+
+            // Kept in the profile: the next start's lobby shows the commander's game played and won.
+            Play again = new Play(_Copy()).Run("wait 6").Run(FinishedMatch.ToLobby);
+            Assert.Contains("GamesPlayedLabel: 1", again.Screen);
+            Assert.Contains("GamesWonLabel: 1", again.Screen);
         }
 
         [Fact]

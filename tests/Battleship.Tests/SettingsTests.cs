@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Battleship.Tests
 {
-    /// J11 settings, J12 rating the app, J13 first-time lessons.
+    /// Settings, rating the app, first-time lessons.
     [Collection("Engine")]
     public class SettingsTests
     {
@@ -58,9 +58,9 @@ namespace Battleship.Tests
         [Fact]
         public void SecondWonMatchBringsThePromptAndRatingOpensTheStoreAndStopsIt()
         {
-            Play play = _WonMatch(Play.OnMainMenu().Run("press OnDismiss"));
+            Play play = Play.OnMainMenu().Run("press OnDismiss").WinMatch().ToMainMenu();
             Assert.Equal("menus: MainMenu", play.Menus);
-            _WonMatch(play.Run("press OnDismiss"));
+            play.Run("press OnDismiss").WinMatch().ToMainMenu();
             Assert.Equal("menus: MainMenu, EnjoyingAppPopup", play.Menus);
             Assert.Contains("BodyLabel: Are you enjoying Battleship?", play.Screen);
             play.Run("tap YesButton", "wait 1");
@@ -68,6 +68,11 @@ namespace Battleship.Tests
             play.Run("tap RateButton", "wait 1");
             Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=com.example.navalgame", play.Output.ToString());
             Assert.Equal("menus: MainMenu", play.Menus);
+            foreach (string handler in new[] { "Amazon", "Facebook" })
+            {
+                Assert.Contains($"[Analytics.{handler}] RateAPPEnjoying {{Response: Yes}}", play.Output.ToString());
+                Assert.Contains($"[Analytics.{handler}] RateAPPRate {{Action: Rate}}", play.Output.ToString());
+            }
 
             for (int i = 0; i < 4; i++)
                 Assert.Equal("menus: MainMenu", new Play(play.SaveFolder).Run("wait 6").Menus);
@@ -126,7 +131,7 @@ namespace Battleship.Tests
         [Fact]
         public void FirstMatchLessonsShowOnceAndAreRememberedAtTheNextStart()
         {
-            Play play = _InBattle(Play.OnMainMenu().Run("press OnDismiss"));
+            Play play = Play.OnMainMenu().Run("press OnDismiss").ToBattle();
             Assert.Contains("Title: Victory", play.Screen);
             play.Run("press OnDismiss", "wait 1");
             Assert.Contains("Title: Fire", play.Screen);
@@ -136,29 +141,11 @@ namespace Battleship.Tests
             Assert.DoesNotContain("Title: ", play.Screen);
             Assert.Equal(2, _Opponent().GetNumCellsWithState(Battleship.Data.Cell.State.HIT));
 
-            Play second = _InBattle(new Play(play.SaveFolder).Run("wait 6"));
+            Play second = new Play(play.SaveFolder).Run("wait 6").ToBattle();
             Assert.DoesNotContain("Title: ", second.Screen);
             second.Run(_ShotAtShip(), "wait 1.5").Run(_ShotAtShip(), "wait 1.5");
             Assert.DoesNotContain("Title: ", second.Screen);
             Assert.Equal(2, _Opponent().GetNumCellsWithState(Battleship.Data.Cell.State.HIT));
-        }
-
-        static Play _InBattle(Play play)
-        {
-            return play.Run("press OnSoloPlayClicked", "wait 1", "press OnClassicModeSelected", "wait 1", "press OnArenaSelectedClicked", "wait 1",
-                "press OnReadyClicked", "wait 1", "press OnReadyClicked", "wait 2", "press PerformAutoRearrange", "wait 1", "press OnReadyClicked", "wait 8");
-        }
-
-        /// A Classic match against the computer, won by firing only at its ships, and back to MainMenu.
-        static Play _WonMatch(Play play)
-        {
-            _InBattle(play);
-            Battleship.Data.Game game = GameController.Instance.GetGame();
-            for (int i = 0; i < 80 && !game.m_Ended && _Opponent().cellList.Any(c => c.ship != null && c.state == Battleship.Data.Cell.State.UNATTACKED); i++)
-                play.Run("press OnDismiss", _ShotAtShip(), "wait 1.5");
-            for (int i = 0; i < 20 && play.Menus != "menus: ResultsMenu"; i++)
-                play.Run("wait 1");
-            return play.ToMainMenu();
         }
 
         static Battleship.Data.Grid _Opponent()
@@ -190,7 +177,7 @@ namespace Battleship.Tests
             return play.Output.ToString().Split(marker)[^1];
         }
 
-        /// A drag of the named slider to that value (the host has no typed line for a slider yet).
+        /// The active slider of that name.
         static Slider _Slider(string name)
         {
             return EngineHost.AllObjects().Where(o => o.activeInHierarchy && o.name == name).Select(o => o.GetComponent<Slider>()).Last();

@@ -3,20 +3,15 @@ using Battleship;
 using Battleship.UI.MenuSystem;
 using FENLEREN.Purchasing;
 using UnityEngine;
-using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
 namespace Battleship.Tests
 {
-    /// J9: the shop and purchases through the billing stand-in (every purchase unpaid);
-    /// J10: commander and arena choice.
+    /// The shop and purchases through the billing stand-in (every purchase unpaid); the choice of commander and arena.
     [Collection("Engine")]
     public class ShopTests
     {
-        static readonly string[] s_ToMainMenu = { "wait 6", "tap Key2", "tap Key0", "tap ConfirmButton", "wait 1",
-            "tap ConfirmButton", "wait 1", "tap ConfirmButton", "wait 8" };
-
         static string Price(string productId)
         {
             return IAPController.Instance.GetLocalizedPriceString(IAPController.Instance.GetProductMetadata(productId));
@@ -100,9 +95,7 @@ namespace Battleship.Tests
         [Fact]
         public void CommanderBoughtThroughTheStoreIsOwnedInTheShopAndCanBeEquipped()
         {
-            Play play = new Play();
-            UnityPurchasing.TestMarkPurchased("commander_vik");
-            play.Run(s_ToMainMenu).Run("press OnShopClicked", "wait 1", "tap CommandersTab");
+            Play play = Play.OnMainMenu("commander_vik").Run("press OnShopClicked", "wait 1", "tap CommandersTab");
             Assert.Contains("CommanderName: VIK", play.Screen);
             Assert.Contains("PriceLabel: Owned", play.Screen);
             Assert.Contains("OwnedLabel: Owned", play.Screen);

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Battleship.Tests
 {
-    /// J1: splash, first-run consent, main menu; a second start skips the consent.
+    /// The start: splash, first-run consent, main menu; a second start skips the consent.
     [Collection("Engine")]
     public class StartTests
     {

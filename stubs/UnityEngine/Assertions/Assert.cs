@@ -1,8 +1,7 @@
-// Stands in for Unity's UnityEngine.Assertions.Assert: a failed check is logged as an error.
+// Stands in for Unity's UnityEngine.Assertions.Assert: the namespace that a using names; no member is called.
 namespace UnityEngine.Assertions
 {
     public static class Assert
     {
-        public static void IsTrue(bool condition, string message) { if (!condition) Debug.LogError("Assertion failed. " + message); }
     }
 }

@@ -21,7 +21,6 @@ namespace UnityEngine.Networking
         public Result result { get; private set; }
         public bool isDone { get; private set; }
         public bool isNetworkError { get { return result == Result.ConnectionError; } }
-        public bool isHttpError { get { return result == Result.ProtocolError; } }
 
         public UnityWebRequest(string url, string method, byte[] upload)
         {

@@ -5,14 +5,6 @@ namespace UnityEngine.SceneManagement
 {
     public static class SceneManager
     {
-        public static Scene GetActiveScene()
-        {
-            int index = EngineHost.s_ActiveScene;
-            KeyValuePair<string, System.Action> entry;
-            string name = EngineHost.s_Scenes.TryGetValue(index, out entry) ? entry.Key : "";
-            return new Scene { buildIndex = index, name = name };
-        }
-
         public static void LoadScene(int sceneBuildIndex) { LoadSceneAsync(sceneBuildIndex); }
         public static void LoadScene(string sceneName) { LoadSceneAsync(sceneName); }
 
