@@ -104,13 +104,19 @@ namespace Battleship.Tests
             return this;
         }
 
-        /// From ResultsMenu through the rewards, once they show their main menu button, back to MainMenu.
-        public Play ToMainMenu()
+        /// From ResultsMenu to the rewards, until they show their main menu button.
+        public Play ToRewards()
         {
             Run("press OnContinueClicked", "wait 1");
             for (int i = 0; i < 30 && !Screen.Contains("MainMenuButton"); i++)
                 Run("wait 1");
-            return Run("press OnMainMenuClicked", "wait 1");
+            return this;
+        }
+
+        /// From ResultsMenu through the rewards back to MainMenu.
+        public Play ToMainMenu()
+        {
+            return ToRewards().Run("press OnMainMenuClicked", "wait 1");
         }
 
         public string Screen => m_Commands.Screen();

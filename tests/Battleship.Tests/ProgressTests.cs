@@ -63,10 +63,7 @@ namespace Battleship.Tests
             ComputerShots = computer.PlayerStats.Shots;
             Results = play.Run("wait 5").Screen;
             ResultsFadedIn = UnityEngine.Object.FindObjectOfType<ResultsMenu>().GetComponentsInChildren<TMPro.TextMeshProUGUI>().First(l => l.name == "TurnsLabel").color.a == 1f;
-            play.Run("press OnContinueClicked", "wait 1");
-            for (int i = 0; i < 30 && !play.Screen.Contains("MainMenuButton"); i++)
-                play.Run("wait 1");
-            Rewards = play.Screen;
+            Rewards = play.ToRewards().Screen;
             play.Run("press OnMainMenuClicked", "wait 1");
             MainMenuAfter = play.Screen;
             Stars = AppController.Instance.User.stars;
