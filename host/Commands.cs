@@ -68,6 +68,11 @@ namespace Host
                         m_Out.WriteLine("? " + handler + ": its button is hidden or disabled");
                         return;
                     }
+                    if (!_Choosable(behaviour, handler, values))
+                    {
+                        m_Out.WriteLine("? " + handler + " " + string.Join(" ", args) + ": the action bar does not offer it now");
+                        return;
+                    }
                     try
                     {
                         method.Invoke(behaviour, values);
@@ -197,6 +202,18 @@ namespace Host
             List<Button> wired = EngineHost.AllObjects().SelectMany(o => o.GetComponents<Button>()).Where(b => Enumerable.Range(0, b.onClick.GetPersistentEventCount())
                 .Any(i => b.onClick.GetPersistentTarget(i) == behaviour && b.onClick.GetPersistentMethodName(i) == handler)).ToList();
             return wired.Count == 0 || wired.Any(b => b.gameObject.activeInHierarchy && b.enabled && b.interactable);
+        }
+
+        /// False where the action bar's own check of an action (the one that enables and disables its buttons) says it can't be
+        /// chosen now.
+        static bool _Choosable(MonoBehaviour behaviour, string handler, object[] values)
+        {
+            if (!(behaviour is UIPlayerInterface) || handler != "OnActionPressed")
+                return true;
+            var check = (UIPlayerInterface.IsActionAvailableDelegate)typeof(UIPlayerInterface)
+                .GetField("m_IsActionAvailable", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(behaviour);
+            return check != null && Enum.TryParse((string)values[0], out EInterfaceAction action)
+                && check(action) == Battleship.GameLogic.Rules.EStateTransitionErrorCode.None;
         }
 
         static IEnumerable<T> _Active<T>() where T : Component

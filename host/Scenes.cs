@@ -285,7 +285,11 @@ namespace Host
                 _Set(c, "m_ActionButtons", Enumerable.Range(0, 5).Select(i =>
                 {
                     if (i == 4)
-                        return _Child<Button>(container, "EndTurnButton");
+                    {
+                        var endTurn = _Child<Button>(container, "EndTurnButton");
+                        endTurn.onClick.AddPersistentListener(c.transform.parent.GetComponent<GameplayMenu>(), "OnEndTurn");
+                        return endTurn;
+                    }
                     var button = _Child<Battleship.View.AbilityButton>(container, "AbilityButton" + i);
                     _Children(button, typeof(Image), "AbilityIcon", "Highlight");
                     _Child<TextMeshProUGUI>(_Child<RectTransform>(button, "Banner"), "Cost");
@@ -331,7 +335,11 @@ namespace Host
                 _Button(c, "m_LockCommanderButton", "OnLockCommanderClicked");
                 _Button(c, "m_CancelCommanderSelectionButton", "OnCancelCommanderSelection");
                 _Button(c, "m_CancelReadyButton", "OnCancelReady");
-                _Button(c, "m_ShareCodeButton", "OnShareButtonClicked");
+                // The friend-play buttons, shown and hidden with their container.
+                var invite = _Child<RectTransform>(c, "InviteFriendsContainer");
+                _Set(c, "m_InviteFriendsContainer", invite.transform);
+                _Button(c, "m_ShareCodeButton", "OnShareButtonClicked").transform.SetParent(invite, false);
+                _Button(c, "m_InviteFBFriendButton", "OnInviteClicked").transform.SetParent(invite, false);
                 _Set(c, "m_EditCommanderButtons", new[] { "Player", "Opponent" }.Select(player =>
                 {
                     Button edit = _Child<Image>(c, "Edit" + player + "CommanderButton").gameObject.AddComponent<Button>();
@@ -343,15 +351,39 @@ namespace Host
             {
                 _Button(c, "m_MainMenuButton", "OnMainMenuClicked");
                 _Button(c, "m_RematchButton", "OnRematchClicked");
-                // The rank-up animation: the badge it animates, and the listener of its events.
-                _Prefab<PlayerBadge>("Animation/PlayerBadgeRankAnimation");
-                _Prefab<PlayerBadgeAnimated>("Animation/PlayerBadgeRankAnimation");
+                // The rank-up overlay: a dark image over the screen (the whole of it goes at the end) holding the animated
+                // badge, whose animator starts disabled and whose clip's events switch the badge to the new rank.
+                var overlay = _Prefab<Image>("Animation/PlayerBadgeRankAnimation");
+                var badge = _Child<Animator>(overlay, "BadgeAnimation");
+                badge.enabled = false;
+                badge.runtimeAnimatorController = new RuntimeAnimatorController
+                {
+                    animationClips = new[] { new AnimationClip { name = "BadgeAnimation", events = new[] { ("badge", 0f), ("label", 0.02f), ("star", 0.04f) }
+                        .Select(e => new AnimationEvent { functionName = "AnimationEventCallback", stringParameter = e.Item1, time = e.Item2 }).ToArray() } },
+                };
+                badge.gameObject.AddComponent<PlayerBadge>();
+                badge.gameObject.AddComponent<PlayerBadgeAnimated>();
             }),
             // The results' animation clip, whose events play the banner's sound, flag the winner and fade the stats in.
             (typeof(ResultsMenu), c => c.gameObject.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController
             {
                 animationClips = new[] { new AnimationClip { events = new[] { ("PlaySoundEffect", 0f), ("CheckWinner", 0.5f), ("FadeLabels", 1f) }
                     .Select(e => new AnimationEvent { functionName = e.Item1, time = e.Item2 }).ToArray() } },
+            }),
+            // The framework's message box (an "Info" box with its OK button) and loading overlay (its default style, hidden).
+            (typeof(FENLEREN.UI.MessageBoxController), c =>
+            {
+                var info = _Prefab<FENLEREN.UI.MessageBox>("MessageBoxes/Info");
+                _Set(info, "m_MessageBoxName", "Info");
+                _Set(_Child<FENLEREN.UI.MessageBoxButton>(info, "OKButton"), "m_ButtonName", "OK");
+                _Set(c, "m_MessageBoxes", new[] { info });
+            }),
+            (typeof(FENLEREN.UI.LoadingOverlayController), c =>
+            {
+                var overlay = _Child<FENLEREN.UI.LoadingOverlay>(c, "DefaultOverlay");
+                overlay.gameObject.SetActive(false);
+                _Set(overlay, "m_StyleName", "Default");
+                _Set(c, "m_LoadingStyles", new[] { overlay });
             }),
             // (new scene values go above this line)
         };

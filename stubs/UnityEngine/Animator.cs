@@ -162,11 +162,14 @@ namespace UnityEngine
             }
             for (; run.m_NextEvent < clip.events.Length && clip.events[run.m_NextEvent].time <= run.m_Time; run.m_NextEvent++)
             {
+                AnimationEvent e = clip.events[run.m_NextEvent];
                 foreach (MonoBehaviour script in GetComponents<MonoBehaviour>())
                 {
-                    MethodInfo function = script.GetType().GetMethod(clip.events[run.m_NextEvent].functionName,
-                        BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+                    BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+                    MethodInfo function = script.GetType().GetMethod(e.functionName, flags, null, Type.EmptyTypes, null);
                     function?.Invoke(script, null);
+                    function = script.GetType().GetMethod(e.functionName, flags, null, new[] { typeof(string) }, null);
+                    function?.Invoke(script, new object[] { e.stringParameter });
                 }
             }
             run.m_Time += Time.deltaTime * m_Speed;

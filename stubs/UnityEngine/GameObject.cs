@@ -169,8 +169,14 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 
+        // The object itself is searched first, active or not; its children as includeInactive says.
         public T GetComponentInChildren<T>(bool includeInactive)
         {
+            T[] own = GetComponents<T>();
+            if (own.Length > 0)
+            {
+                return own[0];
+            }
             T[] all = GetComponentsInChildren<T>(includeInactive);
             return all.Length > 0 ? all[0] : _BlankAdd<T>();
         }

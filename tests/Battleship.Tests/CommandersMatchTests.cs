@@ -35,7 +35,7 @@ namespace Battleship.Tests
                 play.Run(_Cell("OffenseGrid", _Cells(computer, false)[0]), "wait 3");
                 _Dismiss(play);
                 Assert.Contains("EndTurn", _Buttons(play));
-                play.Run("press OnEndTurn", "wait 2");
+                play.Run("tap EndTurn", "wait 2");
                 _ToMyTurn(play);
                 Assert.True(me.Energy >= energy + 2 + _HitsTaken(game, me), "the turn and the hits taken gave no energy");
             }
@@ -60,7 +60,7 @@ namespace Battleship.Tests
             {
                 _ToMyTurn(play);
                 if (_Buttons(play).Contains("EndTurn"))
-                    play.Run("press OnEndTurn", "wait 1");
+                    play.Run("tap EndTurn", "wait 1");
                 else
                     play.Run(_Cell("OffenseGrid", computer.grid.cellList.First(c => c.ship != null && c.IsAttackable(false, true)).id), "wait 1");
             }
@@ -83,22 +83,32 @@ namespace Battleship.Tests
         {
             Play play = _ToMyTurn(_StartMatch("ENG"));
             Game game = _Game();
-            GamePlayer me = game.GetLocalPlayer();
+            GamePlayer me = game.GetLocalPlayer(), them = _Opponent(game);
             GameController.GiveEnergyCheat(3 - me.Energy);
             play.Run("wait 1");
 
-            // Bomb costs 4: its button is disabled; torpedo (4, off the bar) is refused by the bar's handler too.
+            // Bomb costs 4: its button is disabled; torpedo (4, off the bar) is refused as the bar's check refuses it;
+            // the turn can't end before its shot.
             Assert.DoesNotContain("Bomb", _Buttons(play));
-            play.Run("tap Bomb", "press OnActionPressed Torpedo", "wait 1");
+            play.Run("tap Bomb", "press OnActionPressed Torpedo", "press OnEndTurn", "wait 1");
             Assert.Contains("? no active button Bomb", play.Output.ToString());
+            Assert.Contains("? OnActionPressed Torpedo: the action bar does not offer it now", play.Output.ToString());
+            Assert.Contains("? OnEndTurn: its button is hidden or disabled", play.Output.ToString());
             Assert.Equal(GamePlayer.EState.SingleShot, me.state);
             Assert.Equal(EActionErrorCode.PlayerMustHaveEnergyRule,
-                game.ExecuteAction(new ActionBomb(me.playerId, me.FindAbility(ActionBomb.TYPE_ID), _Square(_Opponent(game).grid))));
+                game.ExecuteAction(new ActionBomb(me.playerId, me.FindAbility(ActionBomb.TYPE_ID), _Square(them.grid))));
             Assert.Equal(3, me.Energy);
 
-            // With the energy it costs, the same button is offered and chosen.
-            GameController.GiveEnergyCheat(1);
-            play.Run("wait 1");
+            // The bar as it was: after a miss it offers the end of the turn, which its button ends.
+            play.Run(_Cell("OffenseGrid", _Cells(them, false)[0]), "wait 3");
+            _Dismiss(play);
+            Assert.Contains("EndTurn", _Buttons(play));
+            play.Run("tap EndTurn", "wait 1");
+            Assert.Equal(them.playerId, game.currentPlayerTurn);
+            Assert.DoesNotContain("NullReferenceException", play.Output.ToString());
+
+            // With the energy it costs (the turn gave 2), the same button is offered and chosen.
+            _ToMyTurn(play);
             Assert.Contains("Bomb", _Buttons(play));
             play.Run("tap Bomb", "wait 1");
             Assert.Equal(GamePlayer.EState.Bomb, me.state);
@@ -207,7 +217,7 @@ namespace Battleship.Tests
             _Fire(play, me, 3, "press OnActionPressed Jammer", "wait 1");
             play.Run(_Cell("OffenseGrid", _Cells(them, false)[0]), "wait 3");
             Assert.Contains("EndTurn", _Buttons(play));
-            play.Run("press OnEndTurn", "wait 1");
+            play.Run("tap EndTurn", "wait 1");
             Assert.Equal(them.playerId, game.currentPlayerTurn);
             Assert.Equal(GameLogic.Rules.EStateTransitionErrorCode.OpponentHasNotUsedJammerRule, them.Logic.IsStateAvailable(GamePlayer.EState.Mine));
             _ToMyTurn(play);

@@ -1,6 +1,5 @@
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Runtime.Serialization.Formatters.Binary;
 using FENLEREN.Core;
 using FENLEREN.UI;
@@ -51,16 +50,9 @@ namespace Battleship.Tests
         }
 
         [Fact]
-        public void MessageBoxShownFromItsPrefabClosesOnItsButton()
+        public void TheScenesMessageBoxClosesOnItsButtonAndItsLoadingOverlayShowsAndHides()
         {
             Play play = Play.OnMainMenu();
-            MessageBox prefab = Resources.Load<MessageBox>("MessageBoxes/Info");
-            _Set(prefab, "m_MessageBoxName", "Info");
-            var button = new GameObject("OKButton");
-            button.transform.SetParent(prefab.transform, false);
-            _Set(button.AddComponent<MessageBoxButton>(), "m_ButtonName", "OK");
-            _Set(MessageBoxController.Instance, "m_MessageBoxes", new[] { prefab });
-
             Assert.Null(MessageBoxController.Instance.ShowMessageBox("Missing", "text"));
             MessageBox box = MessageBoxController.Instance.ShowMessageBox("Info", "Profile saved", "Save");
             string clicked = null;
@@ -73,29 +65,15 @@ namespace Battleship.Tests
             Assert.Equal("OK", clicked);
             Assert.True(box == null);
             Assert.DoesNotContain("Profile saved", play.Screen);
-        }
 
-        [Fact]
-        public void LoadingOverlayShowsTheStyleAskedForAndHides()
-        {
-            Play play = Play.OnMainMenu();
-            LoadingOverlayController controller = LoadingOverlayController.Instance;
-            LoadingOverlay standard = _Overlay(controller, "Default");
-            LoadingOverlay blocking = _Overlay(controller, "Blocking");
-            _Set(controller, "m_LoadingStyles", new[] { standard, blocking });
-
-            controller.Show();
+            GameObject overlay = LoadingOverlayController.Instance.transform.Find("DefaultOverlay").gameObject;
+            LoadingOverlayController.Instance.Show("Blocking");
+            Assert.False(overlay.activeSelf);
+            LoadingOverlayController.Instance.Show();
             play.Run("wait 0.1");
-            Assert.True(standard.gameObject.activeSelf);
-            Assert.False(blocking.gameObject.activeSelf);
-            controller.Hide();
-            Assert.False(standard.gameObject.activeSelf);
-
-            controller.Show("Blocking");
-            Assert.True(blocking.gameObject.activeSelf);
-            Assert.False(standard.gameObject.activeSelf);
-            controller.Hide();
-            Assert.False(blocking.gameObject.activeSelf);
+            Assert.True(overlay.activeSelf);
+            LoadingOverlayController.Instance.Hide();
+            Assert.False(overlay.activeSelf);
         }
 
         [Fact]
@@ -190,16 +168,6 @@ namespace Battleship.Tests
             Assert.Contains("returned error", play.Output.ToString());
         }
 
-        static LoadingOverlay _Overlay(LoadingOverlayController controller, string style)
-        {
-            var overlay = new GameObject(style + "Overlay");
-            overlay.transform.SetParent(controller.transform, false);
-            overlay.SetActive(false);
-            LoadingOverlay component = overlay.AddComponent<LoadingOverlay>();
-            _Set(component, "m_StyleName", style);
-            return component;
-        }
-
         static int _FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -207,21 +175,6 @@ namespace Battleship.Tests
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             return port;
-        }
-
-        /// A serialized field as the scene's inspector set it.
-        static void _Set(object target, string field, object value)
-        {
-            for (Type type = target.GetType(); type != null; type = type.BaseType)
-            {
-                FieldInfo info = type.GetField(field, BindingFlags.NonPublic | BindingFlags.Instance);
-                if (info != null)
-                {
-                    info.SetValue(target, value);
-                    return;
-                }
-            }
-            throw new MissingFieldException(field);
         }
     }
 }

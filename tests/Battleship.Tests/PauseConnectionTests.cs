@@ -19,7 +19,9 @@ namespace Battleship.Tests
                 .Run("press OnDismiss", "press OnDismiss", "wait 1", "cell OffenseGrid 0 0", "wait 1", "key Escape", "wait 1");
             Assert.Equal("menus: PauseMenu", play.Menus);
 
-            play.Run("press OnQuitPressed", "wait 1", "tap YesButton", "wait 2");
+            play.Run("press OnQuitPressed", "wait 1");
+            Assert.Contains("Forfeit this match? It ends without results and you go back to the main menu.", play.Screen);
+            play.Run("tap YesButton", "wait 2");
             Assert.Equal("menus: MainMenu", play.Menus);
             Assert.Null(GameController.Instance.GetGame());
             string log = play.Output.ToString();

@@ -125,6 +125,8 @@ namespace Battleship.Tests
         {
             Assert.Contains("ArenaNameLabel: Maunsell Forts", m_Match.Lobby);
             Assert.Contains("GamesPlayedLabel: 0", m_Match.Lobby);
+            Assert.DoesNotContain("ShareCodeButton", m_Match.Lobby);
+            Assert.DoesNotContain("InviteFBFriendButton", m_Match.Lobby);
             Assert.True(m_Match.ShipMoved, "the dragged ship did not move");
             Assert.Contains("FleetDeployed {Move: 2, Rearrange: 1, Rotate: 4}", m_Match.Log);
             Assert.Contains("MaunsellFortsClassic", m_Match.Log);
@@ -169,6 +171,9 @@ namespace Battleship.Tests
             Assert.Equal(2, m_Match.Stars);
             Assert.Contains("[UI.RewardsMenu] Rank bar full", m_Match.Log);
             Assert.Contains("playing sound: SoundRankUpCelebration", m_Match.Log);
+            // The animated badge switches to the new rank on its clip's events; the overlay goes as a whole.
+            foreach (string sound in new[] { "SoundRankBadgeSwitching", "SoundRankNumberChanging", "SoundRankStarAddedToBadge" })
+                Assert.Contains("playing sound: " + sound, m_Match.Log);
             Assert.Contains("RankLabel: 2", m_Match.Rewards);
             Assert.Contains("ProgressLabel: 0/3", m_Match.Rewards);
             string[] after = _Missions(m_Match.Rewards);
@@ -180,7 +185,7 @@ namespace Battleship.Tests
             Assert.Contains("MainMenuButton", m_Match.Rewards.Split('\n').Last(l => l.StartsWith("buttons:")));
 
             Assert.StartsWith("menus: MainMenu", m_Match.MainMenuAfter);
-            Assert.Contains("RankLabel: 2", m_Match.MainMenuAfter);
+            Assert.Equal(new[] { "RankLabel: 2" }, m_Match.MainMenuAfter.Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith("RankLabel")));
             Assert.Equal(after, _Missions(m_Match.MainMenuAfter));
         }
 
