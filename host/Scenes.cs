@@ -44,11 +44,9 @@ namespace Host
                 _Set(c, "EnjoyingAppPopup", Resources.Load<EnjoyingAppPopup>("EnjoyingAppPopup"));
                 _Set(c, "RateAppPopup", Resources.Load<RateAppPopup>("RateAppPopup"));
                 _Set(c, "FeedbackPopup", Resources.Load<FeedbackPopup>("FeedbackPopup"));
+                _Set(c, "m_TransitionDuration", 0.25f);
             }),
-            (typeof(PlayerBadge), c => _Set(c, "m_Stars", new[] { 1, 2, 3, 4, 5 }.Select(i => _Child<Image>(c, "Star" + i)).ToArray())),
             (typeof(GDPRController), c => _Set(c, "m_Credentials", _Array(_Field(c.GetType(), "m_Credentials").FieldType, 2, (e, i) => _Set(e, "name", i == 0 ? "device" : "gdpr")))),
-            (typeof(MenuManager), c => _Set(c, "m_TransitionDuration", 0.25f)),
-            (typeof(ConnectionManager), c => _Set(c, "m_CheckInterval", 5f)),
             (typeof(ObjectPoolManager), c => _Set(c, "m_Pairs", _Array(typeof(ObjectPoolPair[]), 3, (e, i) =>
             {
                 string id = new[] { "hit", "miss", "mine" }[i];
@@ -64,6 +62,7 @@ namespace Host
                     slider.onValueChanged.AddPersistentListener(c, "OnVolumeChanged");
                     _Set(c, "m_" + name, slider);
                 }
+                _Button(c, "m_RestorePurchasesButton", "RestorePurchases");
             }),
             (typeof(ProfileMenu), c =>
             {
@@ -71,6 +70,7 @@ namespace Host
                 for (int i = 0; i < 4; i++)
                     _Children(_Child<RectTransform>(header, "HeaderStat" + i), typeof(TextMeshProUGUI), "Label", "Value");
                 _Set(c, "m_HeaderStatsContainer", header);
+                _Button(c, "m_FacebookButton", "OnFacebookButtonClicked");
             }),
             (typeof(OverallTableEntry), c => _Children(c, typeof(TextMeshProUGUI), "Classic", "Stat", "Commanders")),
             (typeof(PlayerStatsTableEntry), c =>
@@ -146,15 +146,16 @@ namespace Host
                     _Set(info, "m_ArenaBg", _Child<Image>(c, "PackArena" + i));
                     return info;
                 }).ToArray());
+                _Button(c, "m_PurchaseButton", "OnPuchaseButtonPressed", "PriceLabel");
             }),
             // The price label is child 0 of a purchase button.
-            (typeof(BestDealsShopEntryDetails), c => _Button(c, "m_PurchaseButton", "OnPuchaseButtonPressed", "PriceLabel")),
             (typeof(CommanderShopEntryDetails), c => _Button(c, "m_PurchaseButton", "OnPuchaseButtonPressed", "PriceLabel")),
             (typeof(ArenaShopEntryDetails), c => _Button(c, "m_PurchaseButton", "OnPuchaseButtonPressed", "PriceLabel")),
             (typeof(Battleship.UI.Elements.FleetPreview), c => _Set(c, "m_ShipStyle", ScriptableObject.CreateInstance<Battleship.Style.ShipStyle>())),
             // A badge deep in a panel (the lobby's player panels) lies below the blank-filling depth.
             (typeof(PlayerBadge), c =>
             {
+                _Set(c, "m_Stars", new[] { 1, 2, 3, 4, 5 }.Select(i => _Child<Image>(c, "Star" + i)).ToArray());
                 _Set(c, "m_RankLabel", _Child<TextMeshProUGUI>(c, "RankLabel"));
                 _Set(c, "m_Badge", _Child<Image>(c, "Badge"));
                 _Set(c, "m_Avatar", _Child<Image>(c, "Avatar"));
@@ -185,21 +186,13 @@ namespace Host
                     _Child<TextMeshProUGUI>(_Child<Button>(container, "Feedback" + i), "Label");
                 _Set(c, "m_FeedbackButtonContainer", container);
             }),
-            // The rewards screen's sound effects (its mission bars pace their fill by a clip's length).
+            // The sound effects whose clip length paces a screen: the rewards screen's mission bars, the end-of-match banner,
+            // and the results' banner sound.
             (typeof(Battleship.Audio.AudioSystem), c => _Set(c, "m_SoundEffects", new[] { "SoundMissionBarIncreasing",
                 "SoundMissionBarCompleted", "SoundCollectingMedals", "SoundMissionReplacement", "SoundRankBadgeAppearing",
-                "SoundRankUpCelebration", "SoundRankBadgeSwitching", "SoundRankNumberChanging", "SoundRankStarAddedToBadge" }
+                "SoundRankUpCelebration", "SoundRankBadgeSwitching", "SoundRankNumberChanging", "SoundRankStarAddedToBadge",
+                "SoundPlayerVictory", "SoundPlayerDraw", "SoundCommandersBannerSlidingDown" }
                 .Select(n => new Battleship.Audio.SAudioFile { Name = Enum.Parse<Battleship.Audio.EAudioFile>(n), Clip = Resources.Load<AudioClip>("Audio/" + n), Volume = 1f }).ToArray())),
-            // MainMenu's first-time lesson, triggered by its Setup.
-            (typeof(MainMenu), c => _Set(_Child<Battleship.FTUE.FTUELesson>(c, "CommandersModeLesson"), "m_FTUEId", Battleship.FTUE.EFTUEIds.CommandersMode)),
-            // A match: the lobby's difficulty toggles (Easy, Normal, Hard) in a ToggleGroup, Normal on.
-            (typeof(HeadToHeadMenu), c =>
-            {
-                var difficulty = _Children(_Child<RectTransform>(c, "DifficultyController"), typeof(Battleship.UI.Toggle), "Easy", "Normal", "Hard");
-                _Set(difficulty.Find("Normal").GetComponent<Battleship.UI.Toggle>(), "m_IsOn", true);
-                difficulty.gameObject.AddComponent<Battleship.UI.ToggleGroup>();
-                _Set(c, "m_DifficultyController", difficulty.transform);
-            }),
             // A match: a grid view's styles, and a screen-wide rect with a 900 px placeholder (more than 35 px a cell).
             (typeof(Battleship.View.UIGridView), c =>
             {
@@ -264,7 +257,11 @@ namespace Host
                 _Set(c, "m_PlayerDeployView", _Child<RectTransform>(slots, "PlayerDeployView").gameObject.AddComponent<Battleship.View.Deploy.UIPlayerDeployView>());
             }),
             // The address the connection watch pings is this machine, never the public one the code names.
-            (typeof(ConnectionManager), c => _Set(c, "m_CheckAddress", "127.0.0.1")),
+            (typeof(ConnectionManager), c =>
+            {
+                _Set(c, "m_CheckInterval", 5f);
+                _Set(c, "m_CheckAddress", "127.0.0.1");
+            }),
             // A match: a feedback animation ends through the behaviour on its animator's controller.
             (typeof(Battleship.Feedback.FeedbackAnimator), c => (c.GetComponent<Animator>() ?? c.gameObject.AddComponent<Animator>()).runtimeAnimatorController
                 = new RuntimeAnimatorController { Behaviours = { ScriptableObject.CreateInstance<FeedbackAnimBehaviour>() } }),
@@ -296,27 +293,26 @@ namespace Host
                     return (Button)button;
                 }).ToArray());
             }),
-            // Commanders mode: a ship compartment's coordinate label is a child (the compartment hides it, not itself).
-            (typeof(Battleship.View.UIPlayerShipCompartmentView), c => _Child<TextMeshProUGUI>(c, "CoordLabel")),
-            // A match: the end-of-match banner's sounds (it paces the banner by a clip's length) and the results' banner sound,
-            // added to the list above.
-            (typeof(Battleship.Audio.AudioSystem), c => _Set(c, "m_SoundEffects", ((Battleship.Audio.SAudioFile[])_Field(c.GetType(), "m_SoundEffects").GetValue(c) ?? new Battleship.Audio.SAudioFile[0])
-                .Concat(new[] { "SoundPlayerVictory", "SoundPlayerDraw", "SoundCommandersBannerSlidingDown" }.Select(n => new Battleship.Audio.SAudioFile { Name = Enum.Parse<Battleship.Audio.EAudioFile>(n), Clip = Resources.Load<AudioClip>("Audio/" + n), Volume = 1f })).ToArray())),
-            // A match: a ship compartment's deploy splash (set off when a moved ship is dropped).
-            (typeof(Battleship.View.UIPlayerShipCompartmentView), c => _Set(c, "m_DeploySplashObj", _Child<RectTransform>(c, "DeploySplash").gameObject)),
+            // A ship compartment's coordinate label is a child (the compartment hides it, not itself), and its deploy splash is
+            // set off when a moved ship is dropped.
+            (typeof(Battleship.View.UIPlayerShipCompartmentView), c =>
+            {
+                _Child<TextMeshProUGUI>(c, "CoordLabel");
+                _Set(c, "m_DeploySplashObj", _Child<RectTransform>(c, "DeploySplash").gameObject);
+            }),
             // A lesson's popup.
             (typeof(Battleship.FTUE.FTUELesson), c => _Set(c, "m_Prefab", _Prefab<Battleship.FTUE.FTUEScreen>("FTUEScreen").gameObject)),
             // The menus' buttons that the scene wired to their handlers and that the menus' code shows, hides, enables
             // or disables (the facebook and share buttons are components beside theirs).
             (typeof(MainMenu), c =>
             {
+                // MainMenu's first-time lesson, triggered by its Setup.
+                _Set(_Child<Battleship.FTUE.FTUELesson>(c, "CommandersModeLesson"), "m_FTUEId", Battleship.FTUE.EFTUEIds.CommandersMode);
                 _Button(c, "m_FacebookButton", "OnConnectToFacebookClicked");
                 _Button(c, "m_QuitButton", "ShowExitPopup");
             }),
-            (typeof(ProfileMenu), c => _Button(c, "m_FacebookButton", "OnFacebookButtonClicked")),
             (typeof(FacebookButton), c => _Set(c, "m_Button", c.GetComponent<Button>())),
             (typeof(ShareButton), c => _Set(c, "m_ButtonComponent", c.GetComponent<Button>())),
-            (typeof(SettingsMenu), c => _Button(c, "m_RestorePurchasesButton", "RestorePurchases")),
             (typeof(CommanderSelectionMenu), c =>
             {
                 _Button(c, "m_CommanderChangeButton", "OnChangeButtonPressed");
@@ -331,6 +327,11 @@ namespace Host
             }),
             (typeof(HeadToHeadMenu), c =>
             {
+                // The lobby's difficulty toggles (Easy, Normal, Hard) in a ToggleGroup, Normal on.
+                var difficulty = _Children(_Child<RectTransform>(c, "DifficultyController"), typeof(Battleship.UI.Toggle), "Easy", "Normal", "Hard");
+                _Set(difficulty.Find("Normal").GetComponent<Battleship.UI.Toggle>(), "m_IsOn", true);
+                difficulty.gameObject.AddComponent<Battleship.UI.ToggleGroup>();
+                _Set(c, "m_DifficultyController", difficulty.transform);
                 _Button(c, "m_ReadyButton", "OnReadyClicked");
                 _Button(c, "m_LockCommanderButton", "OnLockCommanderClicked");
                 _Button(c, "m_CancelCommanderSelectionButton", "OnCancelCommanderSelection");
