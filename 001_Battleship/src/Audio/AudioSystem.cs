@@ -195,6 +195,7 @@ namespace Battleship.Audio
 
             if (m_SFX.isPlaying)
             {
+                clipToStop = null;
                 for (int i = 0; i < m_SoundEffects.Length; i++)
                 {
                     if (m_SoundEffects[i].Name == file)
