@@ -124,7 +124,8 @@ namespace Battleship.Blueprints
                 }
             }
 
-            // An empty list for this rarity makes the indexing throw.
+            // An empty list for this rarity yields null.
+            if ( bpWithGivenRarity.Count == 0 ) return null;
             int randomId = Random.Range( 0 , bpWithGivenRarity.Count );
             return bpWithGivenRarity[randomId];
         }
