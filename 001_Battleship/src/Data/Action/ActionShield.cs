@@ -18,6 +18,9 @@ namespace Battleship.Data.Action
         [UnityEngine.SerializeField]
         public Coord[] m_TargetCoords;
 
+        [NonSerialized]
+        private Cell.State[] m_PreviousStates;
+
         public ActionShield()
         {
         }
@@ -88,10 +91,12 @@ namespace Battleship.Data.Action
                 GamePlayer player = game.GetPlayerById(playerId);
                 player.Energy -= player.GetCostForAbility(m_Ability);
 
+                m_PreviousStates = new Cell.State[m_TargetCoords.Length];
                 for (int i = 0; i < m_TargetCoords.Length; i++)
                 {
                     Cell cell = game.GetPlayerById(playerId).grid[m_TargetCoords[i]];
-                    // This overwrites the cell state without storing the old one.
+                    // The old cell state is stored so that Undo can restore it.
+                    m_PreviousStates[i] = cell.state;
                     cell.state = Cell.State.SHIELD;
                 }
 
@@ -105,12 +110,12 @@ namespace Battleship.Data.Action
 
         public override void Undo(Game game)
         {
-            // Cells are always set back to UNATTACKED. This matches the Do step only if the
-            // targets were unattacked before.
+            // Cells are set back to the state stored by the Do step, or to UNATTACKED if
+            // none was stored.
             for (int i = 0; i < m_TargetCoords.Length; i++)
             {
                 Cell cell = game.GetPlayerById(playerId).grid[m_TargetCoords[i]];
-                cell.state = Cell.State.UNATTACKED;
+                cell.state = (m_PreviousStates != null && i < m_PreviousStates.Length) ? m_PreviousStates[i] : Cell.State.UNATTACKED;
             }
 
             GamePlayer player = game.GetPlayerById(playerId);
