@@ -82,7 +82,7 @@ namespace Battleship.Data
                 {
                     opponentPlayer.playerdisplayName = opponentInfo.DisplayName;
                 }
-                else
+                else if (opponentCommanderId != null)
                 {
                     string playerdisplayName = Utils.GetTranslation("General/Commander/" + opponentCommanderId.ToUpper(), false);
                     opponentPlayer.playerdisplayName = playerdisplayName;
