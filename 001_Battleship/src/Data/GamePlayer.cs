@@ -418,6 +418,7 @@ namespace Battleship.Data
                     if(m_Fleet[i].IsActive() && !m_Fleet[i].IsIntact())
                     {
                         ++num;
+                        break;
                     }
                 }
             }
