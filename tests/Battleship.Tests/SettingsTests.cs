@@ -53,6 +53,11 @@ namespace Battleship.Tests
             Assert.Contains("[Analytics] Init with 2 handlers", _Since(play, "Popup confirm"));
             play.Run("key Escape", "wait 1");
             Assert.Contains("Connect Facebook", play.Screen);
+
+            // Reviewed as a 12-year-old whose parent fails the quiz three times: the consent given before is withdrawn.
+            play.Run("press OnSettingsClicked", "wait 1", "press OnReviewConsentButtonClicked", "wait 1", "tap Key1", "tap Key2", "tap ConfirmButton",
+                "wait 1", "tap Answer2", "wait 1", "tap Answer2", "wait 1", "tap Answer2", "wait 1", "tap ConfirmButton", "wait 1");
+            Assert.Equal(0, PlayerPrefs.GetInt("user_consent"));
         }
 
         [Fact]

@@ -349,12 +349,12 @@ namespace FENLEREN.GDPR
 	    }
 
 	    /// <summary>
-	    /// Failing the quiz saves the result and ends the flow; UserConsent keeps whatever value it
-	    /// already had.
+	    /// Failing the quiz clears UserConsent, saves the result and ends the flow.
 	    /// </summary>
 	    public void OnParentalConsentFailure()
 	    {
 	        ParentConsent = false;
+	        UserConsent = false;
 
 	        DismissAll();
 	        GDPRPopupController.Instance.SetDone(true, true);
