@@ -107,6 +107,7 @@ namespace FENLEREN.GDPR
 	                if (!string.IsNullOrEmpty(m_Args.Title) && m_TitleLabel != null)
 	                {
 	                    m_TitleLabel.text = m_Args.Title;
+	                    m_TitleLabel.gameObject.SetActive(true);
 	                }
 	                else
 	                {
@@ -118,6 +119,7 @@ namespace FENLEREN.GDPR
 	                if (!string.IsNullOrEmpty(m_Args.Body))
 	                {
 	                    m_BodyLabel.text = m_Args.Body;
+	                    m_BodyLabel.gameObject.SetActive(true);
 	                }
 	                else
 	                {
