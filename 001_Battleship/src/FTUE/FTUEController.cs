@@ -20,11 +20,11 @@ namespace Battleship.FTUE
 		}
 
         /// <summary>
-        /// Passing true stores 1, which marks only the lesson with id 0 as seen.
+        /// Passing true sets every bit, which marks all lessons as seen.
         /// </summary>
         public void Reset( bool disable )
         {
-            m_LessonsShown = ( disable == true ) ? 1 : 0;
+            m_LessonsShown = ( disable == true ) ? ~0 : 0;
             PlayerPrefs.SetInt( FTUE_KEY, m_LessonsShown );
         }
 
