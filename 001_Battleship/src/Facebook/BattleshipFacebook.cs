@@ -117,7 +117,7 @@ namespace Battleship.Facebook
             M.Log("Facebook", msg);
 
             //if init compplete and user isnt logged into facebook but has facebook enabled.
-            if (FB.IsInitialized && !FB.IsLoggedIn)
+            if (FB.IsInitialized)
             {
                 if (!FB.IsLoggedIn)
                 {
