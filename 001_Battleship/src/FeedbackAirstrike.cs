@@ -41,7 +41,7 @@ namespace Battleship
                 var cellState = cell.state;
                 // Reads the grid state after the action was applied; the pre-attack state is
                 // passed separately from m_PreviousCellStates.
-                if (cellState == Cell.State.HIT)
+                if (cellState == Cell.State.HIT && m_Action.m_PreviousCellStates[j] != Cell.State.HIT)
                 {
                     currentOpponentEnergy += 1;
                     hitCount += 1;
