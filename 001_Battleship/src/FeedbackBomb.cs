@@ -34,14 +34,14 @@ namespace Battleship
 			Grid gridOpponent = opponent.grid;
 			var currentOpponentEnergy = m_OpponentEnergy;
 
-			// The loop walks coordinates in order for hit counting and energy, but shows the cell
-			// at shuffledIndexes[i], so energy values are not tied to the cell displayed.
+			// The loop counts fresh hits and energy on the cell shown at shuffledIndexes[i], so
+			// each energy value belongs to the cell displayed.
 			for( int i=0;i<m_Action.m_AttackedCoords.Length; i++)
 			{
-				var cell = gridOpponent[m_Action.m_AttackedCoords[i]];
+				var cell = gridOpponent[m_Action.m_AttackedCoords[shuffledIndexes[i]]];
 
 				var cellState = cell.state;
-				if ( cellState == Cell.State.HIT )
+				if ( cellState == Cell.State.HIT && m_Action.m_PreviousCellStates[shuffledIndexes[i]] != Cell.State.HIT )
 				{
 					currentOpponentEnergy += 1;
 					hitCount += 1;
@@ -153,10 +153,10 @@ namespace Battleship
 			Grid gridOpponent = opponent.grid;
 			var currentOpponentEnergy = m_OpponentEnergy;
 
-			// Same pattern as FeedbackBomb: counting in target order, displaying shuffled cells.
+			// Same pattern as FeedbackBomb: counting on the cell shown at shuffledIndexes[i].
 			for( int i=0;i<m_Action.m_TargetCoords.Length; i++)
 			{
-				var cell = gridOpponent[m_Action.m_TargetCoords[i]];
+				var cell = gridOpponent[m_Action.m_TargetCoords[shuffledIndexes[i]]];
 
 				var cellState = cell.state;
 				if ( cellState == Cell.State.HIT )
