@@ -39,6 +39,13 @@ namespace Battleship
 
         public void OnStart()
         {
+            if (!m_Show)
+            {
+                m_EndTurnButton.gameObject.SetActive(false);
+                m_Finished = true;
+                return;
+            }
+
             AnimationCurve curve = Utils.GetAnimationCurveBounce();
 
             // Scale is zeroed before activation so the button does not show at full size for a
