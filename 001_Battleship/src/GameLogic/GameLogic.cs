@@ -61,7 +61,7 @@ namespace Battleship.GameLogic
             if (fc.IsFinished())
             {
                 GameTurn gt = m_Game.history.GetGameTurn(m_Game.currentTurn);
-                if (gt != null)
+                if (gt != null && m_CurrentReplayAction < gt.actions.Count)
                 {
                     m_Game.ExecuteAction(gt.actions[m_CurrentReplayAction], false, true);
                     // An "ET" action closes a turn, so the action index restarts at zero for the
@@ -75,9 +75,9 @@ namespace Battleship.GameLogic
                 //REPLAY END
                 if (gt == null || gt.actions.Count == 0 || gt.actions[gt.actions.Count - 1].type != "ET")
                 {
-                    // Replay ends when no recorded turn exists or the index reaches the last
+                    // Replay ends when no recorded turn exists or the index has passed the last
                     // action of a turn that does not end with "ET".
-                    if (gt == null || m_CurrentReplayAction == gt.actions.Count - 1)
+                    if (gt == null || m_CurrentReplayAction >= gt.actions.Count)
                     {
                         m_Replay = false;
 
