@@ -322,8 +322,8 @@ namespace Battleship.GameLogic.Player.AI
         }
 
         /// <summary>
-        /// Picks a random valid cell from the eight surrounding cells. Range(0, 0) returns 0, so
-        /// with no valid neighbour the index lookup throws.
+        /// Picks a random valid cell from the eight surrounding cells. Returns null when there is
+        /// no valid neighbour.
         /// </summary>
         public Cell GetAttackableNeighbour(Cell target, out List<Cell> allNeighbours)
         {
@@ -349,7 +349,7 @@ namespace Battleship.GameLogic.Player.AI
             int rand = UnityEngine.Random.Range(0, neighbours.Count);
 
             allNeighbours = neighbours;
-            return neighbours[rand];
+            return neighbours.Count > 0 ? neighbours[rand] : null;
         }
 
         public bool CellIsValidTarget(Cell c)
