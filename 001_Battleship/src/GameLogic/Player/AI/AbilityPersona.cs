@@ -166,9 +166,9 @@ namespace Battleship.GameLogic.Player.AI
                 }
             }
 
-            // It returns true only when at least two other core abilities are affordable; a single
-            // affordable one gives false.
-            if(others.Count > 1)
+            // It returns true when at least one other core ability is affordable; none gives
+            // false.
+            if(others.Count > 0)
             {
                 float rand = UnityEngine.Random.Range(0.0f, 1.0f);
                 //this part differentiates between hunt and target
