@@ -302,9 +302,9 @@ namespace Battleship.GameLogic.Player.AI {
             for (int cmp = 0; cmp < numComps; cmp++) {
                 if (compartments[cmp].IsHit()) continue;
                 bool res = true;     
-                // The start offset uses the ship's own rotation, while the cells below are laid
-                // out with the rotation under test r.
-                Coord start = c.id - (s.rotation * compartments[cmp].id);                
+                // The start offset uses the rotation under test r, the same rotation the cells
+                // below are laid out with.
+                Coord start = c.id - (r * compartments[cmp].id);                
                 for (int i = 0; i < numComps; ++i) {
                     ShipCompartment comp = compartments[i];
                     Coord cell = start + r * comp.id;
