@@ -56,7 +56,9 @@ namespace Battleship.GameLogic.Player.States {
           for(int i=0; i<m_SelectedCells.Length; i++) {
             // Picking an already selected cell deselects it and ends this Update.
             if(m_SelectedCells[i] == cell) { // de-select current cell
-              m_SelectedCells[i] = null;
+              m_SelectedCells[i] = m_SelectedCells[m_NumSelectedShields];
+              m_SelectedCells[m_NumSelectedShields] = null;
+              m_NumSelectedShields--;
               return false;
             }
           }
