@@ -51,8 +51,9 @@ namespace Battleship.GameLogic.Player.States
             m_GridView            = m_Game.GetOpponentForPlayer(m_Player.playerId).UIGridView;
             m_PreviewBomb         = m_GridView.attachmentFactory.CreateArchersPreview(m_Pattern, m_CurrentLocation, m_Rotation);
 
-            // The scan runs from the current location to the right along a row, then to the next
-            // row, and stops at the first location the check accepts.
+            // The scan starts where the pattern's middle covers the top-left cell, runs to the right
+            // along a row, then to the next row, and stops at the first location the check accepts.
+            m_CurrentLocation = new Coord(0, 0) - m_Pattern[m_Pattern.Length / 2];
             _FindValidLocation();
 
             m_PreviewBomb.SetLocation(m_CurrentLocation);
@@ -73,10 +74,10 @@ namespace Battleship.GameLogic.Player.States
                     //down a row
                     if(m_CurrentLocation.x >= grid.bounds.w)
                     {
-                        // Once x passes the grid width, the scan wraps to column 0 of the next
-                        // row.
+                        // Once x passes the grid width, the scan wraps so the pattern's middle
+                        // lands on column 0 of the next row.
                         m_CurrentLocation += new Coord(0, 1);
-                        m_CurrentLocation.x = 0;
+                        m_CurrentLocation.x = -m_Pattern[m_Pattern.Length / 2].x;
                     }
                     continue;
                 }
@@ -241,9 +242,9 @@ namespace Battleship.GameLogic.Player.States
                     if (_CellInPattern(cellView.data.id, out m_StartPatternIdx))
                     {
                         m_TouchStartLocation = cellView.data.id;
-                        // The location is the pressed cell itself until a drag or release applies
-                        // the offset.
-                        m_CurrentLocation = cellView.data.id;
+                        // The grabbed entry's offset is applied at once, so the location matches
+                        // the preview.
+                        m_CurrentLocation = _ShiftCoordToTopLeft(cellView.data.id, m_StartPatternIdx);
                     }
                 }
 
