@@ -248,9 +248,9 @@ namespace Battleship.GameLogic.Player.States
                     if (_CellInPattern(cellView.data.id, out m_StartPatternIdx))
                     {
                         m_TouchStartLocation = cellView.data.id;
-                        // The location is the pressed cell itself until a drag or release applies
-                        // the offset.
-                        m_CurrentLocation = cellView.data.id;
+                        // The grabbed entry's offset is applied at once, so the location matches
+                        // the preview.
+                        m_CurrentLocation = _ShiftCoordToTopLeft(cellView.data.id, m_StartPatternIdx);
                     }
                 }
 
