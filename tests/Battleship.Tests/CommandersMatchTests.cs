@@ -197,6 +197,10 @@ namespace Battleship.Tests
             Coord hit = them.fleet[0].compartmentList[0].GetGridCoord();
             play.Run(_Cell("OffenseGrid", hit), "wait 3");
             _Dismiss(play);
+            // Another of the computer's ships sunk: its hits are no more corvus's to pick.
+            foreach (ShipCompartment part in them.fleet[4].compartmentList)
+                Assert.Equal(EActionErrorCode.NoError, game.ExecuteAction(new ActionSingleShot(me.playerId, part.GetGridCoord())));
+            play.Settle();
             GameController.GiveEnergyCheat(30);
             play.Run("wait 1");
 

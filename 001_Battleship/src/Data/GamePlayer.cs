@@ -399,7 +399,7 @@ namespace Battleship.Data
             {
                 for(int j = 0;j < m_Fleet[i].compartmentList.Length; ++j)
                 {
-                    if(m_Fleet[i].compartmentList[j].IsHit())
+                    if(m_Fleet[i].IsActive() && m_Fleet[i].compartmentList[j].IsHit())
                     {
                         ++num;
                     }

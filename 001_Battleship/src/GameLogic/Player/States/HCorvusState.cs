@@ -39,8 +39,8 @@ namespace Battleship.GameLogic.Player.States
             Grid grid = m_Game.GetOpponentForPlayer(m_Player.playerId).grid;
             m_GridView = m_Game.GetOpponentForPlayer(m_Player.playerId).UIGridView;
 
-            // The number of picks is the ability's accuracy, capped by the opponent's hit
-            // compartments; with accuracy 3 and 2 hits, two picks are needed.
+            // The number of picks is the ability's accuracy, capped by the hit compartments of the
+            // opponent's ships afloat; with accuracy 3 and 2 hits, two picks are needed.
             m_NumAttacks = m_Player.FindAbility(ActionCorvus.TYPE_ID).accuracy;
             int numHitCompartments = m_Game.GetOpponentForPlayer(m_Player.playerId).GetNumHitCompartments();
             if (m_NumAttacks > numHitCompartments) {
