@@ -128,7 +128,7 @@ namespace Battleship.GameSparks
 
             var request = new GSRequestData();
             request.Add("json", json);
-            request.Add("reset", false);
+            request.Add("reset", reset);
 
             string[] arenaIds;
             if (!string.IsNullOrEmpty(arenaId))
