@@ -94,10 +94,14 @@ namespace Battleship.GameSparks
 						M.Log("GS.Service", "_HGSMR ActionRequest \nchall: " + chall + " id: " + mid + " idx: " + midx);
 
 						M.Log("GS.Service", "message received: " + midx);
-						// Duplicates and gaps are both acknowledged but not applied, so the server
-						// stops resending them; with 3 accepted, 3 is a duplicate, 5 is out of
-						// order and only 4 is taken.
-						if (_MessageIsDuplicated(midx) || _MessageIsOutOfOrder(midx))
+						// Duplicates are acknowledged but not applied, so the server stops resending
+						// them; gaps are neither acknowledged nor applied, so the server resends them.
+						// With 3 accepted, 3 is a duplicate, 5 is out of order and only 4 is taken.
+						if (_MessageIsOutOfOrder(midx))
+						{
+							return;
+						}
+						if (_MessageIsDuplicated(midx))
 						{
 							gsChallengesHandler.SendAckRequest(chall, mid, midx);
 							return;
@@ -327,14 +331,14 @@ namespace Battleship.GameSparks
 				if (arg2 != null)
 				{
 					// Shifts out the callback, so the caller sees [response, ...] just as when no
-					// responseBody is used; it is called with 0 even if the request failed.
+					// responseBody is used; it is called with the request's result code.
 					argsn = new object[arg2.Length - 1];
 					for (int i = 1; i < arg2.Length; i++)
 					{
 						argsn[i - 1] = arg2[i];
 					}
 				}
-				gotAuthCallback(0,argsn);
+				gotAuthCallback(arg1,argsn);
 			}
 
 			// Reloads the cached name after the callback, which may have changed it through
@@ -451,6 +455,11 @@ namespace Battleship.GameSparks
 		void _AuthCallback(int arg1, object[] arg2)
 		{
 			M.Log("GS.Auth", "_AuthCallback");
+
+			if (arg1 != 0)
+			{
+				return;
+			}
 
 			// Index 0 is the response here, because the body has already removed the callback.
 			global::GameSparks.Api.Responses.AuthenticationResponse response = arg2[0] as global::GameSparks.Api.Responses.AuthenticationResponse;
