@@ -27,5 +27,15 @@ namespace Battleship
         {
             return (other.p1 == this.p1 && other.p2 == this.p2) || (other.p2 == this.p1 && other.p1 == this.p2);
         }
+
+        public override bool Equals(object obj)
+        {
+            return obj is Line && Equals((Line)obj);
+        }
+
+        public override int GetHashCode()
+        {
+            return p1.GetHashCode() ^ p2.GetHashCode();
+        }
     }
 }
