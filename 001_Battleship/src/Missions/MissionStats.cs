@@ -141,9 +141,8 @@ namespace Battleship.Missions
                     case EMission.HitMoreInTurnMission:
                         // This reports all-or-nothing. It returns the full target when the streak
                         // threshold is met, so a single match completes the mission.
-                        // m_SingleShotsThisTurn holds the last turn's count, not
-                        // highestHitsInTurn.
-                        value = m_SingleShotsThisTurn >= m.MissionProps.minStreak ? m.targetValue : 0;
+                        // highestHitsInTurn holds the best turn's count of the match.
+                        value = highestHitsInTurn >= m.MissionProps.minStreak ? m.targetValue : 0;
                         break;
                     case EMission.CollectTotalScoreMission:
                         value = score;
@@ -330,10 +329,10 @@ namespace Battleship.Missions
                             shipsDestroyedByAbility.Add(eState, new System.Collections.Generic.List<string>());
                         }
 
-                        // This records the ship whenever an ability hits it, even if the ship is
-                        // still active. So it mirrors shipsHitByAbility.
+                        // This records the ship only when the ability hit leaves it no longer
+                        // active.
                         System.Collections.Generic.List<string> destroyShips = shipsDestroyedByAbility[eState];
-                        if (!destroyShips.Contains(id))
+                        if (!s.IsActive() && !destroyShips.Contains(id))
                         {
                             destroyShips.Add(id);
                             shipsDestroyedByAbility[eState] = destroyShips;
