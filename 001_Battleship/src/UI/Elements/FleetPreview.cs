@@ -129,12 +129,12 @@ namespace Battleship.UI.Elements {
             int rows, cols;
 
             if(!m_LimitCols) {
-                // Integer division: for example 7 ships with m_Limit 5 gives 1. A result of 0
-                // (fewer ships than m_Limit) makes the cell size infinite.
-                cols = count / m_Limit;
+                // Rounded up: for example 7 ships with m_Limit 5 gives 2. At least one line is
+                // kept, so the cell size stays finite.
+                cols = Math.Max(1, (count + m_Limit - 1) / m_Limit);
                 rows = m_Limit;
             } else {
-                rows = count / m_Limit;
+                rows = Math.Max(1, (count + m_Limit - 1) / m_Limit);
                 cols = m_Limit;
             }
 
