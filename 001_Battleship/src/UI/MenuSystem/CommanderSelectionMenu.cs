@@ -72,9 +72,8 @@ namespace Battleship.UI.MenuSystem
 			}
 			else
 			{
-				// On reopen the start is the index found on first load, not the currently equipped
-				// commander.
-				m_CurrentSelectedCommander = m_Commanders[m_DefaultIndex];
+				// On reopen the start is the currently equipped commander.
+				m_CurrentSelectedCommander = m_Commanders[GetCommanderIndex(equippedCommanderID)];
 			}
 
 			if (!m_CommanderScrollView.IsLoaded())
