@@ -82,6 +82,10 @@ namespace Battleship.UI.MenuSystem
 
 		public void Success()
 		{
+			if (m_DCRoutine != null)
+			{
+				CoroutineExecutor.Instance.StopCoroutine(m_DCRoutine);
+			}
 			_ChangeState(ActivityState.FinishedSuccess, "Connection restablished!");
 			Hide(MenuAnimator.EAnimation.None);
 		}
