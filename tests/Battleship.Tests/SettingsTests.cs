@@ -136,7 +136,10 @@ namespace Battleship.Tests
         [Fact]
         public void FirstMatchLessonsShowOnceAndAreRememberedAtTheNextStart()
         {
-            Play play = Play.OnMainMenu().Run("press OnDismiss").ToBattle();
+            Play play = Play.OnMainMenu().Run("press OnDismiss");
+            // The lobby's draws from here (the computer's commander, then the coin toss) give this player the first turn.
+            UnityEngine.Random.InitState(2);
+            play.ToBattle();
             Assert.Contains("Title: Victory", play.Screen);
             play.Run("press OnDismiss", "wait 1");
             Assert.Contains("Title: Fire", play.Screen);

@@ -232,7 +232,7 @@ namespace Battleship.UI.MenuSystem
                 {
                     m_OpponentCommanderDetails.ShowDetails(m_CurrentOpponentCommanderId, m_MenuArgs.SelectedGameMode);
                 }
-                else if (m_MenuArgs.SelectedVariation == EVariation.VsAI)
+                else if (m_MenuArgs.SelectedVariation == EVariation.VsAI && !m_MenuArgs.IsRematch)
                 {
                     SetAIRandomOpp();
                 }
@@ -255,7 +255,7 @@ namespace Battleship.UI.MenuSystem
                 {
                     m_OpponentCommanderDetails.ShowDetails(m_CurrentOpponentCommanderId, m_MenuArgs.SelectedGameMode);
                 }
-                else if (m_MenuArgs.SelectedVariation == EVariation.VsAI)
+                else if (m_MenuArgs.SelectedVariation == EVariation.VsAI && !m_MenuArgs.IsRematch)
                 {
                     SetAIRandomOpp();
                 }
@@ -285,7 +285,7 @@ namespace Battleship.UI.MenuSystem
                 if (m_MenuArgs.OpponentInfo == null || !m_MenuArgs.OpponentInfo.IsFakeMPMatch)
                 {
                     m_OpponentReady = true;
-                    SetAIRandomOpp();
+                    m_OpponentPanel.SetAIInfo(m_CurrentOpponentCommanderId);
                 }
                 else
                 {
