@@ -115,7 +115,7 @@ namespace Battleship.UI.MenuSystem
             /// Raycasts are blocked on both menus for the duration, so clicks cannot start another
             /// transition.
             /// </summary>
-            protected void TransitionStarted()
+            protected internal void TransitionStarted()
             {
                 m_IsFinished = false;
                 if (m_StartCallback != null)
@@ -474,6 +474,8 @@ namespace Battleship.UI.MenuSystem
                 {
                     if (m_CurrentTransition.IsFinished)
                         m_CurrentTransition = m_Transitions.Count > 0 ? m_Transitions.Dequeue() : null;
+                    else
+                        m_CurrentTransition.TransitionStarted();
                 }
             }
             // Starting a new animation
