@@ -444,7 +444,7 @@ namespace Battleship.UI.MenuSystem
                 var baseClass = menu.GetType().BaseType.GetGenericTypeDefinition();
                 // Only a direct Popup<> subclass counts as a popup.
                 bool isPopup = baseClass.IsAssignableFrom(typeof(Popup<>));
-                if ((!ignorePopups && isPopup) || (ignorePopups && !isPopup))
+                if (!ignorePopups || !isPopup)
                     return menu;
             }
 
