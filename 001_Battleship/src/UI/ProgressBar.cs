@@ -28,6 +28,11 @@ namespace Battleship.UI
 
         Coroutine m_ProgressRoutine = null;
 
+        void OnDisable()
+        {
+            m_ProgressRoutine = null;
+        }
+
         public float NormalizedProgress
         {
             get
