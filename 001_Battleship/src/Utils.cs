@@ -444,7 +444,10 @@ namespace Battleship
         /// <param name="parent">Parent.</param>
         public static GameObject InstantiateDisabled(this GameObject prefab, Transform parent = null)
         {
+            bool prefabWasActive = prefab.activeSelf;
+            prefab.SetActive(false);
             GameObject go = UnityEngine.Object.Instantiate(prefab, parent);
+            prefab.SetActive(prefabWasActive);
             go.SetActive(false);
 
             return go;
@@ -459,10 +462,13 @@ namespace Battleship
         /// <typeparam name="T">The 1st type parameter.</typeparam>
         public static T InstantiateDisabled<T>(this GameObject prefab, Transform parent = null) where T : Component
         {
+            bool prefabWasActive = prefab.activeSelf;
+            prefab.SetActive(false);
             GameObject go = UnityEngine.Object.Instantiate(prefab, parent);
+            prefab.SetActive(prefabWasActive);
 
-            // The component is fetched or added while the instance is still active; Awake on an
-            // added component runs before the instance is disabled.
+            // The component is fetched or added while the instance is inactive, so its Awake waits
+            // until the instance is enabled.
             T comp = go.GetComponent<T>();
             if (comp == null)
             {
