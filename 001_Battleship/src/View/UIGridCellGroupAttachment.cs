@@ -111,7 +111,7 @@ namespace Battleship.View
             for (int i = 0; i < m_Coordinates.Length; i++)
             {
                 // Children are parented to the ship layer, not to this object, so SetVisible on
-                // the group does not hide them. They are also never registered with the view.
+                // the group toggles them directly. They are also never registered with the view.
                 Transform shipAttachmentObj = Object.Instantiate<Transform>(m_GridView.m_GenericGridCellAttachmentPrefab, m_GridView.m_ShipLayer);
                 UIGridCellAttachment shipAttachment = shipAttachmentObj.gameObject.GetComponent<UIGridCellAttachment>();
 
@@ -154,6 +154,10 @@ namespace Battleship.View
         public virtual void SetVisible(bool visible)
         {
             gameObject.SetActive(visible);
+            for (int i = 0; i < m_Cells.Count; ++i)
+            {
+                m_Cells[i].gameObject.SetActive(visible);
+            }
         }
 
         public virtual void UpdateLayout()
