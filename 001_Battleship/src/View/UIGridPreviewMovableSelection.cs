@@ -197,7 +197,7 @@ namespace Battleship.View
                 {
                     var img = m_HighlightedCells[i];
                     // Adds 0.1 to each RGB channel; alpha stays unchanged.
-                    img.color = img.color + new Color(0.1f, 0.1f, 0.1f);
+                    img.color = img.color + new Color(0.1f, 0.1f, 0.1f, 0f);
                 }
             }
         }
