@@ -129,6 +129,10 @@ namespace Battleship.View
         public void SetVisible(bool visible)
         {
             gameObject.SetActive(visible);
+            for (int i = 0; i < m_GridOutline.Count; i++)
+            {
+                m_GridOutline[i].gameObject.SetActive(visible);
+            }
         }
 
         public void Activate()
