@@ -814,13 +814,16 @@ namespace Battleship.View
         public void HandleCellClicked(UICellView cell)
         {
             lineDrawCount++;
-            List<Vector2> points = new List<Vector2>();
-            for (int i = 0; i < lineDrawCount; i++)
+            if (m_OutlinePoints != null)
             {
-                points.Add(m_OutlinePoints[i]);
-            }
+                List<Vector2> points = new List<Vector2>();
+                for (int i = 0; i < lineDrawCount; i++)
+                {
+                    points.Add(m_OutlinePoints[i]);
+                }
 
-            m_GridOutlineRenderer.Points = points.ToArray();
+                m_GridOutlineRenderer.Points = points.ToArray();
+            }
 
             if (OnCellClickedEvent != null)
             {
