@@ -226,8 +226,13 @@ namespace Battleship.View
 
             ShipCompartmentDesc[] shipCompartmentDescs = m_ShipDesc.compartments;
 
-            // Clears the list without destroying earlier compartment objects, so a rebuild leaves
-            // the old ones under the model.
+            // Destroys earlier compartment objects before clearing the list, so a rebuild leaves
+            // only the new ones under the model.
+            for (int i = 0; i < m_Compartments.Count; i++)
+            {
+                if (m_Compartments[i] != null)
+                    UnityEngine.Object.Destroy(m_Compartments[i].gameObject);
+            }
             m_Compartments.Clear();
 
             for(int i = 0; i < shipCompartmentDescs.Length; i++)
