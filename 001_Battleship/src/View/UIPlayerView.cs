@@ -47,7 +47,7 @@ namespace Battleship.View
 
             // Only the player banners receive the classic-mode flag; the opponent banners are
             // always given false.
-            bool isClassic = m_Game.GameModifiers.GameMode == EGameMode.Classic;
+            bool isClassic = isLocal && m_Game.GameModifiers.GameMode == EGameMode.Classic;
 
             m_ActivePlayerBanner.Init(m_Player, true, !isLocal, isClassic);
             m_InactivePlayerBanner.Init(m_Player, false, !isLocal, isClassic);
