@@ -14,7 +14,7 @@ namespace FENLEREN.UI
         [SerializeField] Text m_Title;
         [SerializeField] String m_MessageBoxName;
 
-        void Start()
+        void Awake()
         {
             m_Buttons = GetComponentsInChildren<MessageBoxButton>();
 
