@@ -72,8 +72,9 @@ namespace FENLEREN.Utils
 
 			if (string.IsNullOrEmpty(request.error))
 			{
-				if(request.texture!=null && request.texture.width>0)
-					callback(request.texture);
+				Texture2D texture = request.texture;
+				if(texture!=null && texture.width>0)
+					callback(texture);
 				else
 				{
 					M.LogErrorF("WebUtils", "{0} did not return a valid texture", url);
@@ -109,7 +110,7 @@ namespace FENLEREN.Utils
 					yield return new WaitForSeconds(checkInterval);
 				}
 
-				if (ping.isDone)
+				if (ping.isDone && ping.time >= 0)
 				{
 					callback(true);
 				}
