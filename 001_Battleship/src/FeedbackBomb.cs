@@ -38,17 +38,17 @@ namespace Battleship
 			// each energy value belongs to the cell displayed.
 			for( int i=0;i<m_Action.m_AttackedCoords.Length; i++)
 			{
-				var cell = gridOpponent[m_Action.m_AttackedCoords[shuffledIndexes[i]]];
+				int j = shuffledIndexes [i];
+				var cell = gridOpponent[m_Action.m_AttackedCoords[j]];
 
 				var cellState = cell.state;
-				if ( cellState == Cell.State.HIT && m_Action.m_PreviousCellStates[shuffledIndexes[i]] != Cell.State.HIT )
+				if ( cellState == Cell.State.HIT && m_Action.m_PreviousCellStates[j] != Cell.State.HIT )
 				{
 					currentOpponentEnergy += 1;
 					hitCount += 1;
 				}
 				
 				FeedbackQueue queue = new FeedbackQueue();
-				int j = shuffledIndexes [i];
 				// Shuffled reveals are 0.1 s apart, e.g. the third waits 0.2 s.
 				queue.Add(new FeedbackWait(0.1f*i));
                 queue.Add(new FeedbackCellAttacked(game, m_Action.playerId, m_Action.m_AttackedCoords[j],
@@ -156,7 +156,8 @@ namespace Battleship
 			// Same pattern as FeedbackBomb: counting on the cell shown at shuffledIndexes[i].
 			for( int i=0;i<m_Action.m_TargetCoords.Length; i++)
 			{
-				var cell = gridOpponent[m_Action.m_TargetCoords[shuffledIndexes[i]]];
+				int j = shuffledIndexes [i];
+				var cell = gridOpponent[m_Action.m_TargetCoords[j]];
 
 				var cellState = cell.state;
 				if ( cellState == Cell.State.HIT )
@@ -166,7 +167,6 @@ namespace Battleship
 				}
 
 				FeedbackQueue queue = new FeedbackQueue();
-				int j = shuffledIndexes [i];
 				queue.Add(new FeedbackWait(0.1f*i));
                 queue.Add(new FeedbackCellAttacked(game, m_Action.playerId, m_Action.m_TargetCoords[j],
                     m_Action.m_PreviousCellStates[j], currentOpponentEnergy));

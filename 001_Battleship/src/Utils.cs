@@ -462,10 +462,7 @@ namespace Battleship
         /// <typeparam name="T">The 1st type parameter.</typeparam>
         public static T InstantiateDisabled<T>(this GameObject prefab, Transform parent = null) where T : Component
         {
-            bool prefabWasActive = prefab.activeSelf;
-            prefab.SetActive(false);
-            GameObject go = UnityEngine.Object.Instantiate(prefab, parent);
-            prefab.SetActive(prefabWasActive);
+            GameObject go = prefab.InstantiateDisabled(parent);
 
             // The component is fetched or added while the instance is inactive, so its Awake waits
             // until the instance is enabled.
@@ -474,8 +471,6 @@ namespace Battleship
             {
                 comp = go.AddComponent<T>();
             }
-
-            go.SetActive(false);
 
             return comp;
         }
