@@ -18,8 +18,20 @@ namespace Battleship.Blueprints
             List<string> excludedCommanders = new List<string>();
             // The "CLA" commander is never chosen when the commander is "all".
             excludedCommanders.Add( "CLA" );
-            // Loops until the requested count is reached, so an empty pool or too few unique
-            // pieces without validDuplicates never finishes.
+            // Loops until the requested count is reached, capped by the pieces that can be drawn:
+            // none from an empty pool, and each one once without validDuplicates.
+            HashSet<string> pool = new HashSet<string>();
+            foreach ( string c in (commander != "all") ? new string[] { commander } : Utils.GetAvailableCommanders() )
+            {
+                if ( commander != "all" || !excludedCommanders.Contains( c ) )
+                {
+                    GetAllBlueprintsCommander( c ).ForEach( bp => pool.Add( bp.id ) );
+                }
+            }
+            if ( !validDuplicates || pool.Count == 0 )
+            {
+                pieceAmount = Math.Min( pieceAmount , pool.Count );
+            }
             while ( pieceAmount > 0 )
             {
                 // A fresh commander is picked for every piece, so one crate can mix fleets.
@@ -28,7 +40,7 @@ namespace Battleship.Blueprints
                 if ( randomBlueprint != null )
                 {
                     // We want to prevent duplicates if possible (unless a special case)
-                    if ( validDuplicates || !pieces.Contains(randomBlueprint) )
+                    if ( validDuplicates || !pieces.Exists( bp => bp.id == randomBlueprint.id ) )
                     {
                         pieces.Add(randomBlueprint);
                         pieceAmount--;
