@@ -146,10 +146,9 @@ namespace Battleship.Ranks
         }
 
         /// <summary>
-        /// Spends the reward on the ranks above currentRank, one after another. Finding a rank that
-        /// isn't listed returns a default wrapper with starsNeeded 0. A rank is added only when the
-        /// stars left are strictly more than it needs. remainder holds the stars available before
-        /// the last rank was checked.
+        /// Spends the reward on the ranks above currentRank, one after another; ranks past the list
+        /// need ENDGAME_LVLUP_STARS each. A rank is added only when the stars left are strictly more
+        /// than it needs. remainder holds the stars available before the last rank was checked.
         /// </summary>
         public static RankWrapper[] GetRankUpsFromReward(int reward, int currentRank, out int remainder)
         {
@@ -178,11 +177,16 @@ namespace Battleship.Ranks
         }
 
         /// <summary>
-        /// Matches by the rank number from the file rather than by list position. If no rank
-        /// matches, the result is default(RankWrapper).
+        /// Matches by the rank number from the file rather than by list position. A rank past the
+        /// list needs ENDGAME_LVLUP_STARS, as GetTotalStarsToRank counts it; any other rank that
+        /// no line matches gives default(RankWrapper).
         /// </summary>
         public static RankWrapper GetRankInfo(int rank)
         {
+            if (rank > maxRank)
+            {
+                return new RankWrapper(rank, null, ENDGAME_LVLUP_STARS, null);
+            }
             return m_Ranks.Find(x => x.rank == rank);
         }
     }
