@@ -145,9 +145,8 @@ namespace Battleship.UI
 		{
 			for (int i = 0; i < m_ScrollItems.Length; ++i)
 			{
-				// Compares the arena id string against an ArenaDesc, so it matches only if Equals
-				// treats them as equal.
-				if (m_ScrollItems[i].Item.Equals(arena))
+				// The items hold arena ids.
+				if (m_ScrollItems[i].Item.Equals(arena.id))
 				{
 					_OnItemClicked(m_ScrollItems[i]);
 				}
