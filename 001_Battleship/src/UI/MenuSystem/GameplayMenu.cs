@@ -207,7 +207,7 @@ namespace Battleship.UI.MenuSystem
 
         public static void HideDCPopup()
         {
-            // Only the timer is stopped; the popup itself stays open.
+            // StopTimer also hides the popup.
             if (m_DCPopup != null && m_DCPopup.IsShowing())
             {
                 m_DCPopup.StopTimer();
