@@ -586,9 +586,10 @@ namespace Battleship.UI.MenuSystem
 						}
 					}
 				}
-
-				m_AnimationsInitialized = true;
 			}
+
+			// A replay queues nothing, so its buttons show at once.
+			m_AnimationsInitialized = true;
 		}
 
 		void OnAnimationsCompleted(bool animate=true)
