@@ -113,11 +113,19 @@ namespace Battleship.UI
 
         void AnimateProgress(float delta, Action finishCallback = null)
         {
-            // While an animation is running, a further animated call is dropped along with its
-            // delta and callback.
+            // While an animation is running, a further call is applied at once, so its delta and
+            // callback are kept.
             if (m_ProgressRoutine == null)
             {
                 m_ProgressRoutine = StartCoroutine(ProgressRoutine(delta, finishCallback));
+            }
+            else
+            {
+                Value = Value + delta;
+                if (finishCallback != null)
+                {
+                    finishCallback();
+                }
             }
         }
 
@@ -159,7 +167,7 @@ namespace Battleship.UI
             }
 
             // Cleared only after the callback runs, so an UpdateProgress call from inside the
-            // callback is still ignored.
+            // callback is applied at once.
             m_ProgressRoutine = null;
         }
     }
