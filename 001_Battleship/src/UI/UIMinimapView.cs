@@ -107,6 +107,13 @@ namespace Battleship.UI
         {
             Game g = GameController.Instance.GetGame();
             GamePlayer lp = g.GetLocalPlayer();
+            HumanPlayerLogic hpl = lp.Logic as HumanPlayerLogic;
+            UIPlayerInterface pi = hpl.GetUIPlayerInterface();
+            // The map itself is put away even when the turn has passed meanwhile; the player's
+            // state change has then set the ability buttons.
+            m_ShowingMap = false;
+            m_ClickShield.SetActive(false);
+            pi.actionPanelCanvasGroup.alpha = 1;
             // This only bails out when both conditions fail, so the opponent's board is restored
             // whenever either one holds.
             if ((lp != g.GetCurrentPlayer()) && (lp.state != GamePlayer.EState.SingleShot))
@@ -114,16 +121,11 @@ namespace Battleship.UI
                 return;
             }
             
-            HumanPlayerLogic hpl = lp.Logic as HumanPlayerLogic;
-            UIPlayerInterface pi = hpl.GetUIPlayerInterface();
             string id = g.GetLocalPlayer().playerId;
             id = g.GetOpponentForPlayer(id).playerId;
             g.UIGameView.ShowGrid(id, false);
 
-            m_ShowingMap = false;
-            m_ClickShield.SetActive(false);
             pi.SetAbilityButtonsState(true);
-            pi.actionPanelCanvasGroup.alpha = 1;
         }
     }
 }
