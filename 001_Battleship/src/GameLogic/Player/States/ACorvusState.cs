@@ -30,10 +30,13 @@ namespace Battleship.GameLogic.Player.States {
     }
 
     public override bool Update() {
-      // _DoCorvus always returns true, so every Update picks cells and tries to execute.
+      // _DoCorvus always returns true, so every Update picks cells and tries to execute. With
+      // fewer valid hit cells than attacks (the others enclosed), it is given up, so the AI
+      // chooses another action.
       if(_DoCorvus()) {
         m_SelectedCells = _GetCorvusCells();
-        Accept();
+        if(m_SelectedCells.Length < m_NumAttacks) Cancel();
+        else Accept();
       }
       return m_Exit;
     }

@@ -32,9 +32,10 @@ namespace Battleship.GameLogic.Player.States {
     void _GetSalvoCells() {
       Grid grid = m_Game.GetOpponentForPlayer(m_Player.playerId).grid;
       List<Cell> cells = new List<Cell>();
-      // Duplicates are redrawn until enough distinct cells exist. This loops for as long as the
-      // grid has fewer shootable cells than the accuracy value.
-      while(cells.Count < m_Ability.accuracy) {
+      // Duplicates are redrawn until enough distinct cells exist, or every shootable cell is taken
+      // when the grid has fewer than the accuracy value.
+      int numCells = GridLogic.GetRandomShootableCells(grid, true, m_Ability.accuracy).Count;
+      while(cells.Count < numCells) {
         Cell cell = GridLogic.GetRandomShootableCell(grid);
         if(!cells.Contains(cell)) cells.Add(cell);
       }
@@ -43,10 +44,12 @@ namespace Battleship.GameLogic.Player.States {
 
     // --------------------------------------------------
     public override bool Update() {
-      // _DoSalvo always returns true, so each Update draws a fresh set and executes.
+      // _DoSalvo always returns true, so each Update draws a fresh set and executes. A salvo
+      // that can't be filled is given up, so the AI chooses another action.
       if(_DoSalvo()) {
         _GetSalvoCells();
-        Accept();
+        if(m_SelectedCells.Length < m_Ability.accuracy) Cancel();
+        else Accept();
       }
       return m_Exit;
     }
