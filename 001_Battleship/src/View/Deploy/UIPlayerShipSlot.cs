@@ -118,8 +118,8 @@ namespace Battleship.View.Deploy
 
     public void UpdateLabel()
     {
-      // With dynamic cost on and cost entries present, every ability writes its cost to every
-      // entry, so the last ability's cost is the one left showing.
+      // With dynamic cost on, each ability writes its cost to its own entry (the entries come in
+      // the order of the ship's abilities).
       for (int i = 0; i < m_Ship.abilities.Length; i++)
       {
         AbilityDesc abilityDesc = m_Ship.abilities[i];
@@ -129,10 +129,7 @@ namespace Battleship.View.Deploy
           {
             string cost = GetAssumedCostForAbility(abilityDesc).ToString();
 
-            foreach (var costEntry in m_CostEntries)
-            {
-              costEntry.UpdateCost(cost);
-            }
+            m_CostEntries[i].UpdateCost(cost);
           }
         }
       }
