@@ -107,8 +107,8 @@ namespace Battleship.Data
 		}
 
 		/// <summary>
-		/// This indexes arrays directly without resizing, so an outdated short array throws for
-		/// newer stats.
+		/// An outdated short array (saved before newer stats were added) has no value for them, so it
+		/// is skipped here, as in GetKeyForHighest, GetLowest and GetTotal.
 		/// </summary>
 		public int GetHighest(EUserStat stat)
 		{
@@ -116,7 +116,7 @@ namespace Battleship.Data
 			int s = (int)stat;
 			foreach (int[] arr in m_Stats.Values)
 			{
-				if (arr[s] > highest)
+				if (s < arr.Length && arr[s] > highest)
 				{
 					highest = arr[s];
 				}
@@ -137,7 +137,7 @@ namespace Battleship.Data
 			{
 				m_Stats.TryGetValue(key, out arr);
 
-				if (arr != null)
+				if (arr != null && whichStat < arr.Length)
 				{
 					if (arr[whichStat] > highest)
 					{
@@ -173,7 +173,7 @@ namespace Battleship.Data
 			foreach (int[] arr in m_Stats.Values)
 			{
 				// 0 is unset, as in SetIfLower.
-				if (arr[s] > 0 && (arr[s] < lowest || lowest == -1))
+				if (s < arr.Length && arr[s] > 0 && (arr[s] < lowest || lowest == -1))
 				{
 					lowest = arr[s];
 				}
@@ -188,7 +188,7 @@ namespace Battleship.Data
 			int s = (int)stat;
 			foreach (int[] arr in m_Stats.Values)
 			{
-				int val = arr[s];
+				int val = s < arr.Length ? arr[s] : -1;
 				if (val != -1)
 				{
 					if (total == -1)
