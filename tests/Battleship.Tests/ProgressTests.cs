@@ -187,6 +187,18 @@ namespace Battleship.Tests
             Assert.StartsWith("menus: MainMenu", m_Match.MainMenuAfter);
             Assert.Equal(new[] { "RankLabel: 2" }, m_Match.MainMenuAfter.Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith("RankLabel")));
             Assert.Equal(after, _Missions(m_Match.MainMenuAfter));
+
+            // One star short of the first rank past the list: the second game in Maunsell Forts completes its mission,
+            // ranks up to 76 and the bar starts on the 10 stars of rank 77.
+            int listed = Enumerable.Range(1, 75).Sum(r => RankSystem.GetRankInfo(r).starsNeeded);
+            Play play = new Play(_Copy(save => save["stars"] = listed + 9)).Run("wait 8", "press OnDismiss", "wait 1").Run(FinishedMatch.ToLobby)
+                .Run("press OnReadyClicked", "tap Easy", "press OnReadyClicked", "wait 2", "press PerformAutoRearrange", "press OnReadyClicked", "wait 8").Settle();
+            Game game = GameController.Instance.GetGame();
+            foreach (Cell cell in game.GetOpponentForPlayer(game.GetLocalPlayer().playerId).grid.cellList.Where(c => c.ship != null))
+                play.Fire(cell);
+            string rewards = play.Run("wait 5").ToRewards().Screen;
+            Assert.Contains("RankLabel: 76", rewards);
+            Assert.Contains("ProgressLabel: 0/10", rewards);
         }
 
         [Fact]
@@ -214,6 +226,18 @@ namespace Battleship.Tests
             Assert.Equal(new[] { "Classic: " + score, "Classic: 1", "Classic: 1", "Classic: 17", "Classic: 1", "Classic: 94", "Classic: 5" },
                 lines.Skip(vs + 2).Where(l => l.StartsWith("Classic:")).ToArray());
             Assert.Equal(Enumerable.Repeat("Commanders: 0", 7), lines.Skip(vs + 2).Where(l => l.StartsWith("Commanders:")));
+
+            // A save from before the best score and the later stats were kept: those read as none.
+            string older = _Copy(save =>
+            {
+                foreach (var commander in save["stats"]["UserStats"]["$values"].SelectMany(u => ((Newtonsoft.Json.Linq.JObject)u["m_Stats"]).Properties()))
+                    if (!commander.Name.StartsWith("$"))
+                        commander.Value["$values"] = new Newtonsoft.Json.Linq.JArray(commander.Value["$values"].Take(13));
+            });
+            lines = new Play(older).Run("wait 8", "press OnProfileClicked", "wait 1").Screen.Split('\n').Select(l => l.Trim()).ToArray();
+            Assert.Equal("menus: ProfileMenu", lines[0]);
+            Assert.Equal(new[] { "Value: 17 Hits", "Value: 0", "Value: 94%" }, new[] { "streak", "score", "accuracy" }.Select(l => _After(lines, l)));
+            Assert.Equal("Value: 1", _After(lines, "Stat: Games played"));
         }
 
         [Fact]
@@ -229,6 +253,17 @@ namespace Battleship.Tests
             Assert.Equal(1, user.GetStats(EGameMode.Classic).GetStat("ENG", UserStats.EUserStat.GamesWon));
             // Signed in again, the start keeps the loaded profile on the server too.
             Assert.Contains("saved user to GS.", play.Output.ToString());
+
+            // The blueprints and blueprint points of a profile are loaded with it, and saved again.
+            play = new Play(_Copy(save =>
+            {
+                save["blueprintPoints"] = 5;
+                save["blueprints"] = Newtonsoft.Json.Linq.JArray.Parse("[{\"id\":\"ENG1\",\"rarity_\":\"C\"}]");
+            })).Run("wait 8");
+            Assert.Equal(5, AppController.Instance.User.blueprintPoints);
+            Assert.Equal("ENG1", AppController.Instance.User.blueprints.Single().id);
+            AppController.Instance.User.Save();
+            Assert.Contains("\"blueprintPoints\":5", PlayerPrefs.GetString("user_save"));
         }
 
         [Fact]
@@ -275,13 +310,23 @@ namespace Battleship.Tests
             Assert.Equal(76, RankSystem.GetRankFromStars(total + 10));
         }
 
-        /// A copy of the match's save folder, so each test starts again from the same profile.
-        string _Copy()
+        /// A copy of the match's save folder, so each test starts again from the same profile; edit changes its saved
+        /// user (PlayerPrefs' user_save).
+        string _Copy(Action<Newtonsoft.Json.Linq.JObject> edit = null)
         {
             string folder = Path.Combine(Path.GetTempPath(), "battleship-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             foreach (string file in Directory.GetFiles(m_Match.SaveFolder))
                 File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+            if (edit != null)
+            {
+                string prefsFile = Path.Combine(folder, "PlayerPrefs.json");
+                var prefs = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(prefsFile));
+                var save = Newtonsoft.Json.Linq.JObject.Parse((string)prefs["user_save"]);
+                edit(save);
+                prefs["user_save"] = save.ToString(Newtonsoft.Json.Formatting.None);
+                File.WriteAllText(prefsFile, prefs.ToString());
+            }
             return folder;
         }
 

@@ -111,8 +111,7 @@ namespace Battleship.Data
 		}
 
 		/// <summary>
-		/// Like the mode-wide lowest, -1 from one mode is treated as "unset" and replaced by the
-		/// next mode's value.
+		/// Like the mode-wide lowest, -1 (no stats for the commander in a mode) is skipped.
 		/// </summary>
 		public int GetLowest(string commanderId, UserStats.EUserStat stat)
 		{
@@ -121,7 +120,7 @@ namespace Battleship.Data
 			{
 				int temp = UserStats[s].GetStat(commanderId, stat);
 
-				if (temp < lowest || lowest == -1)
+				if (temp != -1 && (temp < lowest || lowest == -1))
 				{
 					lowest = temp;
 				}
@@ -278,9 +277,11 @@ namespace Battleship.Data
 			}
 		}
 
+        [JsonProperty]
         public int blueprintPoints
 		{
 			get { return m_BlueprintPoints; }
+			private set { m_BlueprintPoints = value; }
 		}
 
 		public Stats stats
@@ -297,9 +298,11 @@ namespace Battleship.Data
 			set{ m_Missions = value; }
 		}
 
+		[JsonProperty]
 		public List<Blueprint> blueprints
 		{
 			get { return m_Blueprints; }
+			private set { m_Blueprints = value; }
 		}
 
 		[JsonIgnore]
@@ -423,8 +426,7 @@ namespace Battleship.Data
 		}
 
 		/// <summary>
-		/// Copies fields from a loaded save into this instance. Blueprints and blueprint points are
-		/// not copied here, so they keep whatever this instance already holds.
+		/// Copies fields from a loaded save into this instance.
 		/// </summary>
 		public void UpdateUser(User save)
 		{
@@ -433,6 +435,8 @@ namespace Battleship.Data
 			if (save != null)
 			{
 				m_Stars = save.stars;
+				m_BlueprintPoints = save.blueprintPoints;
+				m_Blueprints = save.blueprints;
 				m_Stats = save.stats;
 				m_EquipedCommanderId = save.equipedCommanderId;
 				m_EquipedArenaId = save.equipedArenaId;
